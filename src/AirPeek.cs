@@ -1,6 +1,6 @@
-using JALBEBEXCommon;
-using JALBEBEXConfigNew;
-using JALBEBEXDeviceBase;
+using EDGCommon;
+using EDGConfigNew;
+using EDGDeviceBase;
 using System;
 using System.IO;
 using System.Linq;
@@ -74,7 +74,7 @@ namespace SelvoNix
             return (UInt16)ramdon.Next(min, max);
         }
 
-        public bool StartPeekPacket(JALBEBEXConfigNew.StartWlanCapPkg.CapPacketParam cap_packet_param)
+        public bool StartPeekPacket(EDGConfigNew.StartWlanCapPkg.CapPacketParam cap_packet_param)
         {
             // A server left over from an earlier capture is disposed first so its port and account
             // are released.
@@ -106,7 +106,7 @@ namespace SelvoNix
             // Credentials are sent Base64-encoded as ASCII bytes; IP and Port must match the
             // server just created, which listens on the local IP, not on the one
             // AutoSelectFTPServerIP would pick.
-            JALBEBEXConfigNew.StartWlanCapPkg.FtpInformation ftp_information = new StartWlanCapPkg.FtpInformation()
+            EDGConfigNew.StartWlanCapPkg.FtpInformation ftp_information = new StartWlanCapPkg.FtpInformation()
             {
                 IP = ipaddress, 
                 Port = port,
@@ -118,7 +118,7 @@ namespace SelvoNix
             {
                 throw new Exception();
             }
-            m_ap.WaitForReply(startcap_cmdtag, (UInt16)JalbebexCommand.AsyncStartAirPeekRes);
+            m_ap.WaitForReply(startcap_cmdtag, (UInt16)EDGCommon.AdvWirelessProtocol.AsyncStartAirPeekRes);
             return true;
         }
         
@@ -129,7 +129,7 @@ namespace SelvoNix
             {
                 throw new Exception();
             }
-            m_ap.WaitForReply(stopcap_cmdtag, (UInt16)JalbebexCommand.AsyncStopAirPeekRes);
+            m_ap.WaitForReply(stopcap_cmdtag, (UInt16)EDGCommon.AdvWirelessProtocol.AsyncStopAirPeekRes);
             m_last_file_name = m_ap.AirPeekRemainInfo.LastFileName;
             // The last file may already be uploaded before the stop reply arrives, in which case
             // the upload handler saw an empty name, so the folder is checked here as well;
@@ -178,7 +178,7 @@ namespace SelvoNix
             {
                 throw new Exception();
             }
-            m_ap.WaitForReply(status_cmdtag, (UInt16)JalbebexCommand.AsyncGetAirPeekStatusMsgRes);
+            m_ap.WaitForReply(status_cmdtag, (UInt16)EDGCommon.AdvWirelessProtocol.AsyncGetAirPeekStatusMsgRes);
             return m_ap.AirPeekStatus.Is2GPeeking | m_ap.AirPeekStatus.Is5GPeeking;            
         }
     }

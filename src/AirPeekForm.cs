@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using EDGCommon;
 using EDGDeviceBase;
 using EDGToolUtility;
-using static SelvoNix.AirPeekViewDataModel;
+using SelvoNix.AirPeekViewDataModel;
 
 namespace SelvoNix
 {

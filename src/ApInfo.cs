@@ -1,4 +1,4 @@
-using JALBEBEXDeviceBase;
+using EDGDeviceBase;
 
 namespace SelvoNix {
 

@@ -7,8 +7,8 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
 
-using JALBEBEXCommon;
-using JALBEBEXDeviceBase;
+using EDGCommon;
+using EDGDeviceBase;
 using SelvoNix.SignalStrengthMonitor;
 
 namespace SelvoNix

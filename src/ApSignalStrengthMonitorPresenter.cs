@@ -7,8 +7,8 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Windows.Forms.DataVisualization.Charting;
-using JALBEBEXCommon;
-using JALBEBEXDeviceBase;
+using EDGCommon;
+using EDGDeviceBase;
 
 namespace SelvoNix
 {
@@ -291,7 +291,7 @@ namespace SelvoNix
 			var list = CheckNoSignalAPList();
 			foreach (string k in list)
 			{
-				m_form_handle.HighlightMonitorAP(k);
+				m_form_handle.HighlightMonitorAP(k, true);
 			}
 			m_form_handle.SetUIStatus(SignalMonitorViewDataModel.SignalMonitorStatus.STOP);
 		}

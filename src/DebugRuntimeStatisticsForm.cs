@@ -4,8 +4,8 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Net.Sockets;
 using System.Windows.Forms;
-using JALBEBEXCommon;
-using JALBEBEXDeviceBase;
+using EDGCommon;
+using EDGDeviceBase;
 
 namespace SelvoNix
 {

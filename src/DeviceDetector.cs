@@ -1,9 +1,9 @@
 using System;
 using System.Text;
 
-using JALBEBEXCommon;
-using JALBEBEXToolUtility;
-using JALBEBEXConfigBase;
+using EDGCommon;
+using EDGToolUtility;
+using EDGConfigBase;
 using ipxconfig;
 
 using System.Net;

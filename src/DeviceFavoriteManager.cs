@@ -85,6 +85,7 @@ namespace SelvoNix
 		public event EventHandler GroupCreated;
 		public event EventHandler GroupRemoved;
 		public event EventHandler GroupCleared;
+		public event EventHandler DeviceReconnected;
 
 		private void OnDeviceAttached(DeviceBase device)
 		{

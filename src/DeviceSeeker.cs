@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using JALBEBEXCommon;
-using JALBEBEXToolUtility;
-using JALBEBEXConfigBase;
+using EDGCommon;
+using EDGToolUtility;
+using EDGConfigBase;
 using ipxconfig;
 using System.Net;
 using System.Net.Sockets;

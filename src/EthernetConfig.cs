@@ -1,4 +1,4 @@
-using JALBEBEXCommon;
+using EDGCommon;
 using System.Net;
 
 namespace SelvoNix

@@ -1,4 +1,4 @@
-using JALBEBEXDeviceBase;
+using EDGDeviceBase;
 
 namespace SelvoNix
 {
@@ -17,10 +17,4 @@ namespace SelvoNix
 		void SetUIStatus(AutoChannelStatus status);
 	}
 
-	public enum AutoChannelStatus
-	{
-		WAITING = 0,
-		READY,
-		RUNNING
-	}
 }

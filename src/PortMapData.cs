@@ -6,16 +6,16 @@ namespace SelvoNix
 		/// Field initializers create fresh MACAddress objects, but the constructor always
 		/// overwrites them with the passed arguments, so a null argument leaves the field null.
 		/// </summary>
-		private JALBEBEXCommon.MACAddress mac1 = new JALBEBEXCommon.MACAddress();
-		private JALBEBEXCommon.MACAddress mac2 = new JALBEBEXCommon.MACAddress();
+		private EDGCommon.MACAddress mac1 = new EDGCommon.MACAddress();
+		private EDGCommon.MACAddress mac2 = new EDGCommon.MACAddress();
 		private string addr1 = string.Empty;
 		private string addr2 = string.Empty;
 		private int devicePort;
 		private int systemPort;
 		private uint mode;
 
-		public PortMapData(JALBEBEXCommon.MACAddress mac1,
-						   JALBEBEXCommon.MACAddress mac2,
+		public PortMapData(EDGCommon.MACAddress mac1,
+						   EDGCommon.MACAddress mac2,
 						   string addr1,
 						   string addr2,
 						   int devicePort,
@@ -39,7 +39,7 @@ namespace SelvoNix
 		/// The setter stores the given reference, so later changes made through the caller's object
 		/// show here too.
 		/// </summary>
-		public JALBEBEXCommon.MACAddress Mac1
+		public EDGCommon.MACAddress Mac1
 		{
 			get
 			{
@@ -51,7 +51,7 @@ namespace SelvoNix
 			}
 		}
 
-		public JALBEBEXCommon.MACAddress Mac2
+		public EDGCommon.MACAddress Mac2
 		{
 			get
 			{

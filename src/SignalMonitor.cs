@@ -6,9 +6,9 @@ using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
-using JALBEBEXCommon;
-using JALBEBEXConfigNew;
-using JALBEBEXDeviceBase;
+using EDGCommon;
+using EDGConfigNew;
+using EDGDeviceBase;
 using TrivialFTP;
 
 namespace SelvoNix {
@@ -68,7 +68,7 @@ namespace SelvoNix {
         //---------------------------------------------------------------------
         //  Member variables
         //---------------------------------------------------------------------
-        private JALBEBEXDeviceBase.WirelessAPClientBase m_ap;
+        private EDGDeviceBase.WirelessAPClientBase m_ap;
 
         /// <summary>
         /// Recreated on every scan, and the previous instance is disposed first so its port and
@@ -210,7 +210,7 @@ namespace SelvoNix {
                 throw new Exception();
             }
 
-            m_ap.WaitForReply(adv_cmd_info, (UInt16)JALBEBEXConfig.CommandCode.SCANWLANSIGNALAP);
+            m_ap.WaitForReply(adv_cmd_info, (UInt16)EDGCommon.AdvWirelessProtocol.SCANWLANSIGNALAP);
 
             // m_upload_file is never cleared, so a later scan can re-report the previous file if
             // no new upload happens.
@@ -274,7 +274,7 @@ namespace SelvoNix {
         public bool StopMonitor() {
             // Stop ap scan
             AdvCommandInfo adv_cmd_info = m_ap.AsyncStopSignalApMSG();
-            m_ap.WaitForReply(adv_cmd_info, (UInt16)JALBEBEXConfig.CommandCode.STOPSIGNALAP);
+            m_ap.WaitForReply(adv_cmd_info, (UInt16)EDGCommon.AdvWirelessProtocol.STOPSIGNALAP);
             EvtStopWLanApFinished?.Invoke();
             return true;
         }
@@ -292,7 +292,7 @@ namespace SelvoNix {
                     if (m_ap_rssi_info_list[i].BSSID.CompareTo(MACAddress.Parse("00:00:00:00:00:00"))) continue;
                     var ap_cmd_info = m_ap.AsyncGetWLanSignalApMSG(i + 1, rssi_begin, rssi_end);
                     if (ap_cmd_info != null) {
-                        m_ap.WaitForReply(ap_cmd_info, (UInt16)JALBEBEXConfig.CommandCode.GETWLANSIGNALAP);
+                        m_ap.WaitForReply(ap_cmd_info, (UInt16)EDGCommon.AdvWirelessProtocol.GETWLANSIGNALAP);
                         if (m_ap.ScanedRSSIInfo != null) {
                             // Only accepts a reply whose BSSID matches the slot, so a stale or
                             // mismatched reply is ignored.
@@ -326,7 +326,7 @@ namespace SelvoNix {
             // Read monitor data from file
             try {
                 AdvCommandInfo adv_cmd_info = m_ap.AsyncGetMonitorApInfoMsg();
-                m_ap.WaitForReply(adv_cmd_info, (UInt16)JALBEBEXConfig.CommandCode.GETMONITORAPINFO);
+                m_ap.WaitForReply(adv_cmd_info, (UInt16)EDGCommon.AdvWirelessProtocol.GETMONITORAPINFO);
 
                 MonitorInfo monitor = new MonitorInfo();
 

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using JALBEBEXDeviceBase;
-using JALBEBEXConfigBase;
+using EDGDeviceBase;
+using EDGConfigBase;
 using System.Linq;
 using System.Threading;
 
-using JALBEBEXCommon;
+using EDGCommon;
 
 namespace SelvoNix {
     namespace WLanAutoChannel {
@@ -213,7 +213,7 @@ namespace SelvoNix {
                     // First third of the progress steps: one per AP here.
                     IncreaseProgress();
                     UInt16 command_code;
-                    command_code = m_band == EnumWirelessBand.BAND_2G ? (UInt16)JALBEBEXConfig.CommandCode.GETWLANCHANNELFACTOR : (UInt16)JALBEBEXConfig.CommandCode.EX_GETWLANCHANNELFACTOR;
+                    command_code = m_band == EnumWirelessBand.BAND_2G ? (UInt16)EDGCommon.AdvWirelessProtocol.GETWLANCHANNELFACTOR : (UInt16)EDGCommon.AdvWirelessProtocol.EX_GETWLANCHANNELFACTOR;
 
                     // The reply code depends on the band, while the request goes through the same
                     // method for both.
@@ -298,7 +298,7 @@ namespace SelvoNix {
                         // Second third of the progress steps.
                         IncreaseProgress();
 
-                        ap.Ap.WaitForReply(get_scan_table_map[ap.Ap.DeviceName], (ushort)JALBEBEXConfig.CommandCode.GETWLANSCAN);
+                        ap.Ap.WaitForReply(get_scan_table_map[ap.Ap.DeviceName], (ushort)EDGCommon.AdvWirelessProtocol.GETWLANSCAN);
 
                         foreach (var scan_ap_bin in ap.Ap.ScanTable.Keys.ToArray()) {
                             bool status = true;
@@ -415,7 +415,7 @@ namespace SelvoNix {
 
                     foreach (var ap in m_ap_map.Values)
                     {
-                        ap.Ap.WaitForReply(reset_wifi_cmd[ap.Ap.DeviceName], (UInt16)JALBEBEXConfig.CommandCode.SETWLANWIFIUP);
+                        ap.Ap.WaitForReply(reset_wifi_cmd[ap.Ap.DeviceName], (UInt16)EDGCommon.AdvWirelessProtocol.SETWLANWIFIUP);
                     }
                     // Gives the radios time to come back before the cancel exception is raised.
                     System.Threading.Thread.Sleep(3000);

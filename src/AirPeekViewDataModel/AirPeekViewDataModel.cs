@@ -1,6 +1,6 @@
 using System;
 
-using JALBEBEXCommon;
+using EDGCommon;
 
 namespace SelvoNix.AirPeekViewDataModel
 {

@@ -280,7 +280,7 @@ namespace SelvoNix.AirPeekViewDataModel
 	/// </summary>
 	public enum AirPeekStatus : ushort
 	{
-		INI_MONTOR,
+		INIT,
 		RUNNING,
 		STOPPING,
 		STOP,

@@ -6,8 +6,8 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
-using JALBEBEXCommon;
-using JALBEBEXDeviceBase;
+using EDGCommon;
+using EDGDeviceBase;
 
 namespace SelvoNix.WirelessApGroupBackupConfiguration
 {

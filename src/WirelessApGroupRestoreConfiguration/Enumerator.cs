@@ -6,12 +6,12 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
 	/// </summary>
 	public enum ColumnInfo
 	{
-		SELECT = 0,
-		MODE,
-		MODEL, DEVICE, VERSION,
-		IPADDR, MACADDR,
-		NEWDHCP, NEWIPADDR, NEWSUBNETMASK, NEWGATEWAY,
-		STATUS
+		Select = 0,
+		Mode,
+		Model, Name, Version,
+		Address, MacAddress,
+		NewDhcp, NewAddress, NewSubnetMask, NewGateway,
+		NewStatus
 	};
 
 	public enum DeviceStatus

@@ -1,5 +1,5 @@
-using JALBEBEXCommon;
-using JALBEBEXDeviceBase;
+using EDGCommon;
+using EDGDeviceBase;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -200,7 +200,7 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
                     // Device types are compared with the low four bits masked off, so types from
                     // 0x1230 to 0x123F count as one family and all rows of that family stay
                     // visible.
-                    bool visible = ((obj.DeviceType & 0xfff0) == ((DeviceBase)(m_device_search_list[selected_index])).DeviceType & 0xfff0);
+                    bool visible = ((obj.DeviceType & 0xfff0) == (((DeviceBase)(m_device_search_list[selected_index])).DeviceType & 0xfff0));
                     m_form_handle.SetItemVisible(index++, visible);
                 }
 
