@@ -221,6 +221,12 @@ namespace SelvoNix
         public AirPeekForm()
         {
             InitializeComponent();
+            // Mono's TreeNode deserialization drops the node names of the resources; the filter code
+            // looks the nodes up by these names.
+            treeView_filter.Nodes[0].Nodes[0].Name = "Node_management";
+            treeView_filter.Nodes[0].Nodes[1].Name = "Node_control";
+            treeView_filter.Nodes[0].Nodes[2].Name = "Node_data";
+            treeView_filter.Nodes[1].Name = "Node_MAC";
             LoadDataNode("AirPeekForm");
             m_Message1 = m_LanguageDataNode["Message1"].GetString(m_Message1);
             m_Message2 = m_LanguageDataNode["Message2"].GetString(m_Message2);

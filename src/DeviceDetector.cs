@@ -51,10 +51,11 @@ namespace SelvoNix
             m_DataNode = node;
             // Slots 0 and 1 are IPv4 broadcasts on two ports; slot 2 is IPv6 link-local multicast.
             // Each socket only sends to endpoints of its own address family.
-            m_EndPoints[0] = new IPEndPoint(IPAddress.Broadcast, ConfigMessageVersion.MESSAGE_PORT_NORMAL);
-            m_EndPoints[1] = new IPEndPoint(IPAddress.Broadcast, ConfigMessageVersion.MESSAGE_PORT_ADVANCE);
+            IPAddress broadcastIP = IPAddress.Parse(m_DataNode["BroadcastAddress"].GetString(IPAddress.Broadcast.ToString()));
+            m_EndPoints[0] = new IPEndPoint(broadcastIP, ConfigMessageVersion.MESSAGE_PORT_NORMAL);
+            m_EndPoints[1] = new IPEndPoint(broadcastIP, ConfigMessageVersion.MESSAGE_PORT_ADVANCE);
 			
-			m_EndPoints[2] = new IPEndPoint(MulticastIP, MulticastPort);
+			m_EndPoints[2] = new IPEndPoint(IPAddress.Parse(m_DataNode["MulticastAddress"].GetString(MulticastIP.ToString())), MulticastPort);
             
             //Find how many IP addresses
             List<IPAddress> addrList=null;

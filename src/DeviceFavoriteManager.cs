@@ -7,6 +7,7 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Collections;
 using EDGCommon;
+using EDGConfigBase;
 using EDGDeviceBase;
 using System.Collections.Generic;
 
@@ -73,6 +74,7 @@ namespace SelvoNix
 		private ArrayList m_NodeGroups = new ArrayList();
 		private Hashtable m_DeviceToGroup = new Hashtable();
 		private DeviceBase m_MovingDevice;
+		private ArrayList m_LostDevices = new ArrayList();
 		private TreeNode m_TargetNode;
 		private GroupingMethod m_FavoriteGrouping = GroupingMethod.ByType;
 
@@ -100,6 +102,14 @@ namespace SelvoNix
 			if (DeviceDetached != null)
 			{
 				DeviceDetached(device, EventArgs.Empty);
+			}
+		}
+
+		private void OnDeviceReconnected(DeviceBase device)
+		{
+			if (DeviceReconnected != null)
+			{
+				DeviceReconnected(device, EventArgs.Empty);
 			}
 		}
 
@@ -215,6 +225,8 @@ namespace SelvoNix
 				m_ContextMenu.MenuItems.Add("-");
 				m_ContextMenu.MenuItems.Add("Create Group",
 					new EventHandler(HandleContextMenuCreateGroup));
+				m_ContextMenu.MenuItems.Add("Group Manager",
+					new EventHandler(HandleContextMenuFavoriteGroupManager));
 				m_ContextMenu.MenuItems.Add("Clear Favorites",
 					new EventHandler(HandleContextMenuFavoriteClear));
 				// Menu texts are localised after the items are added, so the items must exist
@@ -577,7 +589,8 @@ namespace SelvoNix
 		protected virtual void HandleContextMenuFavoriteGroupManager(object sender, EventArgs e)
 		{
 			FavoriteGroupManagerForm fgsForm = new FavoriteGroupManagerForm(m_DataNode["FavoriteGroups"]);
-			fgsForm.ShowDialog();
+			if (fgsForm.ShowDialog() == DialogResult.OK)
+				Refresh();
 		}
 
 		protected virtual void HandleContextMenuFavoriteClear(object sender, EventArgs e)
@@ -652,7 +665,7 @@ namespace SelvoNix
 
 		protected virtual void HandleDeviceReseted(object sender, EventArgs e)
 		{
-			return;
+			HandleDeviceLostContact(sender, e);
 		}
 
 		protected virtual void HandleDeviceFirmwareUpdateComplete(object sender, ResultEventArgs e)
@@ -817,13 +830,65 @@ namespace SelvoNix
 		}
 
 		/// <summary>
-		/// Use for custom.
+		/// A reset or silent favourite is watched until it answers again; then it is refreshed and
+		/// DeviceReconnected is raised with the device as sender.
 		/// </summary>
-		/// <param name="sender"></param>
-		/// <param name="e"></param>
 		protected virtual void HandleDeviceLostContact(object sender, EventArgs e)
 		{
-			return;
+			DeviceBase device = sender as DeviceBase;
+			lock (m_LostDevices)
+			{
+				if (device == null || m_LostDevices.Contains(device))
+				{
+					return;
+				}
+				m_LostDevices.Add(device);
+			}
+			new Thread(delegate () { WatchReconnect(device); }) { Name = "ThreadWatchReconnect", IsBackground = true }.Start();
+		}
+
+		/// <summary>
+		/// Seeks the device at its address every few seconds, at most 40 times, while it is a
+		/// favourite.
+		/// </summary>
+		private void WatchReconnect(DeviceBase device)
+		{
+			for (int i = 0; i < 40 && m_Devices.Contains(device) && !m_Disposed; i++)
+			{
+				Thread.Sleep(3000);
+				IPAddress ip;
+				if (!IPAddress.TryParse(device.GetIPAddress(0), out ip))
+				{
+					break;
+				}
+				ManualResetEvent answered = new ManualResetEvent(false);
+				DeviceSeeker seeker = new DeviceSeeker(ip);
+				seeker.DeviceFound += delegate (ref byte[] replyData, IPEndPoint remoteIPEP, IPAddress bindIP)
+				{
+					ConfigDataBase reply = new ConfigDataBase();
+					if (reply.ParseDataBlob(replyData, 0) != -1 && device.ContainNodeId(reply.NodeIdHigh, reply.NodeIdLow))
+					{
+						answered.Set();
+					}
+				};
+				seeker.Start();
+				bool back = answered.WaitOne(5000);
+				seeker.Dispose();
+				if (back && m_Devices.Contains(device))
+				{
+					lock (m_LostDevices)
+					{
+						m_LostDevices.Remove(device);
+					}
+					device.HandleContextMenuRefreshData(this, EventArgs.Empty);
+					OnDeviceReconnected(device);
+					return;
+				}
+			}
+			lock (m_LostDevices)
+			{
+				m_LostDevices.Remove(device);
+			}
 		}
 
 		protected virtual void HandleAutoMapDevice(object sender, EventArgs e)

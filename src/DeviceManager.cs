@@ -521,7 +521,7 @@ namespace SelvoNix
 			// e.g. an exe at 3.4.x.y accepts a dll at 3.4.a.b but not one at 3.5.
 			System.Version exeVersion = AssemblyName.GetAssemblyName(Application.ExecutablePath).Version;
 
-			string searchPath = Application.StartupPath + @"\" + this.ManageFolderName;
+			string searchPath = Path.Combine(Application.StartupPath, this.ManageFolderName);
 
 			AdvLog.WriteLog(MsgLevel.High,m_Message1.Replace("%SearchPath%",searchPath),this.ToString());
 
@@ -679,9 +679,17 @@ namespace SelvoNix
 			mi = new MenuItem("Management");
 			mi.MenuItems.Add("Clear Device List and Search Again", new EventHandler(HandleClearAndSearch));
 			mi.MenuItems.Add("Search Again", new EventHandler(HandleSearchAgain));
+			mi.MenuItems.Add("Search IP", new EventHandler(HandleSearchIP));
+			mi.MenuItems.Add("Search IP Range", new EventHandler(HandleSearchRange));
+			mi.MenuItems.Add("Firmware Wizard", new EventHandler(HandleFirmwareWizard));
+			mi.MenuItems.Add("Configuration Wizard", new EventHandler(HandleConfigurationWizard));
+			mi.MenuItems.Add("Direct Manual Mapping", new EventHandler(HandleManuaDirectMapping));
+			mi.MenuItems.Add(new MenuItem("Import Virtual COM Mapping", new EventHandler(HandleMenuImportMapping)) { Name = "miImportVCOM" });
+			mi.MenuItems.Add("Export Virtual COM Mapping", new EventHandler(HandleMenuExportMapping));
+			mi.MenuItems.Add("Import Device", new EventHandler(HandleMenuImportDevice));
+			mi.MenuItems.Add("Simple Serial Test", new EventHandler(HandleMenuSimpleSerialTest));
 
             m_MainMenu.MenuItems.Add(m_MainMenu.MenuItems.Count - 1, mi);
-			m_MainMenu.MenuItems.Add(m_MainMenu.MenuItems.Count - 1, mi);
 		}
 
 		protected virtual Bitmap LoadResourceBitmap(string filename)
@@ -728,6 +736,9 @@ namespace SelvoNix
 			//toolBarButtonRefresh with icon in development area
 			ToolBarButton tbbRefresh = this.AddToolBarButton("tbbRefreshButton", m_IconPathRefresh, "Search Again");
 			m_ToolBarButtonEvents.Add(tbbRefresh, new ToolBarButtonClickEventHandler(this.HandleSearchAgain));
+			m_ToolBarButtonEvents.Add(this.AddToolBarButton("tbbSearchNearButton", m_IconPathSearchNear, "Search IP"), new ToolBarButtonClickEventHandler(this.HandleSearchIP));
+			m_ToolBarButtonEvents.Add(this.AddToolBarButton("tbbSearchFarButton", m_IconPathSearchFar, "Search IP Range"), new ToolBarButtonClickEventHandler(this.HandleSearchRange));
+			m_ToolBarButtonEvents.Add(this.AddToolBarButton("tbbWizardButton", m_IconPathWizard, "Configuration Wizard"), new ToolBarButtonClickEventHandler(this.HandleConfigurationWizard));
 		}
 
 		protected virtual void AppendTreeView()
@@ -2453,7 +2464,7 @@ namespace SelvoNix
 			DeviceBase dev = sender as DeviceBase;
 			TreeNode deviceNode = dev.GetNode();
 
-			if(dev.TypeNode.Nodes.Count == 1)
+			if(dev.TypeNode.Nodes.Count == 1 && deviceNode.Parent == dev.TypeNode)
 			{
 				m_TreeViewManager.RemoveNodeSelf(dev.TypeNode);		//Type collection	
 			}
@@ -2505,6 +2516,7 @@ namespace SelvoNix
 					m_TreeViewManager.SetNodeText(m_PSWNode, m_Message29.Replace("%Count%", m_TreeViewManager.GetChildTotalCount(m_PSWNode).ToString()));
 				}
 			}
+			m_DeviceFavoriteManager.HandleDeviceAddToFavorite(dev, e);
 		}
 
 		protected virtual void HandleDeviceRemoveFromFavorite(object sender, EventArgs e)
@@ -2808,6 +2820,8 @@ namespace SelvoNix
 		{
 			get{return "DeviceNew";}
 		}
+
+		public DeviceFavoriteManager FavoriteManager { set { m_DeviceFavoriteManager = value; } }
 		
 		public virtual bool Initiated
 		{
@@ -2899,7 +2913,7 @@ namespace SelvoNix
             {
                 // Keys codes for letters equal their upper case characters, e.g. 'A' is 65, so
                 // m_Secret must stay upper case.
-                if (e.KeyValue == m_Secret.ToCharArray()[m_SecretIndex])
+                if ((int)e.KeyCode == m_Secret.ToCharArray()[m_SecretIndex])
                 {
                     m_SecretIndex++;
                     if (m_SecretIndex == m_Secret.Length)

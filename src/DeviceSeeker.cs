@@ -253,8 +253,9 @@ namespace SelvoNix
 			if(DeviceFound!=null)
 			{
                 // Listeners run asynchronously; the record is passed along so completion can wake
-                // its waiting thread.
-                DeviceFound.BeginInvoke(ref info.RecvBuf, remoteIPEP, info.BindingIP, new AsyncCallback(OnDeviceFoundDone), info);
+                // its waiting thread. The reported port tells new devices (message version above the
+                // base one) from old ones, as the source port of a detection reply does.
+                DeviceFound.BeginInvoke(ref info.RecvBuf, new IPEndPoint(remoteIPEP.Address, info.confData.MessageVersion > ConfigMessageVersion.MESSAGE_VERSION ? ConfigMessageVersion.MESSAGE_PORT_ADVANCE : ConfigMessageVersion.MESSAGE_PORT_NORMAL), info.BindingIP, new AsyncCallback(OnDeviceFoundDone), info);
 			}
 		}
 		void OnDeviceFoundDone(IAsyncResult ar)

@@ -1,0 +1,161 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Windows.Forms;
+
+using DeviceStandIn;
+using Xunit;
+
+namespace SelvoNix.Tests
+{
+	/// <summary>
+	/// Issue 4: the device page, the device and type menus, password-protected devices and the
+	/// device image dump, with stand-in devices.
+	/// </summary>
+	public class DeviceTests
+	{
+		private const string Device1 = "SNX-WA100 - AP-11";
+
+		/// <summary>
+		/// Selects the device node (the main window shows its page) and returns the page control
+		/// with that name; call on the UI thread.
+		/// </summary>
+		private static Control PageControl(TestProgram p, string nodeText, string name)
+		{
+			TreeNode node = p.FindNode(nodeText);
+			if (p.Form.TreeView.SelectedNode != node)
+				p.Form.TreeView.SelectedNode = node;
+			return p.Form.MainPanel.Controls.Find(name, true).FirstOrDefault();
+		}
+
+		private static void ApplyOnPage(TestProgram p, string nodeText, string name, string ip)
+		{
+			Button apply = p.Invoke(delegate
+			{
+				PageControl(p, nodeText, "tbName").Text = name;
+				PageControl(p, nodeText, "tbIP0").Text = ip;
+				return (Button)PageControl(p, nodeText, "btnApply");
+			});
+			// queued: on a locked device the click opens the password dialog
+			p.Post(delegate { apply.PerformClick(); });
+		}
+
+		private static Form WaitForPasswordForm(TestProgram p)
+		{
+			Form found = null;
+			p.WaitFor(() => (found = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "PasswordForm" && f.Visible)) != null, 10000);
+			return found;
+		}
+
+		[Fact]
+		public void PageApplyRefusesMalformedAddressThenSetsNameAndIPAndDeviceComesBack()
+		{
+			using (StandInNetwork network = new StandInNetwork(1))
+			using (TestProgram p = new TestProgram())
+			{
+				Assert.True(p.WaitForNode(Device1));
+				Assert.Equal("1.02", p.Invoke(() => PageControl(p, Device1, "lblFirmware").Text));
+				Assert.Equal("02:00:00:00:00:0B", p.Invoke(() => PageControl(p, Device1, "lblMAC0").Text));
+
+				ApplyOnPage(p, Device1, "Lab AP", "127.0.0.300");
+				Assert.True(p.WaitFor(() => PageControl(p, Device1, "lblStatus").Text == "Not a valid IPv4 address"));
+				Thread.Sleep(500);
+				Assert.Equal("AP-11", network[0].Name);
+
+				ApplyOnPage(p, Device1, "Lab AP", "127.0.0.31");
+				Assert.True(p.WaitFor(() => network[0].Name == "Lab AP" && network[0].IP.Equals(IPAddress.Parse("127.0.0.31"))));
+				// update success resets the device; it drops out and is found again with the new values
+				Assert.True(p.WaitFor(() => p.FindNode(Device1) == null));
+				Assert.True(p.WaitForNode("SNX-WA100 - Lab AP"));
+				Assert.Equal("127.0.0.31", p.Invoke(() => PageControl(p, "SNX-WA100 - Lab AP", "tbIP0").Text));
+			}
+		}
+
+		[Fact]
+		public void MenusLocateAndResetTheDeviceAndTypeNodeShowsPortCounts()
+		{
+			using (StandInNetwork network = new StandInNetwork(2))
+			using (TestProgram p = new TestProgram())
+			{
+				Assert.True(p.WaitForNode("Wireless AP Client (2)"));
+				p.Invoke(() => p.Form.DeviceManager.TreeViewMouseMove(p.FindNode("SNX-WA100")));
+				Assert.True(p.WaitFor(() => p.Form.ToolTipText == "SNX-WA100\n2 Ethernet Port\n2 Serial Port\n", 5000));
+
+				p.ClickMenu("SNX-WA100", "Locate all");
+				Assert.True(p.WaitFor(() => network[0].Locating && network[1].Locating, 10000));
+				Assert.True(p.WaitForNode(Device1 + " (Locating)"));
+				p.ClickMenu(Device1, "Stop locate");
+				Assert.True(p.WaitFor(() => !network[0].Locating && p.FindNode(Device1) != null && p.FindNode(Device1).Text == Device1, 10000));
+				Assert.True(network[1].Locating);
+
+				p.ClickMenu(Device1, "Reset device");
+				Assert.True(p.WaitFor(() => network[0].IsSilent, 10000));
+				Assert.True(p.WaitFor(() => p.FindNode(Device1) == null, 10000));
+				Assert.True(p.WaitForNode(Device1));
+			}
+		}
+
+		[Fact]
+		public void WrongPasswordKeepsDeviceLockedAndTheRightOneIsSavedForTheNextStart()
+		{
+			using (StandInNetwork network = new StandInNetwork(1, "secret"))
+			{
+				TestProgram p = new TestProgram();
+				try
+				{
+					Assert.True(p.WaitForNode(Device1 + " (Locked)"));
+					ApplyOnPage(p, Device1, "Guessed", "127.0.0.11");
+					Form password = WaitForPasswordForm(p);
+					Assert.NotNull(password);
+					p.Invoke(delegate { password.Controls["tbPassword"].Text = "guess"; password.DialogResult = DialogResult.OK; });
+					Assert.True(p.WaitFor(() => PageControl(p, Device1, "lblStatus").Text == "Wrong password"));
+					Assert.NotNull(p.Invoke(() => p.FindNode(Device1 + " (Locked)")));
+					Assert.Equal("AP-11", network[0].Name);
+
+					ApplyOnPage(p, Device1, "AP-11", "127.0.0.11");
+					password = WaitForPasswordForm(p);
+					p.Invoke(delegate { password.Controls["tbPassword"].Text = "secret"; password.DialogResult = DialogResult.OK; });
+					Assert.True(p.WaitFor(() => PageControl(p, Device1, "lblStatus").Text == "Settings applied"));
+
+					// the saved password unlocks the device when the program finds it again
+					p = p.Restart();
+					Assert.True(p.WaitForNode(Device1));
+					Assert.True(p.WaitFor(() => p.FindNode(Device1).Text == Device1));
+				}
+				finally
+				{
+					p.Dispose();
+				}
+			}
+		}
+
+		[Fact]
+		public void DumpImageWritesTheLastReplyToAFileNamedAfterTheMAC()
+		{
+			string file = Path.Combine(Directory.GetCurrentDirectory(), "02-00-00-00-00-0B.img");
+			File.Delete(file);
+			using (StandInNetwork network = new StandInNetwork(1))
+			using (TestProgram p = new TestProgram())
+			{
+				Assert.True(p.WaitForNode(Device1));
+				p.Invoke(() => p.Form.TreeView.SelectedNode = p.FindNode(Device1));
+				foreach (Keys key in new[] { Keys.Q, Keys.W, Keys.E, Keys.R, Keys.T })
+					p.Post(() => p.Form.DeviceManager.TreeViewKeyUp(p.Form.TreeView, new KeyEventArgs(key | Keys.Control | Keys.Alt), p.Form.TreeView.SelectedNode));
+				Assert.NotNull(p.AnswerMessageBox(DialogResult.OK));
+
+				p.Invoke(delegate
+				{
+					ToolBarButton dump = p.Form.ToolBar.Buttons.Cast<ToolBarButton>().First(b => b.Name == "tbbDumpImageButton");
+					p.Form.DeviceManager.OnToolBarButtonClick(p.Form.ToolBar, new ToolBarButtonClickEventArgs(dump));
+				});
+				Assert.True(p.WaitFor(() => p.Form.StatusText.Contains(file)));
+				byte[] image = File.ReadAllBytes(file);
+				Assert.Equal(new byte[] { 0x4D, 0x41, 0x44, 0x41 }, image.Take(4));
+				Assert.Contains("AP-11", System.Text.Encoding.ASCII.GetString(image));
+			}
+			File.Delete(file);
+		}
+	}
+}

@@ -1,0 +1,337 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+
+using SelvoNix;
+using Xunit;
+
+// One program (sockets, device tracker, socket dispatcher) at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SelvoNix.Tests
+{
+	/// <summary>
+	/// Runs the program's own start (Program.CreateMainForm with a settings file) on an STA thread
+	/// of its own and lets a test act on the UI thread. The program's folder is the test bin
+	/// folder: plugins in DeviceNew/, icons in Resource/.
+	/// </summary>
+	public sealed class TestProgram : IDisposable
+	{
+		public const int DefaultTimeout = 30000;
+
+		private readonly Thread m_Thread;
+		private readonly ManualResetEvent m_Shown = new ManualResetEvent(false);
+		private string m_TempFolder;
+		private static bool s_BlockedProgram;
+		private Exception m_StartError;
+
+		public MainForm Form { get; private set; }
+		public string SettingsFile { get; private set; }
+
+		[DllImport("__Internal")]
+		private static extern int mono_runtime_set_main_args(int argc, string[] argv);
+
+		/// <summary>
+		/// Under a test host, Application.ExecutablePath (from the command line) names the host.
+		/// The program finds its plugins beside, and compares their version with, its executable,
+		/// so the process is given SelvoNix.exe in the test bin folder as its command.
+		/// </summary>
+		static TestProgram()
+		{
+			if (Type.GetType("Mono.Runtime") != null)
+				mono_runtime_set_main_args(1, new string[] { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SelvoNix.exe") });
+		}
+
+		/// <summary>
+		/// Starts the program on a fresh copy of the loopback settings.
+		/// </summary>
+		public TestProgram()
+			: this(null, null)
+		{
+		}
+
+		private TestProgram(string settingsFile, string tempFolder)
+		{
+			if (settingsFile == null)
+			{
+				tempFolder = Path.Combine(Path.GetTempPath(), "SelvoNix.Tests." + Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(tempFolder);
+				settingsFile = Path.Combine(tempFolder, Program.SettingsFileName);
+				File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "loopback.settings.xml"), settingsFile);
+			}
+			SettingsFile = settingsFile;
+			m_TempFolder = tempFolder;
+			// One blocked program blocks the windows of the next ones: fail fast instead.
+			if (s_BlockedProgram)
+				throw new InvalidOperationException("An earlier program's UI thread is still blocked.");
+
+			m_Thread = new Thread(Run);
+			m_Thread.Name = "TestProgramUI";
+			m_Thread.IsBackground = true;
+			m_Thread.SetApartmentState(ApartmentState.STA);
+			m_Thread.Start();
+			try
+			{
+				if (!m_Shown.WaitOne(60000))
+					throw new TimeoutException("The main window did not show.");
+				if (m_StartError != null)
+					throw new Exception("The program's start failed.", m_StartError);
+				if (!WaitFor(() => Form.Initiated, 60000))
+					throw new TimeoutException("The managers were not initiated.");
+			}
+			catch (Exception)
+			{
+				Dispose();
+				throw;
+			}
+		}
+
+		private void Run()
+		{
+			try
+			{
+				Form = Program.CreateMainForm(SettingsFile);
+				Form.Shown += delegate { m_Shown.Set(); };
+				Application.Run(Form);
+			}
+			catch (Exception ex)
+			{
+				m_StartError = ex;
+				m_Shown.Set();
+			}
+		}
+
+		#region UI thread
+		/// <summary>
+		/// Runs func on the UI thread and returns its result; throws TimeoutException when the UI
+		/// thread does not get to it within a minute (a blocked program fails the test).
+		/// </summary>
+		public T Invoke<T>(Func<T> func)
+		{
+			if (!Form.InvokeRequired)
+				return func();
+			IAsyncResult result = Form.BeginInvoke(func);
+			if (!result.AsyncWaitHandle.WaitOne(60000))
+				throw new TimeoutException("The program's UI thread is blocked.");
+			return (T)Form.EndInvoke(result);
+		}
+
+		public void Invoke(Action action)
+		{
+			Invoke(delegate { action(); return true; });
+		}
+
+		/// <summary>
+		/// Queues an action that may open a modal dialog; returns at once.
+		/// </summary>
+		public void Post(Action action)
+		{
+			Form.BeginInvoke(action);
+		}
+
+		/// <summary>
+		/// Checks <paramref name="condition"/> on the UI thread every 100 ms until it holds.
+		/// </summary>
+		public bool WaitFor(Func<bool> condition, int timeout = DefaultTimeout)
+		{
+			DateTime end = DateTime.Now.AddMilliseconds(timeout);
+			while (true)
+			{
+				if (Invoke(condition))
+					return true;
+				if (DateTime.Now > end)
+					return false;
+				Thread.Sleep(100);
+			}
+		}
+
+		/// <summary>
+		/// The first open window of type T (e.g. a dialog a handler opened), or null after the
+		/// timeout.
+		/// </summary>
+		public T WaitForForm<T>(int timeout = DefaultTimeout) where T : Form
+		{
+			T found = null;
+			WaitFor(delegate
+			{
+				foreach (Form form in Application.OpenForms)
+				{
+					if (form is T && form.Visible)
+					{
+						found = (T)form;
+						return true;
+					}
+				}
+				return false;
+			}, timeout);
+			return found;
+		}
+
+		/// <summary>
+		/// Closes the next message box with <paramref name="answer"/> and returns its text (null
+		/// when none showed).
+		/// </summary>
+		public string AnswerMessageBox(DialogResult answer, int timeout = DefaultTimeout)
+		{
+			Form box = null;
+			WaitFor(delegate
+			{
+				foreach (Form form in Application.OpenForms)
+				{
+					if (form.GetType().Name == "MessageBoxForm" && form.Visible)
+					{
+						box = form;
+						return true;
+					}
+				}
+				return false;
+			}, timeout);
+			if (box == null)
+				return null;
+			return Invoke(delegate
+			{
+				FieldInfo field = box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+				string text = field == null ? box.Text : (string)field.GetValue(box);
+				box.DialogResult = answer;
+				return text;
+			});
+		}
+
+		/// <summary>
+		/// Answers the next dialog of type T: <paramref name="fill"/> runs on the UI thread, then
+		/// the dialog closes with <paramref name="answer"/>. False when none showed.
+		/// </summary>
+		public bool AnswerDialog<T>(Action<T> fill, DialogResult answer, int timeout = DefaultTimeout) where T : Form
+		{
+			T dialog = WaitForForm<T>(timeout);
+			if (dialog == null)
+				return false;
+			Invoke(delegate
+			{
+				if (fill != null)
+					fill(dialog);
+				dialog.DialogResult = answer;
+			});
+			return true;
+		}
+
+		/// <summary>
+		/// Right-click on the node whose text is <paramref name="nodeText"/> and pick the menu item
+		/// <paramref name="itemText"/>; the click is queued, so a dialog it opens does not block.
+		/// </summary>
+		public void ClickMenu(string nodeText, string itemText)
+		{
+			ClickMenu(() => FindNode(nodeText), itemText);
+		}
+
+		/// <summary>
+		/// As above for the node <paramref name="findNode"/> returns (called on the UI thread).
+		/// </summary>
+		public void ClickMenu(Func<TreeNode> findNode, string itemText)
+		{
+			MenuItem item = Invoke(delegate
+			{
+				TreeNode node = findNode();
+				Assert.True(node != null, "No tree node for " + itemText);
+				Form.TreeView.SelectedNode = node;
+				ContextMenu menu = Form.GetContextMenuByNode(node);
+				Assert.True(menu != null, "No menu on " + node.Text);
+				foreach (MenuItem mi in menu.MenuItems)
+				{
+					if (mi.Text == itemText && mi.Visible)
+						return mi;
+				}
+				return null;
+			});
+			Assert.True(item != null, "No menu item " + itemText);
+			Post(delegate { item.PerformClick(); });
+		}
+		#endregion
+
+		#region Tree
+		/// <summary>
+		/// First node (depth first) whose text is <paramref name="text"/> or starts with it; call on
+		/// the UI thread.
+		/// </summary>
+		public TreeNode FindNode(string text)
+		{
+			return FindNode(Form.TreeView.Nodes, text);
+		}
+
+		private static TreeNode FindNode(TreeNodeCollection nodes, string text)
+		{
+			foreach (TreeNode node in nodes)
+			{
+				if (node.Text == text || node.Text.StartsWith(text))
+					return node;
+				TreeNode found = FindNode(node.Nodes, text);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		public bool WaitForNode(string text, int timeout = DefaultTimeout)
+		{
+			return WaitFor(delegate { return FindNode(text) != null; }, timeout);
+		}
+		#endregion
+
+		/// <summary>
+		/// Closes open dialogs and the main window (the program's own close: favourites saved,
+		/// managers disposed) and removes the temporary settings folder.
+		/// </summary>
+		public void Dispose()
+		{
+			if (m_Thread != null && m_Thread.IsAlive && Form == null)
+				s_BlockedProgram = true;
+			if (Form != null && m_Thread.IsAlive)
+			{
+				try
+				{
+					for (int i = 0; i < 10 && Invoke(CloseOneDialog); i++)
+						Thread.Sleep(200);
+					Form.BeginInvoke(new Action(Form.Close));
+				}
+				catch (Exception)
+				{
+				}
+				if (!m_Thread.Join(30000))
+					s_BlockedProgram = true;
+			}
+			if (m_TempFolder != null)
+			{
+				try { Directory.Delete(m_TempFolder, true); }
+				catch (Exception) { }
+			}
+		}
+
+		/// <summary>
+		/// Closes the program and starts it again on the same settings file.
+		/// </summary>
+		public TestProgram Restart()
+		{
+			string tempFolder = m_TempFolder;
+			m_TempFolder = null;
+			Dispose();
+			return new TestProgram(SettingsFile, tempFolder);
+		}
+
+		private bool CloseOneDialog()
+		{
+			foreach (Form form in Application.OpenForms)
+			{
+				if (form != Form && form.Visible && form.Modal)
+				{
+					Form dialog = form;
+					dialog.BeginInvoke(new Action(delegate { dialog.DialogResult = DialogResult.Cancel; }));
+					return true;
+				}
+			}
+			return false;
+		}
+	}
+}

@@ -1,0 +1,255 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+
+using DeviceStandIn;
+using EDGDeviceBase;
+using Ipxconfig.Protocol;
+using SelvoNix.WirelessApGroupBackupConfiguration;
+using SelvoNix.WirelessApGroupRestoreConfiguration;
+using ColumnInfo = SelvoNix.WirelessApGroupRestoreConfiguration.ColumnInfo;
+using ProcessStatus = SelvoNix.WirelessApGroupRestoreConfiguration.ProcessStatus;
+using Xunit;
+
+namespace SelvoNix.Tests
+{
+	/// <summary>
+	/// Wireless tools II (auto channel, group backup, group restore, configuration synchronisation),
+	/// each opened through its SetFormData with the program's own managers, against stand-in APs.
+	/// </summary>
+	public class WirelessConfigTests
+	{
+		#region Helpers
+		private static object Member(object form, string name, params object[] args)
+		{
+			FieldInfo field = form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+			if (field != null)
+				return field.GetValue(form);
+			return form.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(form, args);
+		}
+
+		private static DataGridView Grid(Form form)
+		{
+			return (DataGridView)Member(form, "dataGridView1");
+		}
+
+		/// <summary>
+		/// Ticks the row of the device as a click in the select column does.
+		/// </summary>
+		private static void Tick(Form form, SimulatedDevice device, int nameColumn)
+		{
+			Tick(form, Row(Grid(form), device, nameColumn));
+		}
+
+		private static void Tick(Form form, int row)
+		{
+			DataGridView grid = Grid(form);
+			// a shown grid edits its current cell, whose edited value would hide the new one
+			grid.CurrentCell = null;
+			grid.Rows[row].Cells[0].Value = true;
+			Member(form, "dataGridView1_CellContentClick", grid, new DataGridViewCellEventArgs(0, row));
+		}
+
+		private static int Row(DataGridView grid, SimulatedDevice device, int nameColumn)
+		{
+			return grid.Rows.Cast<DataGridViewRow>().First(r => device.Name.Equals(r.Cells[nameColumn].Value)).Index;
+		}
+
+		private static T Open<T>(TestProgram program, Action<T> setFormData) where T : Form, new()
+		{
+			return program.Invoke(delegate
+			{
+				T form = new T();
+				setFormData(form);
+				form.Show(program.Form);
+				return form;
+			});
+		}
+
+		private static TestProgram StartProgram(int devices)
+		{
+			TestProgram program = new TestProgram();
+			if (!program.WaitForNode("Wireless AP Client (" + devices + ")", 60000))
+			{
+				program.Dispose();
+				Assert.Fail("The program did not find the stand-in devices.");
+			}
+			return program;
+		}
+
+		private static string[] Messages(Form form)
+		{
+			return ((ListBox)Member(form, "listBox_message")).Items.Cast<string>().ToArray();
+		}
+
+		private static MultiWirelessAPAutoChannelForm StartAutoChannel(TestProgram program)
+		{
+			MultiWirelessAPAutoChannelForm form = Open<MultiWirelessAPAutoChannelForm>(program,
+				f => f.SetFormData(program.Form.DeviceManager, program.Form.DeviceFavoriteManager));
+			program.Invoke(delegate
+			{
+				for (int row = 0; row < Grid(form).RowCount; row++)
+					Tick(form, row);
+				((Button)Member(form, "button_run")).PerformClick();
+			});
+			return form;
+		}
+		#endregion
+
+		[Fact]
+		public void AutoChannelDeploysEachTickedApOnOneOfTheBestChannelsShownInItsRow()
+		{
+			using (StandInNetwork network = new StandInNetwork(3))
+			using (TestProgram program = StartProgram(3))
+			{
+				MultiWirelessAPAutoChannelForm form = StartAutoChannel(program);
+
+				Assert.True(program.WaitFor(() => Messages(form).Any(m => m.EndsWith("Completed.\n")), 60000), string.Join("|", program.Invoke(() => Messages(form))));
+				program.Invoke(delegate
+				{
+					string best = Messages(form).First(m => m.Contains("Best 3 channels : "));
+					string[] channels = best.Substring(best.IndexOf(" : ") + 3).Split(new string[] { ", " }, StringSplitOptions.None);
+					Assert.Equal(3, Grid(form).RowCount);
+					foreach (SimulatedDevice ap in network.Devices)
+					{
+						string shown = (string)Grid(form).Rows[Row(Grid(form), ap, 2)].Cells[5].Value;
+						Assert.Equal(ap.Bands[0].Channel.ToString(), shown);
+						Assert.Contains(shown, channels);
+						Assert.True(ap.IsRadioUp(0));
+					}
+				});
+			}
+		}
+
+		[Fact]
+		public void AutoChannelStoppedDuringTheRunBringsTheRadiosBackUp()
+		{
+			using (StandInNetwork network = new StandInNetwork(3))
+			using (TestProgram program = StartProgram(3))
+			{
+				byte[] channels = network.Devices.Select(d => d.Bands[0].Channel).ToArray();
+				MultiWirelessAPAutoChannelForm form = StartAutoChannel(program);
+				Thread.Sleep(1000);
+				program.Invoke(() => ((Button)Member(form, "button_cancel")).PerformClick());
+
+				Assert.True(program.WaitFor(() => Messages(form).Any(m => m.EndsWith("Process has been cancelled.")), 60000));
+				Assert.Contains(program.Invoke(() => Messages(form)), m => m.EndsWith("Process has been stopped by user."));
+				Assert.All(network.Devices, ap => Assert.True(ap.IsRadioUp(0)));
+				Assert.Equal(channels, network.Devices.Select(d => d.Bands[0].Channel).ToArray());
+			}
+		}
+
+		[Fact]
+		public void GroupBackupStoresOneFilePerApAndRefusesAnApOnAnotherSubnet()
+		{
+			using (StandInNetwork network = new StandInNetwork(2))
+			{
+				network[1].Ports[0].Mask = IPAddress.Parse("255.255.255.0");
+				Assert.True(network[1].SetIP(IPAddress.Parse("127.0.1.12")));
+				using (TestProgram program = StartProgram(2))
+				{
+					WirelessApGroupBackupConfigurationForm form = Open<WirelessApGroupBackupConfigurationForm>(program,
+						f => f.SetFormData(program.Form.DeviceManager, program.Form.DeviceFavoriteManager));
+
+					program.Post(() => Tick(form, network[1], 2));
+					Assert.Equal("Device IP is not in the same subnet.", program.AnswerMessageBox(DialogResult.OK));
+					program.Invoke(delegate
+					{
+						DataGridView grid = Grid(form);
+						Assert.Equal("IP Error", grid.Rows[Row(grid, network[1], 2)].Cells[6].Value);
+						grid.Rows[Row(grid, network[1], 2)].Cells[0].Value = false;
+						Tick(form, network[0], 2);
+					});
+
+					string folder = Path.Combine(Path.GetDirectoryName(program.SettingsFile), "backup");
+					Directory.CreateDirectory(folder);
+					program.Invoke(() => Member(form, "GroupBackupConfiguration", folder));
+
+					Assert.Equal("Backup finished.", program.AnswerMessageBox(DialogResult.OK));
+					string file = Path.Combine(folder, "SNX-WA100_00000B.cfg");
+					Assert.Equal(new string[] { file }, Directory.GetFiles(folder));
+					Assert.Contains("SSID0=" + network[0].Bands[0].SSID, File.ReadAllText(file));
+					Assert.Equal("Finish", program.Invoke(() => Grid(form).Rows[Row(Grid(form), network[0], 2)].Cells[6].Value));
+				}
+			}
+		}
+
+		[Fact]
+		public void GroupRestoreRestartsEachApWithTheFileAppliedByItsRowMode()
+		{
+			using (StandInNetwork network = new StandInNetwork(2))
+			using (TestProgram program = StartProgram(2))
+			{
+				// the device tracker notices the restart within a few seconds
+				DeviceTracker.Instance.TrackPeriod = 1;
+				DeviceTracker.Instance.MaxFailCount = 1;
+				string cfg = Path.Combine(Path.GetDirectoryName(program.SettingsFile), network[0].BackupFileName);
+				File.WriteAllText(cfg, network[0].ExportSettings());
+				string ssid = network[0].Bands[0].SSID;
+				network[0].Bands[0].SSID = "changed since the backup";
+
+				WirelessApGroupRestoreConfigurationForm form = Open<WirelessApGroupRestoreConfigurationForm>(program,
+					f => f.SetFormData(program.Form.DeviceManager, program.Form.DeviceFavoriteManager));
+				program.Invoke(delegate
+				{
+					DataGridView grid = Grid(form);
+					Tick(form, network[0], (int)ColumnInfo.Name);
+					Tick(form, network[1], (int)ColumnInfo.Name);
+					DataGridViewRow second = grid.Rows[Row(grid, network[1], (int)ColumnInfo.Name)];
+					second.Cells[(int)ColumnInfo.Mode].Value = "ALL(Specify LAN Settings)";
+					second.Cells[(int)ColumnInfo.Mode].Tag = (int)Mode.ExceptLan;
+					second.Cells[(int)ColumnInfo.NewAddress].Value = "127.0.0.31";
+					second.Cells[(int)ColumnInfo.NewSubnetMask].Value = "255.0.0.0";
+					form.SetProcessStatus(ProcessStatus.RUNNING);
+					Member(form, "GroupRestoreConfiguration", cfg);
+				});
+
+				Assert.Equal("Restore finished.", program.AnswerMessageBox(DialogResult.OK, 90000));
+				program.Invoke(delegate
+				{
+					DataGridView grid = Grid(form);
+					Assert.Equal("Finish", grid.Rows[Row(grid, network[0], (int)ColumnInfo.Name)].Cells[(int)ColumnInfo.NewStatus].Value);
+					Assert.Equal("Finish", grid.Rows[Row(grid, network[1], (int)ColumnInfo.Name)].Cells[(int)ColumnInfo.NewStatus].Value);
+					Assert.Equal("127.0.0.31", grid.Rows[Row(grid, network[1], (int)ColumnInfo.Name)].Cells[(int)ColumnInfo.Address].Value);
+				});
+				Assert.Equal(ssid, network[0].Bands[0].SSID);
+				Assert.Equal(IPAddress.Parse("127.0.0.11"), network[0].IP);
+				Assert.Equal(ssid, network[1].Bands[0].SSID);
+				Assert.Equal(IPAddress.Parse("127.0.0.31"), network[1].IP);
+			}
+		}
+
+		[Fact]
+		public void ConfigurationSynchronisationCopiesTheSourceSettingsToEachTargetByMode()
+		{
+			using (StandInNetwork network = new StandInNetwork(3))
+			using (TestProgram program = StartProgram(3))
+			{
+				network[0].Ports[0].Gateway = IPAddress.Parse("127.0.0.254");
+				DeviceBase source = program.Invoke(() => program.Form.DeviceManager.FoundDevices.Cast<DeviceBase>().First(d => d.DeviceName == network[0].Name));
+				ConfigurationSynchronizationForm form = Open<ConfigurationSynchronizationForm>(program,
+					f => f.SetFormData(source, program.Form.DeviceManager, program.Form.DeviceFavoriteManager));
+				program.Invoke(delegate
+				{
+					DataGridView grid = Grid(form);
+					Assert.Equal(2, grid.RowCount);
+					grid.Rows[Row(grid, network[1], 3)].Cells[1].Value = "ALL";
+					Tick(form, network[1], 3);
+					Tick(form, network[2], 3);
+					((Button)Member(form, "btnUpdate")).PerformClick();
+				});
+
+				Assert.True(program.WaitFor(() => Grid(form).Rows.Cast<DataGridViewRow>().All(r => "Finish".Equals(r.Cells[7].Value)), 30000));
+				Assert.Equal(network[0].Bands[0].SSID, network[1].Bands[0].SSID);
+				Assert.Equal(network[0].Bands[1].SSID, network[2].Bands[1].SSID);
+				Assert.Equal(IPAddress.Parse("127.0.0.254"), network[1].Ports[0].Gateway);
+				Assert.Equal(IPAddress.Parse("127.0.0.1"), network[2].Ports[0].Gateway);
+				Assert.Equal("AP-13", network[2].Name);
+			}
+		}
+	}
+}
