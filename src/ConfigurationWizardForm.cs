@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using System.Threading;
 using System.Windows.Forms;
 
 using EDGCommon;
@@ -14,7 +13,7 @@ namespace SelvoNix
 	/// Ethernet ports (EthernetConfig), check the serial ports to map (WizardFormAutoMap), then the
 	/// checked ports are mapped to local COM ports.
 	/// </summary>
-	public class ConfigurationWizardForm : AdvFormBase
+	public class ConfigurationWizardForm : EDGPortMapFormBase
 	{
 		#region Variable Declaration
 
@@ -34,12 +33,8 @@ namespace SelvoNix
 		private static string m_Message3 = "Please wait system to finish mapping COM port";
 		private static string m_TextClose = "Close";
 
-		private DeviceBase m_ActiveDevice = null;
-		private bool m_AutomaticAnswerInstallation = true;
-		private bool m_RebootRequired = false;
 		private int m_Step = 0;
 		private ArrayList m_EthernetConfigs = new ArrayList();
-		private ArrayList m_PortMapDatas = null;
 		private TextBox[] m_AddressBoxes = new TextBox[0];
 
 		private System.ComponentModel.IContainer components = null;
@@ -117,7 +112,7 @@ namespace SelvoNix
 		/// </summary>
 		public void SetActiveDevice(DeviceBase device)
 		{
-			m_ActiveDevice = device;
+			m_Device = device;
 			btNext.Enabled = m_Step == 0 && device != null;
 		}
 
@@ -134,7 +129,7 @@ namespace SelvoNix
 			labStep.Text = step == 0 ? m_Step1 : (step == 1 ? m_Step2 : m_Step3);
 
 			btBack.Enabled = step > 0;
-			btNext.Enabled = step < 2 && (step > 0 || m_ActiveDevice != null);
+			btNext.Enabled = step < 2 && (step > 0 || m_Device != null);
 			btFinish.Enabled = step == 2;
 			tbMessage.Text = string.Empty;
 		}
@@ -146,9 +141,9 @@ namespace SelvoNix
 		private void BuildEthernetPage()
 		{
 			ethernetPage.Controls.Clear();
-			m_AddressBoxes = new TextBox[m_ActiveDevice.EthPortAmount];
+			m_AddressBoxes = new TextBox[m_Device.EthPortAmount];
 
-			ArrayList ethernetConfigs = EDGPortMapAutoForm.GetEthernetConfigs(m_ActiveDevice);
+			ArrayList ethernetConfigs = GetEthernetConfigs(m_Device);
 			for (int i = 0; i < ethernetConfigs.Count; i++)
 			{
 				EthernetConfig config = (EthernetConfig)ethernetConfigs[i];
@@ -194,7 +189,7 @@ namespace SelvoNix
 		/// </summary>
 		private bool ReadEthernetPage()
 		{
-			ArrayList ethernetConfigs = EDGPortMapAutoForm.GetEthernetConfigs(m_ActiveDevice);
+			ArrayList ethernetConfigs = GetEthernetConfigs(m_Device);
 			for (int i = 0; i < m_AddressBoxes.Length; i++)
 			{
 				string address = m_AddressBoxes[i].Text.Trim();
@@ -224,7 +219,7 @@ namespace SelvoNix
 				{
 					return;
 				}
-				autoMapPage.SetFormData(m_ActiveDevice, m_EthernetConfigs);
+				autoMapPage.SetFormData(m_Device, m_EthernetConfigs);
 				ShowStep(2);
 			}
 		}
@@ -236,41 +231,21 @@ namespace SelvoNix
 
 		private void btFinish_Click(object sender, EventArgs e)
 		{
-			try
+			if (!ReadCheckedPorts(autoMapPage, tbMessage, m_Message2))
 			{
-				m_PortMapDatas = (ArrayList)autoMapPage.GetPortMapDatas().Clone();
-			}
-			catch (Exception exception)
-			{
-				AdvLog.WriteLog(MsgLevel.Error, exception.Message, this.ToString());
-				tbMessage.Text = exception.Message;
-				return;
-			}
-
-			if (m_PortMapDatas.Count == 0)
-			{
-				tbMessage.Text = m_Message2;
 				return;
 			}
 
 			btBack.Enabled = btFinish.Enabled = btCancel.Enabled = autoMapPage.Enabled = false;
 			tbMessage.Text = m_Message3;
 
-			Thread thread = new Thread(MapComPortThread);
-			thread.Name = "ConfigurationWizardMappingThread";
-			thread.Start();
-		}
-
-		private void MapComPortThread()
-		{
-			string message = EDGPortMapAutoForm.MapPorts(m_ActiveDevice, m_PortMapDatas, true, m_AutomaticAnswerInstallation, ref m_RebootRequired);
-			this.BeginInvoke(new StringEventHandler(OnMapped), new object[] { this, new StringEventArgs(message) });
+			StartMapping("ConfigurationWizardMappingThread");
 		}
 
 		/// <summary>
 		/// The wizard ends here: the result stays shown until the user closes the form.
 		/// </summary>
-		private void OnMapped(object sender, StringEventArgs e)
+		protected override void OnMapped(object sender, StringEventArgs e)
 		{
 			tbMessage.Text = e.StringValue.TrimEnd();
 			btCancel.Text = m_TextClose;

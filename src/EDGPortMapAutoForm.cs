@@ -1,8 +1,4 @@
 using System;
-using System.Collections;
-using System.Net;
-using System.Text;
-using System.Threading;
 using System.Windows.Forms;
 
 using EDGCommon;
@@ -14,7 +10,7 @@ namespace SelvoNix
 	/// Maps the serial ports of one device to the next free local COM ports (device menu, auto
 	/// mapping); the port list is the WizardFormAutoMap page.
 	/// </summary>
-	public class EDGPortMapAutoForm : AdvFormBase
+	public class EDGPortMapAutoForm : EDGPortMapFormBase
 	{
 		#region Variable Declaration
 
@@ -23,19 +19,9 @@ namespace SelvoNix
 		protected static AdvDataNode m_ResourceDataNode = null;
 
 		private static string m_Message1 = "No available system com port left";
-		private static string m_Message2 = "Mapping System COM%SystemPort% is failed";
-		private static string m_Message4 = "System COM%SystemPort% has been mapped to %DeviceName% Address %IPAddress1%";
-		private static string m_Message5 = " and Address %IPAddress2%";
-		private static string m_Message6 = " port %DevicePort%";
-		private static string m_Message7 = "You have to restart the system before using the mapped COM port.";
 		private static string m_Message9 = "Please wait system to finish mapping COM port";
 		private static string m_Message14 = "Please check the ports to map";
 		private static string m_MsgDevice = "%DeviceName% (%ModelName%)";
-
-		private DeviceBase m_Device = null;
-		private bool m_AutomaticAnswerInstallation = true;
-		private bool m_RebootRequired = false;
-		private ArrayList m_PortMapDatas = null;
 
 		private System.ComponentModel.IContainer components = null;
 		private Label labDevice;
@@ -105,135 +91,27 @@ namespace SelvoNix
 			}
 		}
 
-		/// <summary>
-		/// The Ethernet settings of each Ethernet port of the device, as the device reports them.
-		/// </summary>
-		internal static ArrayList GetEthernetConfigs(DeviceBase device)
-		{
-			ArrayList ethernetConfigs = new ArrayList();
-			for (int i = 0; i < device.EthPortAmount; i++)
-			{
-				ethernetConfigs.Add(new EthernetConfig(device.GetMACAddress(i), device.GetIPAddress(i), device.GetSubnetMask(i), IPAddress.None));
-			}
-			return ethernetConfigs;
-		}
-
-		/// <summary>
-		/// Maps each PortMapData of the device to its system COM port with the model's default
-		/// settings; returns one result line per port. rebootRequired is raised when any port needs
-		/// a restart.
-		/// </summary>
-		internal static string MapPorts(DeviceBase device, ArrayList portMapDatas, bool autoConnect, bool automaticAnswerInstallation, ref bool rebootRequired)
-		{
-			StringBuilder message = new StringBuilder();
-			LocalSerialPortManager lspm = LocalSerialPortManager.GetInstance();
-
-			AdvInstallDriver installDriver = null;
-			if (automaticAnswerInstallation)
-			{
-				installDriver = new AdvInstallDriver();
-				installDriver.Start();
-			}
-
-			foreach (PortMapData data in portMapDatas)
-			{
-				HostComPortInfo hostComInfo = new HostComPortInfo("COM" + data.SystemPort.ToString(), (uint)data.SystemPort);
-				hostComInfo.Model = device.DeviceType;
-				hostComInfo.TcpRecvTimeout = device.TcpRecvTimeout;
-				hostComInfo.ConnDelay = device.ConnDelay;
-				hostComInfo.ConnTimeout = device.ConnTimeout;
-				hostComInfo.InitDelay = device.InitDelay;
-				hostComInfo.CloseDelay = device.CloseDelay;
-				hostComInfo.BaudRate = device.DefBaudrate;
-				hostComInfo.Parity = device.DefParity;
-				hostComInfo.DataBits = device.DefDataBits;
-				hostComInfo.StopBits = device.DefStopBits;
-				hostComInfo.FlowControl = device.DefFlowControl;
-				hostComInfo.IgnorePurge = 0;
-				hostComInfo.Port = (uint)data.DevicePort;
-				hostComInfo.Mac1 = data.Mac1;
-				hostComInfo.Mac2 = data.Mac2;
-				hostComInfo.Addr1 = data.Addr1;
-				hostComInfo.Addr2 = data.Addr2;
-				hostComInfo.AutoConnect = (uint)(autoConnect ? 1 : 0);
-				hostComInfo.Mode = data.Mode;
-
-				AdvLog.WriteLog(MsgLevel.Info, "Mapping Address " + data.Addr1 + " and Address " + data.Addr2 + " Port " + data.DevicePort.ToString() +
-					" to system serial COM" + data.SystemPort.ToString(), typeof(EDGPortMapAutoForm).ToString());
-
-				bool reboot = false;
-				if (lspm.MapComPort(hostComInfo, out reboot))
-				{
-					string line = m_Message4.Replace("%SystemPort%", data.SystemPort.ToString());
-					line = line.Replace("%DeviceName%", device.DeviceTypeName);
-					line = line.Replace("%IPAddress1%", data.Addr1);
-					if (!string.IsNullOrEmpty(data.Addr2))
-					{
-						line += m_Message5.Replace("%IPAddress2%", data.Addr2);
-					}
-					line += m_Message6.Replace("%DevicePort%", data.DevicePort.ToString());
-					message.Append(line).Append("\r\n");
-				}
-				else
-				{
-					message.Append(m_Message2.Replace("%SystemPort%", data.SystemPort.ToString())).Append("\r\n");
-				}
-				rebootRequired |= reboot;
-			}
-
-			if (installDriver != null)
-			{
-				installDriver.Stop();
-			}
-
-			if (rebootRequired)
-			{
-				message.Append(m_Message7).Append("\r\n");
-			}
-			return message.ToString();
-		}
-
 		#endregion
 
 		#region Private Methods
 
 		private void btMap_Click(object sender, EventArgs e)
 		{
-			try
+			if (!ReadCheckedPorts(autoMapPage, tbMessage, m_Message14))
 			{
-				m_PortMapDatas = (ArrayList)autoMapPage.GetPortMapDatas().Clone();
-			}
-			catch (Exception exception)
-			{
-				AdvLog.WriteLog(MsgLevel.Error, exception.Message, this.ToString());
-				tbMessage.Text = exception.Message;
-				return;
-			}
-
-			if (m_PortMapDatas.Count == 0)
-			{
-				tbMessage.Text = m_Message14;
 				return;
 			}
 
 			btMap.Enabled = btClose.Enabled = autoMapPage.Enabled = false;
 			tbMessage.Text = m_Message9;
 
-			Thread thread = new Thread(MapComPortThread);
-			thread.Name = "AutoMappingFormThread";
-			thread.Start();
-		}
-
-		private void MapComPortThread()
-		{
-			string message = MapPorts(m_Device, m_PortMapDatas, true, m_AutomaticAnswerInstallation, ref m_RebootRequired);
-			this.BeginInvoke(new StringEventHandler(OnMapped), new object[] { this, new StringEventArgs(message) });
+			StartMapping("AutoMappingFormThread");
 		}
 
 		/// <summary>
 		/// Lists the ports again, so the COM ports just mapped are no longer offered.
 		/// </summary>
-		private void OnMapped(object sender, StringEventArgs e)
+		protected override void OnMapped(object sender, StringEventArgs e)
 		{
 			autoMapPage.SetFormData(m_Device, GetEthernetConfigs(m_Device));
 			btMap.Enabled = btClose.Enabled = autoMapPage.Enabled = true;

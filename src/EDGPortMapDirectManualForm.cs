@@ -520,7 +520,7 @@ namespace SelvoNix
             SetControl(this, new SetControlEventArgs(btClose, ControlAttributes.Enabled, enable));
         }
 
-        private bool CheckCanMap(string addr1, string addr2, int port)
+        internal static bool CheckCanMap(string addr1, string addr2, int port)
         {
             ArrayList mappedComPortList = LocalSerialPortManager.GetInstance().GetMappedIndex(addr1, addr2, port);
             if (mappedComPortList != null && mappedComPortList.Count >= 2)
@@ -540,7 +540,7 @@ namespace SelvoNix
             }
             return true;
         }
-        private bool CheckCanMap(MACAddress mac1, MACAddress mac2, int port)
+        internal static bool CheckCanMap(MACAddress mac1, MACAddress mac2, int port)
         {
             ArrayList mappedComPortList = LocalSerialPortManager.GetInstance().GetMappedIndex(mac1, mac2, port);
             if (mappedComPortList != null && mappedComPortList.Count >= 2)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Threading;
 using System.Windows.Forms;
 
 using EDGCommon;
@@ -12,7 +11,7 @@ namespace SelvoNix
 	/// Maps one chosen serial port of one device to one chosen free local COM port (device menu,
 	/// manual mapping).
 	/// </summary>
-	public class EDGPortMapManualForm : AdvFormBase
+	public class EDGPortMapManualForm : EDGPortMapFormBase
 	{
 		#region Variable Declaration
 
@@ -22,16 +21,8 @@ namespace SelvoNix
 
 		private static string m_Message1 = "No available system com port left";
 		private static string m_Message9 = "Please wait system to finish mapping COM port";
-		private static string m_Message10 = "The device Address %IPAddress% serial port %DevicePort% has been mapped to ";
-		private static string m_Message11 = "Can't map more";
 		private static string m_Message12 = "System reboot is required before using new mapped ports";
 		private static string m_Port = "Port ";
-
-		private DeviceBase m_Device = null;
-		private bool m_AutomaticAnswerInstallation = true;
-		private bool m_RebootRequired = false;
-		private bool m_AutoConnect = true;
-		private ArrayList m_PortMapDatas = new ArrayList();
 
 		private System.ComponentModel.IContainer components = null;
 		private Label label1;
@@ -63,8 +54,6 @@ namespace SelvoNix
 
 			m_Message1 = m_LanguageDataNode["Message1"].GetString(m_Message1);
 			m_Message9 = m_LanguageDataNode["Message9"].GetString(m_Message9);
-			m_Message10 = m_LanguageDataNode["Message10"].GetString(m_Message10);
-			m_Message11 = m_LanguageDataNode["Message11"].GetString(m_Message11);
 			m_Message12 = m_LanguageDataNode["Message12"].GetString(m_Message12);
 			m_Port = m_LanguageDataNode["m_Port"].GetString(m_Port);
 
@@ -168,7 +157,7 @@ namespace SelvoNix
 			PortMapData data = null;
 			try
 			{
-				ArrayList ethernetConfigs = EDGPortMapAutoForm.GetEthernetConfigs(m_Device);
+				ArrayList ethernetConfigs = GetEthernetConfigs(m_Device);
 				EthernetConfig eth1 = (EthernetConfig)ethernetConfigs[0];
 				EthernetConfig eth2 = m_Device.EthPortAmount > 1 ? (EthernetConfig)ethernetConfigs[1] : new EthernetConfig(new MACAddress(), string.Empty, null, null);
 
@@ -179,19 +168,9 @@ namespace SelvoNix
 				data = new PortMapData(eth1.MAC, eth2.MAC, eth1.Addr, eth2.Addr, devicePort, systemPort, (uint)(cbMode.Checked ? 1 : 0));
 
 				// A device port may be mapped to at most two local COM ports.
-				ArrayList mappedComPortList = cbMode.Checked ?
-					LocalSerialPortManager.GetInstance().GetMappedIndex(data.Mac1, data.Mac2, devicePort) :
-					LocalSerialPortManager.GetInstance().GetMappedIndex(data.Addr1, data.Addr2, devicePort);
-				if (mappedComPortList != null && mappedComPortList.Count >= 2)
+				if (!(cbMode.Checked ? EDGPortMapDirectManualForm.CheckCanMap(data.Mac1, data.Mac2, devicePort) :
+					EDGPortMapDirectManualForm.CheckCanMap(data.Addr1, data.Addr2, devicePort)))
 				{
-					string messageBoxTxt = m_Message10.Replace("%IPAddress%", cbMode.Checked ? data.Mac1.ToString() : data.Addr1);
-					messageBoxTxt = messageBoxTxt.Replace("%DevicePort%", devicePort.ToString());
-					foreach (uint comIndex in mappedComPortList)
-					{
-						messageBoxTxt += "COM" + comIndex + ", ";
-					}
-					messageBoxTxt = messageBoxTxt.Substring(0, messageBoxTxt.Length - 2);
-					MessageBox.Show(messageBoxTxt, m_Message11, MessageBoxButtons.OK, MessageBoxIcon.Error);
 					return;
 				}
 			}
@@ -209,21 +188,13 @@ namespace SelvoNix
 			SetMapEnable(false);
 			tbMessage.Text = m_Message9;
 
-			Thread thread = new Thread(MapComPortThread);
-			thread.Name = "ManualMappingFormThread";
-			thread.Start();
-		}
-
-		private void MapComPortThread()
-		{
-			string message = EDGPortMapAutoForm.MapPorts(m_Device, m_PortMapDatas, m_AutoConnect, m_AutomaticAnswerInstallation, ref m_RebootRequired);
-			this.BeginInvoke(new StringEventHandler(OnMapped), new object[] { this, new StringEventArgs(message) });
+			StartMapping("ManualMappingFormThread");
 		}
 
 		/// <summary>
 		/// Lists the free COM ports again, so the one just mapped is no longer offered.
 		/// </summary>
-		private void OnMapped(object sender, StringEventArgs e)
+		protected override void OnMapped(object sender, StringEventArgs e)
 		{
 			SetMapEnable(true);
 			ResetSystemPorts();

@@ -12,23 +12,32 @@ namespace SelvoNix
 	/////////////////////////////////////////////////
 	/// <summary>
 	/// Asks for one IPv4 address to search; OK is refused while the address is empty or malformed.
+	/// IPRangeInputForm asks for two the same way.
 	/// </summary>
 	public class IPInputForm : AdvFormBase
 	{
 		#region Member Variables
 		private static string m_Message1 = "Please enter a valid IPv4 address: four numbers 0-255 separated by dots.";
 
-		private Label labIP;
-		private TextBox tbIP;
+		private TextBox[] m_Boxes;
 		private Button btOK;
 		private Button btCancel;
 		private ErrorProvider errorProvider;
 		#endregion
 
 		public IPInputForm()
+			: this("IPInputForm", "Search IP", "IP", "IP address of the device:")
 		{
-			InitializeComponent();
-			LoadDataNode("IPInputForm");
+		}
+
+		/// <summary>
+		/// rows holds a name and a caption for each address: the row's controls are named
+		/// "lab" + name and "tb" + name.
+		/// </summary>
+		protected IPInputForm(string name, string text, params string[] rows)
+		{
+			InitializeComponent(name, text, rows);
+			LoadDataNode(name);
 			m_Message1 = LanguageDataNode["Message1"].GetString(m_Message1);
 		}
 
@@ -38,15 +47,20 @@ namespace SelvoNix
 		/// </summary>
 		public IPAddress IP
 		{
-			get
-			{
-				IPAddress ip;
-				return TryParseIPv4(tbIP.Text, out ip) ? ip : null;
-			}
+			get { return GetIP(0); }
 		}
 		#endregion
 
 		#region Private Methods
+		/// <summary>
+		/// The address entered in the given row (null while it is not a valid address).
+		/// </summary>
+		protected IPAddress GetIP(int row)
+		{
+			IPAddress ip;
+			return TryParseIPv4(m_Boxes[row].Text, out ip) ? ip : null;
+		}
+
 		/// <summary>
 		/// Dotted decimal with exactly four parts, each 0..255.
 		/// </summary>
@@ -69,40 +83,47 @@ namespace SelvoNix
 		private void btOK_Click(object sender, EventArgs e)
 		{
 			errorProvider.Clear();
-			if (this.IP == null)
+			this.DialogResult = DialogResult.None;
+			for (int i = 0; i < m_Boxes.Length; i++)
 			{
-				errorProvider.SetError(tbIP, m_Message1);
-				this.DialogResult = DialogResult.None;
-				return;
+				if (GetIP(i) == null)
+				{
+					errorProvider.SetError(m_Boxes[i], m_Message1);
+					return;
+				}
 			}
 			this.DialogResult = DialogResult.OK;
 		}
 
-		private void InitializeComponent()
+		private void InitializeComponent(string name, string text, string[] rows)
 		{
-			this.labIP = new Label();
-			this.tbIP = new TextBox();
+			this.m_Boxes = new TextBox[rows.Length / 2];
 			this.btOK = new Button();
 			this.btCancel = new Button();
 			this.errorProvider = new ErrorProvider();
 			this.SuspendLayout();
 			// 
-			// labIP
+			// one label and one text box per row
 			// 
-			this.labIP.Location = new Point(12, 12);
-			this.labIP.Name = "labIP";
-			this.labIP.Size = new Size(296, 18);
-			this.labIP.Text = "IP address of the device:";
-			// 
-			// tbIP
-			// 
-			this.tbIP.Location = new Point(12, 34);
-			this.tbIP.Name = "tbIP";
-			this.tbIP.Size = new Size(280, 22);
+			for (int i = 0; i < m_Boxes.Length; i++)
+			{
+				Label label = new Label();
+				label.Location = new Point(12, 12 + i * 52);
+				label.Name = "lab" + rows[2 * i];
+				label.Size = new Size(296, 18);
+				label.Text = rows[2 * i + 1];
+				this.m_Boxes[i] = new TextBox();
+				this.m_Boxes[i].Location = new Point(12, 34 + i * 52);
+				this.m_Boxes[i].Name = "tb" + rows[2 * i];
+				this.m_Boxes[i].Size = new Size(280, 22);
+				this.Controls.Add(label);
+				this.Controls.Add(this.m_Boxes[i]);
+			}
+			int bottom = 18 + m_Boxes.Length * 52;
 			// 
 			// btOK
 			// 
-			this.btOK.Location = new Point(152, 70);
+			this.btOK.Location = new Point(152, bottom);
 			this.btOK.Name = "btOK";
 			this.btOK.Size = new Size(75, 24);
 			this.btOK.Text = "OK";
@@ -111,7 +132,7 @@ namespace SelvoNix
 			// btCancel
 			// 
 			this.btCancel.DialogResult = DialogResult.Cancel;
-			this.btCancel.Location = new Point(233, 70);
+			this.btCancel.Location = new Point(233, bottom);
 			this.btCancel.Name = "btCancel";
 			this.btCancel.Size = new Size(75, 24);
 			this.btCancel.Text = "Cancel";
@@ -120,9 +141,7 @@ namespace SelvoNix
 			// 
 			this.AcceptButton = this.btOK;
 			this.CancelButton = this.btCancel;
-			this.ClientSize = new Size(320, 106);
-			this.Controls.Add(this.labIP);
-			this.Controls.Add(this.tbIP);
+			this.ClientSize = new Size(320, bottom + 36);
 			this.Controls.Add(this.btOK);
 			this.Controls.Add(this.btCancel);
 			this.FormBorderStyle = FormBorderStyle.FixedDialog;
@@ -130,8 +149,8 @@ namespace SelvoNix
 			this.MinimizeBox = false;
 			this.ShowInTaskbar = false;
 			this.StartPosition = FormStartPosition.CenterParent;
-			this.Name = "IPInputForm";
-			this.Text = "Search IP";
+			this.Name = name;
+			this.Text = text;
 			this.ResumeLayout(false);
 			this.PerformLayout();
 		}

@@ -285,7 +285,7 @@ namespace SelvoNix
 
 		/// <summary>
 		/// The favourites are saved by their manager's Dispose, which needs the devices still
-		/// alive, so it goes first.
+		/// alive, so it goes first. The periodic detection stops with the window.
 		/// </summary>
 		private void DisposeManagers()
 		{
@@ -297,7 +297,10 @@ namespace SelvoNix
 			if (m_DeviceFavoriteManager != null)
 				m_DeviceFavoriteManager.Dispose();
 			if (m_DeviceManager != null)
+			{
+				m_DeviceManager.StopAutoDetect();
 				m_DeviceManager.Dispose();
+			}
 		}
 
 		private void HandleMenuExit(object sender, EventArgs e)

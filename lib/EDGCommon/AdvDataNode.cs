@@ -8,9 +8,8 @@ namespace EDGCommon
 	/// <summary>
 	/// One node of a settings, language or resource tree. A node has a name, an optional text value
 	/// and child nodes; the tree is read from and written to XML by AdvXmlDataNode.
-	/// Reading a child that does not exist hands out a new empty node (never null). That node joins
-	/// the tree only when a value is written into it or below it, so reads alone leave the tree and
-	/// IsNodeExists unchanged.
+	/// Reading a child that does not exist creates it as a new empty node (never null), so a node
+	/// read for a group with nothing below it is still saved.
 	/// </summary>
 	public class AdvDataNode
 	{
@@ -54,13 +53,9 @@ namespace EDGCommon
 						if (child.m_NodeName == key)
 							return child;
 					}
-					AdvDataNode pending = (AdvDataNode)m_PendingNodes[key];
-					if (pending == null)
-					{
-						pending = new AdvDataNode(key, this);
-						m_PendingNodes[key] = pending;
-					}
-					return pending;
+					AdvDataNode created = new AdvDataNode(key, this);
+					created.Attach();
+					return created;
 				}
 			}
 		}

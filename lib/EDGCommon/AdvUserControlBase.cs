@@ -10,54 +10,12 @@ namespace EDGCommon
 	/// </summary>
 	public class AdvUserControlBase : UserControl
 	{
-		#region Member Variables
-		private AdvDataNode m_LanguageNode;
-		private AdvDataNode m_LayoutNode;
-		private AdvDataNode m_ResourceNode;
-		#endregion
-
-		#region Constructors
-		public AdvUserControlBase()
-		{
-		}
-		#endregion
-
 		#region Properties
-		public virtual AdvDataNode LanguageDataNode
-		{
-			get
-			{
-				return m_LanguageNode;
-			}
-			set
-			{
-				m_LanguageNode = value;
-			}
-		}
+		public virtual AdvDataNode LanguageDataNode { get; set; }
 
-		public virtual AdvDataNode LayoutDataNode
-		{
-			get
-			{
-				return m_LayoutNode;
-			}
-			set
-			{
-				m_LayoutNode = value;
-			}
-		}
+		public virtual AdvDataNode LayoutDataNode { get; set; }
 
-		public virtual AdvDataNode ResourceDataNode
-		{
-			get
-			{
-				return m_ResourceNode;
-			}
-			set
-			{
-				m_ResourceNode = value;
-			}
-		}
+		public virtual AdvDataNode ResourceDataNode { get; set; }
 		#endregion
 
 		#region Public Methods

@@ -213,6 +213,13 @@ namespace EDGCommon
 					Thread.Sleep(m_PendingMilliseconds);
 					continue;
 				}
+				catch (Exception ex)
+				{
+					// any other failure of Select must not end the dispatcher thread
+					AdvLog.LogException(ex, ToString());
+					Thread.Sleep(m_PendingMilliseconds);
+					continue;
+				}
 
 				foreach (Socket socket in readList)
 				{

@@ -661,6 +661,8 @@ namespace EDGDeviceBase
 			{
 				m_Socket = new Socket(m_RemoteEndPoint.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
 				m_Socket.Bind(new IPEndPoint(m_RemoteEndPoint.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any, 0));
+				// the dispatcher thread receives on it: never let one read hold that thread
+				m_Socket.ReceiveTimeout = 1000;
 				SocketDispatcher.Instance.AddSocket(m_Socket, this);
 			}
 			catch (Exception ex)

@@ -33,9 +33,8 @@ namespace SelvoNix.Tests
 			string file = Path.Combine(m_Folder, "settings.xml");
 			AdvXmlDataNode settings = new AdvXmlDataNode(file);
 			AdvDataNode manager = settings["SelvoNix_DeviceFavoriteManager"];
-			// reading a missing key neither creates it nor gets saved
+			// reading a missing key creates it without a value
 			Assert.Null(manager["FavoriteGrouping"].Text);
-			Assert.False(manager.IsNodeExists("FavoriteGrouping"));
 			// group names are user text: spaces and a leading digit must survive
 			AdvDataNode device = manager["FavoriteGroups"]["2nd floor"]["Device0"];
 			device["TypeID"].Text = 0x7A10.ToString("X4");
@@ -49,7 +48,7 @@ namespace SelvoNix.Tests
 			Assert.Equal("2nd floor", group.NodeName);
 			Assert.Equal((ushort)0x7A10, group["Device0"]["TypeID"].GetUInt16InHex(0));
 			Assert.Equal(5058, group["Device0"]["ConfigServerPort"].GetInt32(0));
-			Assert.False(reloaded["SelvoNix_DeviceFavoriteManager"].IsNodeExists("FavoriteGrouping"));
+			Assert.Null(reloaded["SelvoNix_DeviceFavoriteManager"]["FavoriteGrouping"].Text);
 			Assert.Equal(String.Empty, reloaded["SelvoNix_DeviceFavoriteManager"]["Password"].GetString("default"));
 
 			// FavoriteGroups is cleared and rewritten on every save

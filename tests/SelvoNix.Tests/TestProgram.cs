@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -25,7 +26,8 @@ namespace SelvoNix.Tests
 		private readonly Thread m_Thread;
 		private readonly ManualResetEvent m_Shown = new ManualResetEvent(false);
 		private string m_TempFolder;
-		private static bool s_BlockedProgram;
+		private static Thread s_PreviousThread;
+		private static bool s_Blocked;
 		private Exception m_StartError;
 
 		public MainForm Form { get; private set; }
@@ -64,15 +66,19 @@ namespace SelvoNix.Tests
 			}
 			SettingsFile = settingsFile;
 			m_TempFolder = tempFolder;
-			// One blocked program blocks the windows of the next ones: fail fast instead.
-			if (s_BlockedProgram)
+			// A program still closing (or blocked) would block the windows of this one.
+			if (s_PreviousThread != null && !s_PreviousThread.Join(s_Blocked ? 0 : 60000))
+			{
+				s_Blocked = true;
 				throw new InvalidOperationException("An earlier program's UI thread is still blocked.");
+			}
 
 			m_Thread = new Thread(Run);
 			m_Thread.Name = "TestProgramUI";
 			m_Thread.IsBackground = true;
 			m_Thread.SetApartmentState(ApartmentState.STA);
 			m_Thread.Start();
+			s_PreviousThread = m_Thread;
 			try
 			{
 				if (!m_Shown.WaitOne(60000))
@@ -286,21 +292,28 @@ namespace SelvoNix.Tests
 		/// </summary>
 		public void Dispose()
 		{
-			if (m_Thread != null && m_Thread.IsAlive && Form == null)
-				s_BlockedProgram = true;
 			if (Form != null && m_Thread.IsAlive)
 			{
 				try
 				{
 					for (int i = 0; i < 10 && Invoke(CloseOneDialog); i++)
 						Thread.Sleep(200);
+					// tool windows close first, so their FormClosing stops the timers they run
+					Invoke(delegate
+					{
+						foreach (Form form in new ArrayList(Application.OpenForms))
+						{
+							if (form != Form && !form.Modal)
+								form.Close();
+						}
+						return true;
+					});
 					Form.BeginInvoke(new Action(Form.Close));
 				}
 				catch (Exception)
 				{
 				}
-				if (!m_Thread.Join(30000))
-					s_BlockedProgram = true;
+				m_Thread.Join(30000);
 			}
 			if (m_TempFolder != null)
 			{
