@@ -32,14 +32,14 @@ namespace SelvoNix.Tests
 
 		private static void ApplyOnPage(TestProgram p, string nodeText, string name, string ip)
 		{
-			Button apply = p.Invoke(delegate
+			// one queued step, so no page refresh comes between typing and the click; queued because on a
+			// locked device the click opens the password dialog
+			p.Post(delegate
 			{
 				PageControl(p, nodeText, "tbName").Text = name;
 				PageControl(p, nodeText, "tbIP0").Text = ip;
-				return (Button)PageControl(p, nodeText, "btnApply");
+				((Button)PageControl(p, nodeText, "btnApply")).PerformClick();
 			});
-			// queued: on a locked device the click opens the password dialog
-			p.Post(delegate { apply.PerformClick(); });
 		}
 
 		private static Form WaitForPasswordForm(TestProgram p)
@@ -66,9 +66,8 @@ namespace SelvoNix.Tests
 
 				ApplyOnPage(p, Device1, "Lab AP", "127.0.0.31");
 				Assert.True(p.WaitFor(() => network[0].Name == "Lab AP" && network[0].IP.Equals(IPAddress.Parse("127.0.0.31"))));
-				// update success resets the device; it drops out (at the latest when the tracker misses it) and
-				// is found again with the new values
-				Assert.True(p.WaitFor(() => p.FindNode(Device1) == null, 60000));
+				// update success resets the device; it drops out and is found again with the new values
+				Assert.True(p.WaitFor(() => p.FindNode(Device1) == null));
 				Assert.True(p.WaitForNode("SNX-WA100 - Lab AP"));
 				Assert.Equal("127.0.0.31", p.Invoke(() => PageControl(p, "SNX-WA100 - Lab AP", "tbIP0").Text));
 			}

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -27,7 +26,6 @@ namespace SelvoNix.Tests
 		private readonly ManualResetEvent m_Shown = new ManualResetEvent(false);
 		private string m_TempFolder;
 		private static Thread s_PreviousThread;
-		private static bool s_Blocked;
 		private Exception m_StartError;
 
 		public MainForm Form { get; private set; }
@@ -67,10 +65,11 @@ namespace SelvoNix.Tests
 			SettingsFile = settingsFile;
 			m_TempFolder = tempFolder;
 			// A program still closing (or blocked) would block the windows of this one.
-			if (s_PreviousThread != null && !s_PreviousThread.Join(s_Blocked ? 0 : 60000))
+			// One that is still blocked after a minute is aborted, so it holds up no later test.
+			if (s_PreviousThread != null && !s_PreviousThread.Join(60000))
 			{
-				s_Blocked = true;
-				throw new InvalidOperationException("An earlier program's UI thread is still blocked.");
+				s_PreviousThread.Abort();
+				s_PreviousThread.Join(10000);
 			}
 
 			m_Thread = new Thread(Run);
@@ -298,16 +297,6 @@ namespace SelvoNix.Tests
 				{
 					for (int i = 0; i < 10 && Invoke(CloseOneDialog); i++)
 						Thread.Sleep(200);
-					// tool windows close first, so their FormClosing stops the timers they run
-					Invoke(delegate
-					{
-						foreach (Form form in new ArrayList(Application.OpenForms))
-						{
-							if (form != Form && !form.Modal)
-								form.Close();
-						}
-						return true;
-					});
 					Form.BeginInvoke(new Action(Form.Close));
 				}
 				catch (Exception)
