@@ -84,15 +84,15 @@ namespace SelvoNix.Tests
 				Assert.True(p.WaitFor(() => p.Form.ToolTipText == "SNX-WA100\n2 Ethernet Port\n2 Serial Port\n", 5000));
 
 				p.ClickMenu("SNX-WA100", "Locate all");
-				Assert.True(p.WaitFor(() => network[0].Locating && network[1].Locating, 10000));
+				Assert.True(p.WaitFor(() => network[0].Locating && network[1].Locating));
 				Assert.True(p.WaitForNode(Device1 + " (Locating)"));
 				p.ClickMenu(Device1, "Stop locate");
-				Assert.True(p.WaitFor(() => !network[0].Locating && p.FindNode(Device1) != null && p.FindNode(Device1).Text == Device1, 10000));
+				Assert.True(p.WaitFor(() => !network[0].Locating && p.FindNode(Device1) != null && p.FindNode(Device1).Text == Device1));
 				Assert.True(network[1].Locating);
 
 				p.ClickMenu(Device1, "Reset device");
-				Assert.True(p.WaitFor(() => network[0].IsSilent, 10000));
-				Assert.True(p.WaitFor(() => p.FindNode(Device1) == null, 10000));
+				Assert.True(p.WaitFor(() => network[0].IsSilent));
+				Assert.True(p.WaitFor(() => p.FindNode(Device1) == null));
 				Assert.True(p.WaitForNode(Device1));
 			}
 		}
