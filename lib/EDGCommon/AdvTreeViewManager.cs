@@ -126,13 +126,25 @@ namespace EDGCommon
 			}
 		}
 
+		/// <summary>
+		/// Index of the image of key, else of the longest registered key it starts with (a device
+		/// node's key is its type name and state), else 0.
+		/// </summary>
 		private int ImageIndexOf(string key)
 		{
 			lock (m_Lock)
 			{
-				if (key != null && m_NameToImageIndex.ContainsKey(key))
-					return (int)m_NameToImageIndex[key];
-				return 0;
+				int index = 0, length = 0;
+				foreach (DictionaryEntry entry in m_NameToImageIndex)
+				{
+					string name = (string)entry.Key;
+					if (key != null && key.StartsWith(name) && name.Length > length)
+					{
+						index = (int)entry.Value;
+						length = name.Length;
+					}
+				}
+				return index;
 			}
 		}
 		#endregion

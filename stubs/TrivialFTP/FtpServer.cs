@@ -501,8 +501,8 @@ namespace TrivialFTP
 						return;
 					}
 				}
-				Reply(226, "Transfer complete");
 				m_server.OnUploadFinished(path);
+				Reply(226, "Transfer complete");
 			}
 
 			private void Retrieve(string argument)

@@ -40,6 +40,8 @@ namespace SelvoNix.Tests
 			{
 				Assert.True(p.WaitForNode("Wireless AP Client (3)"));
 				Assert.Equal(new[] { "SNX-WA100 - AP-11", "SNX-WA100 - AP-12", "SNX-WA100 - AP-13" }, Devices(p).OrderBy(t => t));
+				// a device node shows the icon of its type
+				Assert.Equal(p.Invoke(() => p.FindNode("SNX-WA100").ImageIndex), p.Invoke(() => p.FindNode("SNX-WA100 - AP-11").ImageIndex));
 			}
 		}
 

@@ -58,20 +58,6 @@ namespace SelvoNix.Tests
 			Assert.True(p.WaitFor(() => p.Form.DeviceManager.FoundDevices.Count == count));
 			Thread.Sleep(3500);
 		}
-
-		private static void AnswerFileDialog(TestProgram p, string fileName)
-		{
-			Type dialogFormType = typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic);
-			Form form = null;
-			Assert.True(p.WaitFor(() => (form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType() == dialogFormType && f.Visible)) != null));
-			object dialog = dialogFormType.GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-			Func<string, object> field = n => typeof(FileDialog).GetField(n, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
-			p.Invoke(() =>
-			{
-				((ComboBox)field("fileNameComboBox")).Text = fileName;
-				((Button)field("openSaveButton")).PerformClick();
-			});
-		}
 		#endregion
 
 		[Fact]
@@ -85,7 +71,7 @@ namespace SelvoNix.Tests
 				Assert.Equal("1.02", before.MajorVersion + "." + before.MinorVersion.ToString("d2"));
 
 				p.ClickMenu(Device1, "Update firmware");
-				AnswerFileDialog(p, WriteImage("new.bin", "SNFW", "SNX-WA100", 2, 5));
+				p.AnswerFileDialog(WriteImage("new.bin", "SNFW", "SNX-WA100", 2, 5));
 
 				// FirmwareUpdateComplete(true) makes the program drop the device and search again
 				Assert.True(p.WaitFor(() =>
@@ -112,7 +98,7 @@ namespace SelvoNix.Tests
 				{
 					p.Invoke(() => p.Form.UpdateStatusBarMessage(this, new EDGCommon.StringEventArgs(string.Empty)));
 					p.ClickMenu(Device1, "Update firmware");
-					AnswerFileDialog(p, image);
+					p.AnswerFileDialog(image);
 
 					Assert.True(p.WaitFor(() => p.Form.StatusText.Contains("Firmware update failed")), image);
 					Assert.Equal(1, network[0].FirmwareMajor);
@@ -162,7 +148,7 @@ namespace SelvoNix.Tests
 				SimulatedDevice failing = network.Devices.First(d => d.IP.ToString() == order[0].GetIPAddress(0));
 				SimulatedDevice other = network.Devices.First(d => d != failing);
 				failing.DeviceType = 0x7A11;
-				AnswerFileDialog(p, WriteImage("batch.bin", "SNFW", "SNX-WA100", 3, 1));
+				p.AnswerFileDialog(WriteImage("batch.bin", "SNFW", "SNX-WA100", 3, 1));
 
 				Assert.True(p.WaitFor(() => "Fail".Equals(grid.Rows[rows[0]].Cells[8].Value) && "Fail".Equals(grid.Rows[rows[1]].Cells[8].Value)), "status");
 				Assert.Equal(2, other.FirmwareMinor);

@@ -64,23 +64,6 @@ namespace SelvoNix.Tests
 			program.Post(() => item.PerformClick());
 		}
 
-		/// <summary>
-		/// Types the file name into the open or save file dialog and confirms it.
-		/// </summary>
-		private static void AnswerFileDialog(TestProgram program, string fileName)
-		{
-			Type dialogFormType = typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic);
-			Form form = null;
-			Assert.True(program.WaitFor(() => (form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType() == dialogFormType && f.Visible)) != null));
-			object dialog = dialogFormType.GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-			Func<string, object> field = n => typeof(FileDialog).GetField(n, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
-			program.Invoke(() =>
-			{
-				((ComboBox)field("fileNameComboBox")).Text = fileName;
-				((Button)field("openSaveButton")).PerformClick();
-			});
-		}
-
 		private static T WaitForForm<T>(TestProgram program) where T : Form
 		{
 			T form = program.WaitForForm<T>();
@@ -174,7 +157,7 @@ namespace SelvoNix.Tests
 				program.Invoke(() => mapForm.Close());
 
 				ClickMainMenu(program, "Export Virtual COM Mapping");
-				AnswerFileDialog(program, file);
+				program.AnswerFileDialog(file);
 				EDGPortExportForm exportForm = WaitForForm<EDGPortExportForm>(program);
 				Click(exportForm, "btOK");
 				Assert.Equal("Export mapping file is done.", program.AnswerMessageBox(DialogResult.OK));
@@ -183,7 +166,7 @@ namespace SelvoNix.Tests
 				LocalSerialPortManager.GetInstance().Reload();
 
 				ClickMainMenu(program, "Import Virtual COM Mapping");
-				AnswerFileDialog(program, file);
+				program.AnswerFileDialog(file);
 				EDGPortImportForm importForm = WaitForForm<EDGPortImportForm>(program);
 				Click(importForm, "btOK");
 				Form progress = WaitForForm<EDGCommon.ProgressCountingForm>(program);
@@ -202,7 +185,7 @@ namespace SelvoNix.Tests
 					"<COM5><Model>7A10</Model><Addr1>127.0.0.11</Addr1><Port>1</Port><AutoReconn>1</AutoReconn></COM5></EDGUtility>");
 
 				ClickMainMenu(program, "Import Virtual COM Mapping");
-				AnswerFileDialog(program, file);
+				program.AnswerFileDialog(file);
 				Form progress = WaitForForm<EDGCommon.ProgressCountingForm>(program);
 				Assert.True(program.WaitFor(() => AllText(progress).Contains("Mapping file version is not acceptable.")));
 				Assert.Empty(Table());
@@ -248,7 +231,7 @@ namespace SelvoNix.Tests
 				try
 				{
 					ClickMainMenu(program, "Import Device");
-					AnswerFileDialog(program, plugin);
+					program.AnswerFileDialog(plugin);
 					Assert.Equal("Please restart the Utility to make effect.", program.AnswerMessageBox(DialogResult.OK));
 					Assert.True(File.Exists(Path.Combine(folder, "DeviceNew", "SNXImported.dll")));
 				}

@@ -16,7 +16,7 @@ namespace SelvoNix.Tests
 				Assert.True(program.WaitForNode("Wireless AP Client (0)"));
 				program.Invoke(delegate
 				{
-					TreeNode root = program.FindNode("EKI Device");
+					TreeNode root = program.Form.TreeView.Nodes[0];
 					Assert.NotNull(root);
 					Assert.Equal("Wireless AP Client (0)", root.Nodes[0].Text);
 					Assert.NotNull(program.FindNode("Favorites"));

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -14,18 +16,19 @@ using Xunit;
 namespace SelvoNix.Tests
 {
 	/// <summary>
-	/// Runs the program's own start (Program.CreateMainForm with a settings file) on an STA thread
-	/// of its own and lets a test act on the UI thread. The program's folder is the test bin
+	/// Runs the program's own start (Program.CreateMainForm with a settings file) on the tests' one
+	/// STA thread and lets a test act on that UI thread. The program's folder is the test bin
 	/// folder: plugins in DeviceNew/, icons in Resource/.
 	/// </summary>
 	public sealed class TestProgram : IDisposable
 	{
 		public const int DefaultTimeout = 30000;
 
-		private readonly Thread m_Thread;
 		private readonly ManualResetEvent m_Shown = new ManualResetEvent(false);
+		private readonly ManualResetEvent m_Closed = new ManualResetEvent(false);
 		private string m_TempFolder;
-		private static Thread s_PreviousThread;
+		private static ManualResetEvent s_PreviousClosed;
+		private static readonly BlockingCollection<Action> s_UiWork = new BlockingCollection<Action>();
 		private Exception m_StartError;
 
 		public MainForm Form { get; private set; }
@@ -43,6 +46,19 @@ namespace SelvoNix.Tests
 		{
 			if (Type.GetType("Mono.Runtime") != null)
 				mono_runtime_set_main_args(1, new string[] { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SelvoNix.exe") });
+			// One UI thread runs the programs one after the other, as the process's only UI
+			// thread runs the real one: Mono posts a quit that misses its window to the queue of
+			// the thread that first used the window system.
+			Thread thread = new Thread(delegate ()
+			{
+				new Control().CreateControl();
+				foreach (Action work in s_UiWork.GetConsumingEnumerable())
+					work();
+			});
+			thread.Name = "TestProgramUI";
+			thread.IsBackground = true;
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
 		}
 
 		/// <summary>
@@ -64,22 +80,12 @@ namespace SelvoNix.Tests
 			}
 			SettingsFile = settingsFile;
 			m_TempFolder = tempFolder;
-			// A program still closing (or blocked) would block the windows of this one.
-			// One that is still blocked after a minute is aborted, so it holds up no later test.
-			if (s_PreviousThread != null && !s_PreviousThread.Join(60000))
-			{
-				s_PreviousThread.Abort();
-				s_PreviousThread.Join(10000);
-			}
-
-			m_Thread = new Thread(Run);
-			m_Thread.Name = "TestProgramUI";
-			m_Thread.IsBackground = true;
-			m_Thread.SetApartmentState(ApartmentState.STA);
-			m_Thread.Start();
-			s_PreviousThread = m_Thread;
 			try
 			{
+				if (s_PreviousClosed != null && !s_PreviousClosed.WaitOne(60000))
+					throw new TimeoutException("The previous program did not close.");
+				s_PreviousClosed = m_Closed;
+				s_UiWork.Add(Run);
 				if (!m_Shown.WaitOne(60000))
 					throw new TimeoutException("The main window did not show.");
 				if (m_StartError != null)
@@ -100,12 +106,31 @@ namespace SelvoNix.Tests
 			{
 				Form = Program.CreateMainForm(SettingsFile);
 				Form.Shown += delegate { m_Shown.Set(); };
-				Application.Run(Form);
+				// Under Mono the loop misses its quit when the window is gone before the quit is
+				// posted; a window closed for two seconds ends it here.
+				ApplicationContext context = new ApplicationContext(Form);
+				System.Windows.Forms.Timer exit = new System.Windows.Forms.Timer() { Interval = 1000 };
+				int closedTicks = 0;
+				exit.Tick += delegate
+				{
+					if (Form.IsDisposed && ++closedTicks == 2)
+					{
+						context.MainForm = null;
+						Application.ExitThread();
+					}
+				};
+				exit.Start();
+				Application.Run(context);
+				exit.Dispose();
 			}
 			catch (Exception ex)
 			{
 				m_StartError = ex;
 				m_Shown.Set();
+			}
+			finally
+			{
+				m_Closed.Set();
 			}
 		}
 
@@ -206,6 +231,23 @@ namespace SelvoNix.Tests
 		}
 
 		/// <summary>
+		/// Types <paramref name="fileName"/> into the open file dialog and confirms it.
+		/// </summary>
+		public void AnswerFileDialog(string fileName)
+		{
+			Type dialogFormType = typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic);
+			Form form = null;
+			Assert.True(WaitFor(() => (form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType() == dialogFormType && f.Visible)) != null));
+			object dialog = dialogFormType.GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+			Func<string, object> field = n => typeof(FileDialog).GetField(n, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+			Invoke(() =>
+			{
+				((ComboBox)field("fileNameComboBox")).Text = fileName;
+				((Button)field("openSaveButton")).PerformClick();
+			});
+		}
+
+		/// <summary>
 		/// Answers the next dialog of type T: <paramref name="fill"/> runs on the UI thread, then
 		/// the dialog closes with <paramref name="answer"/>. False when none showed.
 		/// </summary>
@@ -291,18 +333,22 @@ namespace SelvoNix.Tests
 		/// </summary>
 		public void Dispose()
 		{
-			if (Form != null && m_Thread.IsAlive)
+			// The user closes the tool windows first. Mono ignores Close on a window that a modal
+			// dialog still disables, so dialogs are closed and Close is asked again until the
+			// program's thread ends.
+			for (int i = 0; i < 15 && Form != null && !m_Closed.WaitOne(0); i++)
 			{
 				try
 				{
-					for (int i = 0; i < 10 && Invoke(CloseOneDialog); i++)
+					Invoke(delegate { foreach (Form owned in Form.OwnedForms) owned.Close(); });
+					for (int j = 0; j < 10 && Invoke(CloseOneDialog); j++)
 						Thread.Sleep(200);
-					Form.BeginInvoke(new Action(Form.Close));
+					Form.BeginInvoke(new Action(delegate { if (Form.Visible) Form.Close(); }));
 				}
 				catch (Exception)
 				{
 				}
-				m_Thread.Join(30000);
+				m_Closed.WaitOne(2000);
 			}
 			if (m_TempFolder != null)
 			{

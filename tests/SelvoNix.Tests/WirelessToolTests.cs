@@ -59,8 +59,6 @@ namespace SelvoNix.Tests
 				ApSignalStrengthMonitorForm form = new ApSignalStrengthMonitorForm();
 				form.SetFormData(device, program.Form.DeviceManager, program.Form.DeviceFavoriteManager);
 				form.Show(program.Form);
-				// the user closes the tool before the program: its FormClosing stops the tool's timers
-				program.Form.FormClosing += delegate { form.Close(); };
 				return form;
 			});
 		}
