@@ -424,9 +424,9 @@ namespace SelvoNix
             {
                 m_BroadcastCompleteEvent.Reset();
                 BroadcastQueryCommand(state);
-                // Waits for the first send to complete, at most m_DetectPeriod × 2000 ms, before
-                // scheduling the next round one period later.
-                m_BroadcastCompleteEvent.WaitOne(m_DetectPeriod * 2000, false);
+                // Waits for the first send to complete, at most two periods, before scheduling
+                // the next round one period later.
+                m_BroadcastCompleteEvent.WaitOne(m_DetectPeriod * 2, false);
                 m_BroadcastTimer.Change(m_DetectPeriod,System.Threading.Timeout.Infinite);
             }
             catch (System.Exception e)

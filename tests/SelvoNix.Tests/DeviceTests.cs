@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows.Forms;
 
 using DeviceStandIn;
+using EDGDeviceBase;
 using Xunit;
 
 namespace SelvoNix.Tests
@@ -64,10 +65,11 @@ namespace SelvoNix.Tests
 				Thread.Sleep(500);
 				Assert.Equal("AP-11", network[0].Name);
 
+				DeviceBase updated = p.Invoke(() => p.Form.DeviceManager.GetDeviceByNode(p.FindNode(Device1)));
 				ApplyOnPage(p, Device1, "Lab AP", "127.0.0.31");
 				Assert.True(p.WaitFor(() => network[0].Name == "Lab AP" && network[0].IP.Equals(IPAddress.Parse("127.0.0.31"))));
 				// update success resets the device; it drops out and is found again with the new values
-				Assert.True(p.WaitFor(() => p.FindNode(Device1) == null));
+				Assert.True(p.WaitFor(() => !p.Form.DeviceManager.FoundDevices.Contains(updated)));
 				Assert.True(p.WaitForNode("SNX-WA100 - Lab AP"));
 				Assert.Equal("127.0.0.31", p.Invoke(() => PageControl(p, "SNX-WA100 - Lab AP", "tbIP0").Text));
 			}
@@ -90,10 +92,12 @@ namespace SelvoNix.Tests
 				Assert.True(p.WaitFor(() => !network[0].Locating && p.FindNode(Device1) != null && p.FindNode(Device1).Text == Device1));
 				Assert.True(network[1].Locating);
 
+				DeviceBase reset = p.Invoke(() => p.Form.DeviceManager.GetDeviceByNode(p.FindNode(Device1)));
 				p.ClickMenu(Device1, "Reset device");
 				Assert.True(p.WaitFor(() => network[0].IsSilent));
-				Assert.True(p.WaitFor(() => p.FindNode(Device1) == null));
-				Assert.True(p.WaitForNode(Device1));
+				// the reset device is dropped; its next answer to discovery (one may be on its way) makes a new one
+				Assert.True(p.WaitFor(() => !p.Form.DeviceManager.FoundDevices.Contains(reset)));
+				Assert.True(p.WaitFor(() => p.FindNode(Device1) != null && p.Form.DeviceManager.GetDeviceByNode(p.FindNode(Device1)) != reset));
 			}
 		}
 

@@ -46,6 +46,10 @@ namespace SelvoNix.Tests
 		{
 			if (Type.GetType("Mono.Runtime") != null)
 				mono_runtime_set_main_args(1, new string[] { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SelvoNix.exe") });
+			// The programs run one after the other in this one process, so pool threads that an
+			// earlier program left waiting (a detection round waits for its sends) add up; the
+			// pool starts enough threads at once that a later program is not starved.
+			ThreadPool.SetMinThreads(64, 64);
 			// One UI thread runs the programs one after the other, as the process's only UI
 			// thread runs the real one: Mono posts a quit that misses its window to the queue of
 			// the thread that first used the window system.

@@ -193,6 +193,47 @@ namespace SelvoNix.Tests
 		}
 
 		[Fact]
+		public void SignalMonitorExportsTheSessionWithItsKeptPointAndImportDrawsItAgain()
+		{
+			string folder = TempFolder();
+			using (StandInNetwork network = new StandInNetwork(2))
+			using (TestProgram program = Start(network))
+			{
+				ApSignalStrengthMonitorForm form = OpenMonitor(program, Found(program, network[0]));
+				Assert.True(program.WaitFor(() => MessageLogged(program, form, "Device is ready.")));
+				string bssid = network[1].Bands[0].BSSID.ToString();
+				AddAp(program, form, bssid, (SignalMonitorViewDataModel.Channel_2G)network[1].Bands[0].Channel);
+				Assert.True(program.WaitFor(() => MonitorListCount(program, form) == 1));
+				program.Invoke(() => Find<Button>(form, "button_start_stop").PerformClick());
+				System.Threading.Thread.Sleep(4000);
+				program.Invoke(() => Find<Button>(form, "button_start_stop").PerformClick());
+
+				// what Ctrl+click on a point and typing in the keep list do, then the Export button's call
+				ApSignalStrengthMonitorPresenter presenter = (ApSignalStrengthMonitorPresenter)typeof(ApSignalStrengthMonitorForm)
+					.GetField("m_presenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+				Series line = null;
+				double[] points = program.Invoke(() =>
+				{
+					line = Find<Chart>(form, "chart").Series.Single(s => s.Name == bssid);
+					Assert.True(presenter.AddRssiPointToKepp(bssid, network[1].Bands[0].SSID, line.Points[1]));
+					Assert.True(presenter.EditRssiPointAnnotation(bssid, (float)line.Points[1].XValue, "door closed"));
+					Assert.True(presenter.JsonSerializeExport(folder));
+					return line.Points.Select(p => p.YValues[0]).ToArray();
+				});
+				string file = Directory.GetFiles(folder, "*.rssi").Single();
+				Assert.Contains("door closed", File.ReadAllText(file));
+
+				program.Invoke(() =>
+				{
+					Assert.True(presenter.JsonDeserializeImport(file));
+					Series drawn = Find<Chart>(form, "chart").Series.Single(s => s.Name == bssid);
+					Assert.NotSame(line, drawn);
+					Assert.Equal(points, drawn.Points.Select(p => p.YValues[0]));
+				});
+			}
+		}
+
+		[Fact]
 		public void SignalMonitorRefusesAnEleventhApAndAFourthChannel()
 		{
 			using (StandInNetwork network = new StandInNetwork(1))
