@@ -68,8 +68,9 @@ namespace SelvoNix.Tests
 				DeviceBase updated = p.Invoke(() => p.Form.DeviceManager.GetDeviceByNode(p.FindNode(Device1)));
 				ApplyOnPage(p, Device1, "Lab AP", "127.0.0.31");
 				Assert.True(p.WaitFor(() => network[0].Name == "Lab AP" && network[0].IP.Equals(IPAddress.Parse("127.0.0.31"))));
-				// update success resets the device; it drops out and is found again with the new values
-				Assert.True(p.WaitFor(() => !p.Form.DeviceManager.FoundDevices.Contains(updated)));
+				// update success resets the device; it drops out (at the latest when the tracker misses it) and
+				// is found again with the new values
+				Assert.True(p.WaitFor(() => !p.Form.DeviceManager.FoundDevices.Contains(updated), 60000));
 				Assert.True(p.WaitForNode("SNX-WA100 - Lab AP"));
 				Assert.Equal("127.0.0.31", p.Invoke(() => PageControl(p, "SNX-WA100 - Lab AP", "tbIP0").Text));
 			}
