@@ -135,10 +135,12 @@ namespace EDGCommon
 			lock (m_Lock)
 			{
 				int index = 0, length = 0;
+				if (key == null)
+					return index;
 				foreach (DictionaryEntry entry in m_NameToImageIndex)
 				{
 					string name = (string)entry.Key;
-					if (key != null && key.StartsWith(name) && name.Length > length)
+					if (key.StartsWith(name) && name.Length > length)
 					{
 						index = (int)entry.Value;
 						length = name.Length;

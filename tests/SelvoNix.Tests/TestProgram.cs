@@ -47,8 +47,8 @@ namespace SelvoNix.Tests
 			if (Type.GetType("Mono.Runtime") != null)
 				mono_runtime_set_main_args(1, new string[] { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SelvoNix.exe") });
 			// The programs run one after the other in this one process, so pool threads that an
-			// earlier program left waiting (a detection round waits for its sends) add up; the
-			// pool starts enough threads at once that a later program is not starved.
+			// earlier program left waiting (a detection round waits up to two periods for its sends)
+			// add to this program's; the pool starts enough threads at once that it is not starved.
 			ThreadPool.SetMinThreads(64, 64);
 			// One UI thread runs the programs one after the other, as the process's only UI
 			// thread runs the real one: Mono posts a quit that misses its window to the queue of
@@ -339,7 +339,7 @@ namespace SelvoNix.Tests
 		{
 			// The user closes the tool windows first. Mono ignores Close on a window that a modal
 			// dialog still disables, so dialogs are closed and Close is asked again until the
-			// program's thread ends.
+			// program's message loop ends.
 			for (int i = 0; i < 15 && Form != null && !m_Closed.WaitOne(0); i++)
 			{
 				try
