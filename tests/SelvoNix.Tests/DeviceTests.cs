@@ -68,10 +68,11 @@ namespace SelvoNix.Tests
 				DeviceBase updated = p.Invoke(() => p.Form.DeviceManager.GetDeviceByNode(p.FindNode(Device1)));
 				ApplyOnPage(p, Device1, "Lab AP", "127.0.0.31");
 				Assert.True(p.WaitFor(() => network[0].Name == "Lab AP" && network[0].IP.Equals(IPAddress.Parse("127.0.0.31"))));
-				// update success resets the device; it drops out (at the latest when the tracker misses it) and
-				// is found again with the new values
+				// update success resets the device; it drops out and is found again with the new values. A
+				// discovery answer sent before the reset can list it once more at its old address, until the
+				// tracker misses it there.
 				Assert.True(p.WaitFor(() => !p.Form.DeviceManager.FoundDevices.Contains(updated), 60000));
-				Assert.True(p.WaitForNode("SNX-WA100 - Lab AP"));
+				Assert.True(p.WaitForNode("SNX-WA100 - Lab AP", 60000));
 				Assert.Equal("127.0.0.31", p.Invoke(() => PageControl(p, "SNX-WA100 - Lab AP", "tbIP0").Text));
 			}
 		}
@@ -119,15 +120,16 @@ namespace SelvoNix.Tests
 					Assert.NotNull(p.Invoke(() => p.FindNode(Device1 + " (Locked)")));
 					Assert.Equal("AP-11", network[0].Name);
 
-					ApplyOnPage(p, Device1, "AP-11", "127.0.0.11");
+					// the device takes the settings (and is reset, so its page goes) once the password is right
+					ApplyOnPage(p, Device1, "Lab AP", "127.0.0.11");
 					password = WaitForPasswordForm(p);
 					p.Invoke(delegate { password.Controls["tbPassword"].Text = "secret"; password.DialogResult = DialogResult.OK; });
-					Assert.True(p.WaitFor(() => PageControl(p, Device1, "lblStatus").Text == "Settings applied"));
+					Assert.True(p.WaitFor(() => network[0].Name == "Lab AP"));
 
 					// the saved password unlocks the device when the program finds it again
 					p = p.Restart();
-					Assert.True(p.WaitForNode(Device1));
-					Assert.True(p.WaitFor(() => p.FindNode(Device1).Text == Device1));
+					Assert.True(p.WaitForNode("SNX-WA100 - Lab AP"));
+					Assert.True(p.WaitFor(() => p.FindNode("SNX-WA100 - Lab AP").Text == "SNX-WA100 - Lab AP"));
 				}
 				finally
 				{
