@@ -126,6 +126,10 @@ namespace SelvoNix.Tests
 				exit.Start();
 				Application.Run(context);
 				exit.Dispose();
+				// The closed program's fonts and graphics are freed now, while nothing draws: one run
+				// crashed in libgdiplus (a pango double free as a drawing object was freed).
+				GC.Collect();
+				GC.WaitForPendingFinalizers();
 			}
 			catch (Exception ex)
 			{
