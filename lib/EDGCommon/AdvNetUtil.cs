@@ -60,6 +60,8 @@ namespace EDGCommon
 				}
 				try
 				{
+					// Mono sets SO_REUSEADDR on every socket, which would let a port in use be taken
+					socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
 					socket.Bind(new IPEndPoint(address, port));
 					return true;
 				}

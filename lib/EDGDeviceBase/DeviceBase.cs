@@ -660,6 +660,8 @@ namespace EDGDeviceBase
 			try
 			{
 				m_Socket = new Socket(m_RemoteEndPoint.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
+				// a port of its own: replies to a shared port may reach the other socket
+				m_Socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
 				m_Socket.Bind(new IPEndPoint(m_RemoteEndPoint.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any, 0));
 				// the dispatcher thread receives on it: never let one read hold that thread
 				m_Socket.ReceiveTimeout = 1000;
