@@ -449,6 +449,7 @@ namespace SelvoNix
 				ClearMonitorList();
 				StreamReader sr = new StreamReader(file_path);
 				SignalMonitorViewDataModel.ExportData export_data = Newtonsoft.Json.JsonConvert.DeserializeObject<SignalMonitorViewDataModel.ExportData>(sr.ReadToEnd());
+				sr.Close();
 				var idx = 0;
 				foreach (var item in export_data.MonitorList)
 				{

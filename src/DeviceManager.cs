@@ -2124,7 +2124,8 @@ namespace SelvoNix
 					return;
 				}
 			
-				if(this.ContainsDevice(configData.NodeIdHigh,configData.NodeIdLow))
+				// A reply that comes before the favourites are joined, or from a favourite, lists nothing.
+				if(m_DeviceFavoriteManager == null || this.ContainsDevice(configData.NodeIdHigh,configData.NodeIdLow) || m_DeviceFavoriteManager.ContainsDevice(configData.NodeIdHigh,configData.NodeIdLow))
 				{
 					// A node id already in the list can reply again over IPv6. That address is
 					// recorded once, as WebV6IP, and no second instance is created.

@@ -96,8 +96,10 @@ namespace SelvoNix
 			m_DeviceFavoriteManager = new DeviceFavoriteManager(m_DeviceManager, m_DataNode, automaticAnswerInstallation);
 			m_DeviceFavoriteManager.StatusMessage += new StringEventHandler(UpdateStatusBarMessage);
 			m_DeviceFavoriteManager.ToolTipsMessage += new StringEventHandler(HandleToolTipsMessage);
-			m_DeviceManager.FavoriteManager = m_DeviceFavoriteManager;
 			m_DeviceFavoriteManager.Initiate(this);
+			// Discovery lists devices once the favourites are loaded, so a favourite shows only in its group.
+			m_DeviceManager.FavoriteManager = m_DeviceFavoriteManager;
+			m_DeviceManager.RequestBraodcast();
 
 			m_SettingsRootNode = new TreeNode(m_Message7);
 			m_TreeViewManager.AddNode(null, m_SettingsRootNode, null, false, false);

@@ -27,11 +27,6 @@ namespace EDGCommon
 		/// </summary>
 		public byte[] ReplyPacket { get; private set; }
 
-		public bool IsReplied
-		{
-			get { return m_ReplyEvent.WaitOne(0); }
-		}
-
 		public void SetReply(ushort replyCode, byte[] replyData, byte[] replyPacket)
 		{
 			ReplyCode = replyCode;

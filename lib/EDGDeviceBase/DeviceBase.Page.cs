@@ -94,12 +94,19 @@ namespace EDGDeviceBase
 			return label;
 		}
 
-		private static TextBox NewTextBox(string name)
+		/// <summary>
+		/// The box in a holder with room for the error icon, which the error provider adds beside the
+		/// box in its parent (in the page's table it would take a cell and shift the fields).
+		/// </summary>
+		private static Panel NewTextBox(string name)
 		{
 			TextBox textBox = new TextBox();
 			textBox.Name = name;
 			textBox.Width = 160;
-			return textBox;
+			Panel holder = new Panel();
+			holder.Size = new Size(textBox.Width + 20, textBox.Height);
+			holder.Controls.Add(textBox);
+			return holder;
 		}
 
 		private static Label NewValueLabel(string name)

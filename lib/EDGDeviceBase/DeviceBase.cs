@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -675,15 +676,6 @@ namespace EDGDeviceBase
 		}
 
 		/// <summary>
-		/// Milliseconds WaitForReply waits.
-		/// </summary>
-		protected int ReplyTimeout
-		{
-			get { return m_ReplyTimeout; }
-			set { m_ReplyTimeout = value; }
-		}
-
-		/// <summary>
 		/// Sends a command with a fresh message id; null when it could not be sent.
 		/// </summary>
 		protected AdvCommandInfo SendAdvCommand(ushort commandCode, byte[] payload)
@@ -750,7 +742,8 @@ namespace EDGDeviceBase
 		}
 
 		/// <summary>
-		/// Takes the data a reply carries. A query reply refreshes the device data.
+		/// Takes the data a reply carries. A query reply refreshes the device data, and the page only
+		/// when that data changed, so a periodic check keeps what the user typed.
 		/// </summary>
 		protected virtual void ApplyReply(ushort replyCode, byte[] payload, byte[] packet, ref bool result)
 		{
@@ -758,10 +751,12 @@ namespace EDGDeviceBase
 			{
 				ConfigDataBase reply = new ConfigDataBase();
 				int length = reply.ParseDataBlob(packet, 0);
+				byte[] before = m_Info.Write();
 				if (length > 0 && ApplyInfoPacket(reply, packet, length))
 				{
 					UpdateNodeText();
-					RefreshPage();
+					if (!m_Info.Write().SequenceEqual(before))
+						RefreshPage();
 				}
 				else
 				{

@@ -171,9 +171,9 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
                 colNewDhcp.Name = "colNewDhcp";
                 colNewDhcp.HeaderText = m_ColumnHeaderNewDhcp;
                 colNewDhcp.SortMode = DataGridViewColumnSortMode.NotSortable;
-                colNewDhcp.ReadOnly = true;
-                // The DHCP and new address columns start read-only and grey. ModeChanged unlocks
-                // them only for the specified-LAN mode.
+                // The DHCP and new address cells start read-only (each row's, in
+                // AddItemToDataGridView) and grey. ModeChanged unlocks them only for the
+                // specified-LAN mode.
                 colNewDhcp.DefaultCellStyle.BackColor = System.Drawing.Color.LightGray;
             }
             dataGridView1.Columns.Add(colNewDhcp);
@@ -183,7 +183,6 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
                 colNewAddress.Name = "colNewAddress";
                 colNewAddress.HeaderText = m_ColumnHeaderNewAddress;
                 colNewAddress.SortMode = DataGridViewColumnSortMode.NotSortable;
-                colNewAddress.ReadOnly = true;
                 colNewAddress.DefaultCellStyle.BackColor = System.Drawing.Color.LightGray;
             }
             dataGridView1.Columns.Add(colNewAddress);
@@ -193,7 +192,6 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
                 colNewSubnetMask.Name = "colNewSubnetMask";
                 colNewSubnetMask.HeaderText = m_ColumnHeaderNewSubnetMask;
                 colNewSubnetMask.SortMode = DataGridViewColumnSortMode.NotSortable;
-                colNewSubnetMask.ReadOnly = true;
                 colNewSubnetMask.DefaultCellStyle.BackColor = System.Drawing.Color.LightGray;
             }
             dataGridView1.Columns.Add(colNewSubnetMask);
@@ -203,7 +201,6 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
                 colNewGateway.Name = "colNewGateway";
                 colNewGateway.HeaderText = m_ColumnHeaderNewGateway;
                 colNewGateway.SortMode = DataGridViewColumnSortMode.NotSortable;
-                colNewGateway.ReadOnly = true;
                 colNewGateway.DefaultCellStyle.BackColor = System.Drawing.Color.LightGray;
             }
             dataGridView1.Columns.Add(colNewGateway);
@@ -266,6 +263,9 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
                 return;
 
 
+            // Per cell, not per column: a cell of a read-only column can't be unlocked under Mono.
+            for (int col = (int)ColumnInfo.NewDhcp; col <= (int)ColumnInfo.NewGateway; col++)
+                dataGridView1.Rows[row_index].Cells[col].ReadOnly = true;
             dataGridView1.Rows[row_index].Cells[(int)ColumnInfo.Mode].Value = m_ComboMode2;
             // The Tag must be set together with the displayed text. DHCPChanged, ModeChanged and
             // GroupRestoreConfiguration read the mode from the Tag, and DHCPChanged casts it to

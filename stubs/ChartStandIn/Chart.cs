@@ -209,11 +209,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
 			get { return double.IsNaN(Position) || double.IsNaN(Size) ? Axis.Maximum : Position + Size; }
 		}
 
-		public bool IsZoomed
-		{
-			get { return !double.IsNaN(Position); }
-		}
-
 		public void Zoom(double viewStart, double viewEnd)
 		{
 			Position = Math.Min(viewStart, viewEnd);
@@ -242,12 +237,10 @@ namespace System.Windows.Forms.DataVisualization.Charting
 		private double m_Maximum = double.NaN;
 		internal ChartArea Area;
 		internal bool IsX;
-		internal bool IsSecondary;
 
 		internal Axis(bool isX, bool isSecondary)
 		{
 			IsX = isX;
-			IsSecondary = isSecondary;
 			Enabled = isSecondary ? AxisEnabled.False : AxisEnabled.Auto;
 			ScaleView = new AxisScaleView { Axis = this };
 			CustomLabels = new ChartElementCollection<CustomLabel>();
@@ -381,14 +374,12 @@ namespace System.Windows.Forms.DataVisualization.Charting
 
 	public class ViewEventArgs : EventArgs
 	{
-		public ViewEventArgs(Axis axis, double newPosition)
+		public ViewEventArgs(Axis axis)
 		{
 			Axis = axis;
-			NewPosition = newPosition;
 		}
 
 		public Axis Axis { get; private set; }
-		public double NewPosition { get; private set; }
 	}
 	#endregion
 
@@ -517,7 +508,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
 			if (from == to)
 				return;
 			axis.ScaleView.Zoom(from, to);
-			AxisViewChanged?.Invoke(this, new ViewEventArgs(axis, axis.ScaleView.Position));
+			AxisViewChanged?.Invoke(this, new ViewEventArgs(axis));
 		}
 		#endregion
 

@@ -60,10 +60,6 @@ namespace DeviceStandIn
 		}
 
 		#region State
-		/// <summary>
-		/// All simulated devices (neighbours of this one).
-		/// </summary>
-		public StandInNetwork Network { get { return m_Network; } }
 		public int Index { get; private set; }
 		public object SyncRoot { get { return m_SyncRoot; } }
 

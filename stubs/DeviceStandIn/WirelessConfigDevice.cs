@@ -32,7 +32,13 @@ namespace DeviceStandIn
 		public const double Spacing = 12.0;
 
 		private bool[] m_RadioUp = { true, true };
-		private int m_RestoreRestartSeconds = 12;
+
+		/// <summary>
+		/// Seconds the device is silent while it restarts after a restore: longer than the program's
+		/// default tracking takes to notice a silent device (3 missed checks 10 s apart, each waiting
+		/// 3 s for its reply), as a real AP's reboot is.
+		/// </summary>
+		private const int RestoreRestartSeconds = 45;
 
 		/// <summary>
 		/// Whether the radio of a band (0 = 2.4 GHz, 1 = 5 GHz) is up; it goes down while the AP waits
@@ -41,15 +47,6 @@ namespace DeviceStandIn
 		public bool IsRadioUp(int band)
 		{
 			return m_RadioUp[band];
-		}
-
-		/// <summary>
-		/// Seconds the device is silent while it restarts after a restore.
-		/// </summary>
-		public int RestoreRestartSeconds
-		{
-			get { return m_RestoreRestartSeconds; }
-			set { m_RestoreRestartSeconds = value; }
 		}
 
 		/// <summary>
@@ -174,7 +171,7 @@ namespace DeviceStandIn
 						}
 						w.U8((byte)ReplyStatus.OK);
 						m_Network.Log(this, "configuration " + data.CfgFile + " restored (mode " + data.BackupMode + ")");
-						RestartSilently(m_RestoreRestartSeconds);
+						RestartSilently(RestoreRestartSeconds);
 						break;
 					}
 					case AdvWirelessProtocol.CONFSYNC_CREATE:

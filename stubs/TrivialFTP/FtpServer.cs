@@ -1,6 +1,6 @@
 // Stands in for the FtpServer class of the outside "TrivialFTP" library: a small working FTP server
-// (RFC 959 subset: USER/PASS with disposable accounts, PASV/EPSV, TYPE, PWD/CWD/CDUP, STOR, RETR, SIZE,
-// SYST, FEAT, OPTS, NOOP, QUIT), enough for a plain passive FTP client such as System.Net.FtpWebRequest.
+// (RFC 959 subset: USER/PASS with disposable accounts, PASV/EPSV, TYPE, PWD/CWD, STOR, RETR, OPTS, NOOP,
+// QUIT), enough for a plain passive FTP client such as System.Net.FtpWebRequest.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -284,17 +284,6 @@ namespace TrivialFTP
 					case "QUIT":
 						Reply(221, "Goodbye");
 						return false;
-					case "SYST":
-						Reply(215, "UNIX Type: L8");
-						return true;
-					case "FEAT":
-						m_writer.WriteLine("211-Features:");
-						m_writer.WriteLine(" PASV");
-						m_writer.WriteLine(" EPSV");
-						m_writer.WriteLine(" SIZE");
-						m_writer.WriteLine(" UTF8");
-						Reply(211, "End");
-						return true;
 					case "OPTS":
 					case "NOOP":
 						Reply(200, "OK");
@@ -310,42 +299,19 @@ namespace TrivialFTP
 				switch (command)
 				{
 					case "PWD":
-					case "XPWD":
 						Reply(257, "\"" + m_cwd + "\" is the current directory");
 						break;
 					case "CWD":
-					case "XCWD":
 						ChangeDirectory(argument);
-						break;
-					case "CDUP":
-					case "XCUP":
-						ChangeDirectory("..");
 						break;
 					case "TYPE":
 						Reply(200, "Type set to " + argument);
-						break;
-					case "MODE":
-					case "STRU":
-						Reply(200, "OK");
 						break;
 					case "PASV":
 						EnterPassive(false);
 						break;
 					case "EPSV":
 						EnterPassive(true);
-						break;
-					case "SIZE":
-						{
-							string path = LocalPath(argument);
-							if (File.Exists(path))
-							{
-								Reply(213, new FileInfo(path).Length.ToString());
-							}
-							else
-							{
-								Reply(550, "File not found");
-							}
-						}
 						break;
 					case "STOR":
 						Store(argument);

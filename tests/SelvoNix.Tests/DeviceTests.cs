@@ -46,7 +46,7 @@ namespace SelvoNix.Tests
 		private static Form WaitForPasswordForm(TestProgram p)
 		{
 			Form found = null;
-			p.WaitFor(() => (found = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "PasswordForm" && f.Visible)) != null, 10000);
+			p.WaitFor(() => (found = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "PasswordForm" && f.Visible)) != null);
 			return found;
 		}
 
@@ -78,6 +78,24 @@ namespace SelvoNix.Tests
 		}
 
 		[Fact]
+		public void PageIsRefilledByAPeriodicCheckOnlyWhenTheDeviceDataChanged()
+		{
+			using (StandInNetwork network = new StandInNetwork(1))
+			using (TestProgram p = new TestProgram())
+			{
+				Assert.True(p.WaitForNode(Device1));
+				Assert.Equal("127.0.0.11", p.Invoke(() => PageControl(p, Device1, "tbIP0").Text));
+				DeviceTracker.Instance.TrackPeriod = 1;
+				network[0].Name = "Renamed";
+				Assert.True(p.WaitFor(() => PageControl(p, "SNX-WA100 - Renamed", "tbName").Text == "Renamed"));
+
+				p.Invoke(() => PageControl(p, "SNX-WA100 - Renamed", "tbIP0").Text = "127.0.0.43");
+				Thread.Sleep(3000);
+				Assert.Equal("127.0.0.43", p.Invoke(() => PageControl(p, "SNX-WA100 - Renamed", "tbIP0").Text));
+			}
+		}
+
+		[Fact]
 		public void MenusLocateAndResetTheDeviceAndTypeNodeShowsPortCounts()
 		{
 			using (StandInNetwork network = new StandInNetwork(2))
@@ -85,7 +103,7 @@ namespace SelvoNix.Tests
 			{
 				Assert.True(p.WaitForNode("Wireless AP Client (2)"));
 				p.Invoke(() => p.Form.DeviceManager.TreeViewMouseMove(p.FindNode("SNX-WA100")));
-				Assert.True(p.WaitFor(() => p.Form.ToolTipText == "SNX-WA100\n2 Ethernet Port\n2 Serial Port\n", 5000));
+				Assert.True(p.WaitFor(() => p.Form.ToolTipText == "SNX-WA100\n2 Ethernet Port\n2 Serial Port\n"));
 
 				p.ClickMenu("SNX-WA100", "Locate all");
 				Assert.True(p.WaitFor(() => network[0].Locating && network[1].Locating));

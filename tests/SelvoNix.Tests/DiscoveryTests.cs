@@ -54,11 +54,11 @@ namespace SelvoNix.Tests
 				Assert.True(p.WaitForNode("Wireless AP Client (2)"));
 				Thread.Sleep(3500);
 				network[1].Name = "Renamed";
+				// the second click comes right after the first one
 				ClickManagement(p, "Clear Device List and Search Again");
+				ClickManagement(p, "Clear Device List and Search Again");
+				Assert.Equal("Please do not refresh so frequently.", p.AnswerMessageBox(DialogResult.OK));
 				Assert.True(p.WaitFor(() => Devices(p).OrderBy(t => t).SequenceEqual(new[] { "SNX-WA100 - AP-11", "SNX-WA100 - Renamed" })));
-
-				ClickManagement(p, "Clear Device List and Search Again");
-				Assert.Equal("Please do not refresh so frequently.", p.AnswerMessageBox(DialogResult.OK, 5000));
 			}
 		}
 
@@ -72,7 +72,7 @@ namespace SelvoNix.Tests
 				DeviceTracker.Instance.TrackPeriod = 1;
 				DeviceTracker.Instance.MaxFailCount = 2;
 				network[0].Stop();
-				Assert.True(p.WaitForNode("Wireless AP Client (1)", 40000));
+				Assert.True(p.WaitForNode("Wireless AP Client (1)"));
 				Assert.Equal(new[] { "SNX-WA100 - AP-12" }, Devices(p));
 			}
 		}

@@ -195,22 +195,42 @@ namespace SelvoNix.Tests
 			}
 		}
 
+		/// <summary>
+		/// Once discovery lists the other device anew (a new instance), its answer for the favourite
+		/// came too.
+		/// </summary>
+		private static void WaitForSearchListing(TestProgram p, DeviceBase other)
+		{
+			Assert.True(p.WaitFor(() => p.Form.DeviceManager.FoundDevices.Cast<DeviceBase>().Any(d => d != other && d.DeviceName == "AP-11")));
+			Thread.Sleep(2000);
+		}
+
 		[Fact]
-		public void FavoritesSurviveRestartAndShowCurrentDeviceData()
+		public void FavoritesSurviveRestartShowCurrentDeviceDataAndOnlyInTheirGroupUntilRemoved()
 		{
 			using (StandInNetwork net = new StandInNetwork(2))
 			{
 				TestProgram p = new TestProgram();
 				try
 				{
+					Assert.True(p.WaitFor(() => FoundHas(p, Device1)));
 					WaitForDevice(p, Device2);
 					CreateGroup(p, "Lab");
+					DeviceBase other = p.Invoke(() => p.Form.DeviceManager.FoundDevices.Cast<DeviceBase>().Single(d => d.DeviceName == "AP-11"));
 					AddByMenu(p, Device2, "Lab");
+					// the search that follows the add does not list the favourite
+					WaitForSearchListing(p, other);
+					Assert.False(FoundHas(p, Device2));
 					CreateGroup(p, "Empty");
 					net[1].Name = "Renamed";
 					p = p.Restart();
 					Assert.True(p.WaitFor(() => HasChild(p, "Lab", "SNX-WA100 - Renamed")));
 					Assert.True(HasChild(p, "Favorites", "Empty"));
+					WaitForSearchListing(p, null);
+					Assert.False(FoundHas(p, "SNX-WA100 - Renamed"));
+
+					p.ClickMenu(() => p.FindNode("Lab").Nodes[0], "Remove from favorites");
+					Assert.True(p.WaitFor(() => FoundHas(p, "SNX-WA100 - Renamed")));
 				}
 				finally
 				{
@@ -233,7 +253,7 @@ namespace SelvoNix.Tests
 				p.Form.DeviceFavoriteManager.DeviceReconnected += (sender, e) => reconnected = sender;
 
 				p.ClickMenu(() => p.FindNode("Lab").Nodes[0], "Reset device");
-				Assert.True(p.WaitFor(() => reconnected != null, 45000));
+				Assert.True(p.WaitFor(() => reconnected != null, 90000));
 				Assert.Same(favorite, reconnected);
 			}
 		}

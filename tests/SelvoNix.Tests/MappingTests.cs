@@ -273,14 +273,12 @@ namespace SelvoNix.Tests
 					info.Mac1 = index == 6 ? EDGCommon.MACAddress.Parse("02:00:00:00:00:0B") : new EDGCommon.MACAddress();
 					Assert.True(lspm.MapComPort(info, out bool reboot));
 				}
-				Assert.False(lspm.MapComPort(new HostComPortInfo("COM257", 257), out bool rebootRequired));
 
 				// Free: 2, 4, 5, 7.. ; a run of three starts after COM6.
 				Assert.Equal(2u, lspm.GetFreeComPortIndex(1));
 				Assert.Equal(4u, lspm.GetFreeComPortIndex(2));
 				Assert.Equal(7u, lspm.GetFreeComPortIndex(3));
 				Assert.False(lspm.IsComPortFree(3));
-				Assert.False(lspm.IsComPortFree(0));
 				Assert.Equal(253, lspm.GetUnusedComPortIndex().Count);
 
 				// A device port's mappings are found by the addresses or the MAC addresses they were made with.

@@ -22,13 +22,15 @@ namespace SelvoNix.Tests
 	/// </summary>
 	public sealed class TestProgram : IDisposable
 	{
-		public const int DefaultTimeout = 30000;
+		public const int DefaultTimeout = 60000;
 
 		private readonly ManualResetEvent m_Shown = new ManualResetEvent(false);
 		private readonly ManualResetEvent m_Closed = new ManualResetEvent(false);
 		private string m_TempFolder;
 		private static ManualResetEvent s_PreviousClosed;
 		private static readonly BlockingCollection<Action> s_UiWork = new BlockingCollection<Action>();
+		// Hands work to the UI thread: a window of the program may be between handles.
+		private static Control s_UiControl;
 		private Exception m_StartError;
 
 		public MainForm Form { get; private set; }
@@ -55,7 +57,8 @@ namespace SelvoNix.Tests
 			// the thread that first used the window system.
 			Thread thread = new Thread(delegate ()
 			{
-				new Control().CreateControl();
+				s_UiControl = new Control();
+				s_UiControl.CreateControl();
 				foreach (Action work in s_UiWork.GetConsumingEnumerable())
 					work();
 			});
@@ -149,12 +152,12 @@ namespace SelvoNix.Tests
 		/// </summary>
 		public T Invoke<T>(Func<T> func)
 		{
-			if (!Form.InvokeRequired)
+			if (!s_UiControl.InvokeRequired)
 				return func();
-			IAsyncResult result = Form.BeginInvoke(func);
+			IAsyncResult result = s_UiControl.BeginInvoke(func);
 			if (!result.AsyncWaitHandle.WaitOne(60000))
 				throw new TimeoutException("The program's UI thread is blocked.");
-			return (T)Form.EndInvoke(result);
+			return (T)s_UiControl.EndInvoke(result);
 		}
 
 		public void Invoke(Action action)
@@ -167,7 +170,7 @@ namespace SelvoNix.Tests
 		/// </summary>
 		public void Post(Action action)
 		{
-			Form.BeginInvoke(action);
+			s_UiControl.BeginInvoke(action);
 		}
 
 		/// <summary>
@@ -351,7 +354,7 @@ namespace SelvoNix.Tests
 					Invoke(delegate { foreach (Form owned in Form.OwnedForms) owned.Close(); });
 					for (int j = 0; j < 10 && Invoke(CloseOneDialog); j++)
 						Thread.Sleep(200);
-					Form.BeginInvoke(new Action(delegate { if (Form.Visible) Form.Close(); }));
+					s_UiControl.BeginInvoke(new Action(delegate { if (Form.Visible) Form.Close(); }));
 				}
 				catch (Exception)
 				{

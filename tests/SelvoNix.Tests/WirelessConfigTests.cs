@@ -184,9 +184,7 @@ namespace SelvoNix.Tests
 			using (StandInNetwork network = new StandInNetwork(2))
 			using (TestProgram program = StartProgram(2))
 			{
-				// the device tracker notices the restart within a few seconds
-				DeviceTracker.Instance.TrackPeriod = 1;
-				DeviceTracker.Instance.MaxFailCount = 1;
+				// default tracking: each AP is noticed gone while it restarts (45 s), then found again
 				string cfg = Path.Combine(Path.GetDirectoryName(program.SettingsFile), network[0].BackupFileName);
 				File.WriteAllText(cfg, network[0].ExportSettings());
 				string ssid = network[0].Bands[0].SSID;
@@ -199,16 +197,28 @@ namespace SelvoNix.Tests
 					DataGridView grid = Grid(form);
 					Tick(form, network[0], (int)ColumnInfo.Name);
 					Tick(form, network[1], (int)ColumnInfo.Name);
+					// the user picks the mode in the row's combo box (what its editing control does), then
+					// types into the cells it unlocks (the grid edits a cell when it becomes current)
 					DataGridViewRow second = grid.Rows[Row(grid, network[1], (int)ColumnInfo.Name)];
 					second.Cells[(int)ColumnInfo.Mode].Value = "ALL(Specify LAN Settings)";
-					second.Cells[(int)ColumnInfo.Mode].Tag = (int)Mode.ExceptLan;
-					second.Cells[(int)ColumnInfo.NewAddress].Value = "127.0.0.31";
-					second.Cells[(int)ColumnInfo.NewSubnetMask].Value = "255.0.0.0";
+					DataGridViewComboBoxEditingControl box = new DataGridViewComboBoxEditingControl();
+					box.Items.AddRange(((DataGridViewComboBoxColumn)grid.Columns[(int)ColumnInfo.Mode]).Items.Cast<object>().ToArray());
+					box.EditingControlRowIndex = second.Index;
+					box.SelectedIndex = (int)Mode.ExceptLan;
+					Member(form, "ModeChanged", box, EventArgs.Empty);
+					foreach (var typed in new[] { Tuple.Create(ColumnInfo.NewAddress, "127.0.0.31"), Tuple.Create(ColumnInfo.NewSubnetMask, "255.0.0.0") })
+					{
+						grid.CurrentCell = second.Cells[(int)typed.Item1];
+						Assert.True(grid.IsCurrentCellInEditMode || grid.BeginEdit(true));
+						grid.EditingControl.Text = typed.Item2;
+						grid.EndEdit();
+					}
+					grid.CurrentCell = null;
 					form.SetProcessStatus(ProcessStatus.RUNNING);
 					Member(form, "GroupRestoreConfiguration", cfg);
 				});
 
-				Assert.Equal("Restore finished.", program.AnswerMessageBox(DialogResult.OK, 90000));
+				Assert.Equal("Restore finished.", program.AnswerMessageBox(DialogResult.OK, 240000));
 				program.Invoke(delegate
 				{
 					DataGridView grid = Grid(form);
@@ -243,7 +253,7 @@ namespace SelvoNix.Tests
 					((Button)Member(form, "btnUpdate")).PerformClick();
 				});
 
-				Assert.True(program.WaitFor(() => Grid(form).Rows.Cast<DataGridViewRow>().All(r => "Finish".Equals(r.Cells[7].Value)), 30000));
+				Assert.True(program.WaitFor(() => Grid(form).Rows.Cast<DataGridViewRow>().All(r => "Finish".Equals(r.Cells[7].Value))));
 				Assert.Equal(network[0].Bands[0].SSID, network[1].Bands[0].SSID);
 				Assert.Equal(network[0].Bands[1].SSID, network[2].Bands[1].SSID);
 				Assert.Equal(IPAddress.Parse("127.0.0.254"), network[1].Ports[0].Gateway);

@@ -104,7 +104,7 @@ namespace SelvoNix.Tests
 		#endregion
 
 		[Fact]
-		public void AirPeekUploadsCaptureFilesUntilStopped()
+		public void AirPeekUploadsCaptureFilesUntilStoppedAndASecondCaptureRunsOnToo()
 		{
 			string folder = TempFolder();
 			using (StandInNetwork network = new StandInNetwork(2))
@@ -115,17 +115,24 @@ namespace SelvoNix.Tests
 				{
 					Find<ComboBox>(form, "comboBox_channel").SelectedIndex = 6;
 					Find<Label>(form, "label_folder").Text = folder;
-					Find<Button>(form, "button_start_stop").PerformClick();
 				});
-				Assert.Equal(0, network[0].CaptureBand);
-				Assert.Equal("Stop", Text(program, Find<Button>(form, "button_start_stop")));
-				Assert.True(program.WaitFor(() => Directory.GetFiles(folder, "*.pcap").Length >= 2));
+				// the second capture, in the same screen and folder, runs past as many files as the first
+				int first = 0;
+				for (int run = 0; run < 2; run++)
+				{
+					program.Invoke(() => Find<Button>(form, "button_start_stop").PerformClick());
+					Assert.Equal(0, network[0].CaptureBand);
+					Assert.Equal("Stop", Text(program, Find<Button>(form, "button_start_stop")));
+					Assert.True(program.WaitFor(() => Directory.GetFiles(folder, "*.pcap").Length >= 2 * first + 2));
+					Assert.Equal(0, network[0].CaptureBand);
 
-				program.Invoke(() => Find<Button>(form, "button_start_stop").PerformClick());
-				Assert.Equal("Start", Text(program, Find<Button>(form, "button_start_stop")));
-				// the last file arrives after the stop reply; then nothing is left half renamed
-				Assert.True(program.WaitFor(() => network[0].CaptureBand == -1));
-				Assert.True(program.WaitFor(() => Directory.GetFiles(folder, "*.pcap0").Length == 0 && Directory.GetFiles(folder).Length >= 3));
+					program.Invoke(() => Find<Button>(form, "button_start_stop").PerformClick());
+					Assert.Equal("Start", Text(program, Find<Button>(form, "button_start_stop")));
+					// the last file arrives after the stop reply; then nothing is left half renamed
+					Assert.True(program.WaitFor(() => network[0].CaptureBand == -1));
+					Assert.True(program.WaitFor(() => Directory.GetFiles(folder, "*.pcap0").Length == 0 && Directory.GetFiles(folder).Length >= 2 * first + 3));
+					first = Directory.GetFiles(folder).Length;
+				}
 				byte[] capture = File.ReadAllBytes(Directory.GetFiles(folder, "*.pcap").OrderBy(f => f).Last());
 				Assert.Equal(0xA1B2C3D4u, BitConverter.ToUInt32(capture, 0));
 				Assert.True(capture.Length > 24 + 16, "The capture holds frames.");
@@ -229,7 +236,10 @@ namespace SelvoNix.Tests
 					Series drawn = Find<Chart>(form, "chart").Series.Single(s => s.Name == bssid);
 					Assert.NotSame(line, drawn);
 					Assert.Equal(points, drawn.Points.Select(p => p.YValues[0]));
+					// the imported session exports again, over the file it came from
+					Assert.True(presenter.JsonSerializeExport(folder));
 				});
+				Assert.Contains("door closed", File.ReadAllText(file));
 			}
 		}
 
