@@ -193,7 +193,7 @@ namespace SelvoNix.Tests
 						Series line = chart.Series.First(s => s.Name == ap.Bands[0].BSSID.ToString());
 						Assert.InRange(line.Points.Count, 2, 8);
 						int expected = network[0].SignalFrom(ap, 0);
-						Assert.All(line.Points, p => Assert.InRange(p.YValues[0], expected - 3, expected + 3));
+						Assert.All(line.Points, p => Assert.Equal(expected, p.YValues[0]));
 					}
 				});
 			}
