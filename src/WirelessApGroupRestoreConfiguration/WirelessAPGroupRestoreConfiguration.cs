@@ -132,6 +132,7 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
 			try
 			{
 				Dictionary<string, AdvCommandInfo> adv_command_map = new Dictionary<string, AdvCommandInfo>();
+				HashSet<string> copied_files = new HashSet<string>();
 				foreach (RestoreInfo restore_item in restore_list)
 				{
 					WirelessAPClientBase device = restore_item.Ap as WirelessAPClientBase;
@@ -173,8 +174,10 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
 					};
 
 					// Overwrites any same-named file already in the FTP home folder, so two items
-					// whose files share a name but differ in folder serve only the last copy.
-					File.Copy(restore_item.CfgName, m_ftp_home_path + "\\" + Path.GetFileName(restore_item.CfgName), true);
+					// whose files share a name but differ in folder serve only the last copy. A file
+					// is copied once, not again while an AP sent before may be downloading it.
+					if (copied_files.Add(restore_item.CfgName))
+						File.Copy(restore_item.CfgName, m_ftp_home_path + "\\" + Path.GetFileName(restore_item.CfgName), true);
 
 					RestoreData rfd = new RestoreData()
 					{
