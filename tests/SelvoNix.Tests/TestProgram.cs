@@ -29,8 +29,6 @@ namespace SelvoNix.Tests
 		private string m_TempFolder;
 		private static ManualResetEvent s_PreviousClosed;
 		private static readonly BlockingCollection<Action> s_UiWork = new BlockingCollection<Action>();
-		// Hands work to the UI thread: a window of the program may be between handles.
-		private static Control s_UiControl;
 		private Exception m_StartError;
 
 		public MainForm Form { get; private set; }
@@ -57,8 +55,7 @@ namespace SelvoNix.Tests
 			// the thread that first used the window system.
 			Thread thread = new Thread(delegate ()
 			{
-				s_UiControl = new Control();
-				s_UiControl.CreateControl();
+				new Control().CreateControl();
 				foreach (Action work in s_UiWork.GetConsumingEnumerable())
 					work();
 			});
@@ -152,12 +149,12 @@ namespace SelvoNix.Tests
 		/// </summary>
 		public T Invoke<T>(Func<T> func)
 		{
-			if (!s_UiControl.InvokeRequired)
+			if (!Form.InvokeRequired)
 				return func();
-			IAsyncResult result = s_UiControl.BeginInvoke(func);
+			IAsyncResult result = BeginOnUiThread(func);
 			if (!result.AsyncWaitHandle.WaitOne(60000))
 				throw new TimeoutException("The program's UI thread is blocked.");
-			return (T)s_UiControl.EndInvoke(result);
+			return (T)Form.EndInvoke(result);
 		}
 
 		public void Invoke(Action action)
@@ -170,7 +167,26 @@ namespace SelvoNix.Tests
 		/// </summary>
 		public void Post(Action action)
 		{
-			s_UiControl.BeginInvoke(action);
+			BeginOnUiThread(action);
+		}
+
+		/// <summary>
+		/// Form.BeginInvoke, tried again for a few seconds while Mono refuses it because the window
+		/// is between two handles.
+		/// </summary>
+		private IAsyncResult BeginOnUiThread(Delegate work)
+		{
+			for (int i = 0; ; i++)
+			{
+				try
+				{
+					return Form.BeginInvoke(work);
+				}
+				catch (InvalidOperationException) when (i < 50 && !Form.IsDisposed)
+				{
+					Thread.Sleep(100);
+				}
+			}
 		}
 
 		/// <summary>
@@ -354,7 +370,7 @@ namespace SelvoNix.Tests
 					Invoke(delegate { foreach (Form owned in Form.OwnedForms) owned.Close(); });
 					for (int j = 0; j < 10 && Invoke(CloseOneDialog); j++)
 						Thread.Sleep(200);
-					s_UiControl.BeginInvoke(new Action(delegate { if (Form.Visible) Form.Close(); }));
+					Form.BeginInvoke(new Action(delegate { if (Form.Visible) Form.Close(); }));
 				}
 				catch (Exception)
 				{
