@@ -166,8 +166,12 @@ namespace SelvoNix.Tests
 			{
 				Assert.True(p.WaitForNode(Device1));
 				p.Invoke(() => p.Form.TreeView.SelectedNode = p.FindNode(Device1));
-				foreach (Keys key in new[] { Keys.Q, Keys.W, Keys.E, Keys.R, Keys.T })
-					p.Post(() => p.Form.DeviceManager.TreeViewKeyUp(p.Form.TreeView, new KeyEventArgs(key | Keys.Control | Keys.Alt), p.Form.TreeView.SelectedNode));
+				// one queued step: Mono does not keep queued steps in order
+				p.Post(delegate
+				{
+					foreach (Keys key in new[] { Keys.Q, Keys.W, Keys.E, Keys.R, Keys.T })
+						p.Form.DeviceManager.TreeViewKeyUp(p.Form.TreeView, new KeyEventArgs(key | Keys.Control | Keys.Alt), p.Form.TreeView.SelectedNode);
+				});
 				Assert.NotNull(p.AnswerMessageBox(DialogResult.OK));
 
 				p.Invoke(delegate
