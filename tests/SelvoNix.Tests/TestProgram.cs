@@ -30,6 +30,7 @@ namespace SelvoNix.Tests
 		private static ManualResetEvent s_PreviousClosed;
 		private static readonly BlockingCollection<Action> s_UiWork = new BlockingCollection<Action>();
 		private Exception m_StartError;
+		private static Exception s_WindowSystemError;
 
 		public MainForm Form { get; private set; }
 		public string SettingsFile { get; private set; }
@@ -55,7 +56,16 @@ namespace SelvoNix.Tests
 			// the thread that first used the window system.
 			Thread thread = new Thread(delegate ()
 			{
-				new Control().CreateControl();
+				try
+				{
+					new Control().CreateControl();
+				}
+				catch (Exception ex)
+				{
+					// e.g. no display: the X server refuses clients while it resets (README: -noreset)
+					s_WindowSystemError = ex;
+					return;
+				}
 				foreach (Action work in s_UiWork.GetConsumingEnumerable())
 					work();
 			});
@@ -91,7 +101,7 @@ namespace SelvoNix.Tests
 				s_PreviousClosed = m_Closed;
 				s_UiWork.Add(Run);
 				if (!m_Shown.WaitOne(60000))
-					throw new TimeoutException("The main window did not show.");
+					throw new TimeoutException("The main window did not show.", s_WindowSystemError);
 				if (m_StartError != null)
 					throw new Exception("The program's start failed.", m_StartError);
 				if (!WaitFor(() => Form.Initiated, 60000))
