@@ -47,8 +47,8 @@ namespace SelvoNix.Tests
 		{
 			if (Type.GetType("Mono.Runtime") != null)
 				mono_runtime_set_main_args(1, new string[] { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SelvoNix.exe") });
-			// The programs run one after the other in this one process, so pool threads that an
-			// earlier program left waiting (a detection round waits up to two periods for its sends)
+			// A test that restarts the program runs two programs in its process, so pool threads that
+			// the earlier program left waiting (a detection round waits up to two periods for its sends)
 			// add to this program's; the pool starts enough threads at once that it is not starved.
 			ThreadPool.SetMinThreads(64, 64);
 			// One UI thread runs the programs one after the other, as the process's only UI

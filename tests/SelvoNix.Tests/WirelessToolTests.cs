@@ -65,10 +65,11 @@ namespace SelvoNix.Tests
 
 		/// <summary>
 		/// Types a BSSID and picks a channel in the monitor's edit box, then presses Add (queued: it may
-		/// show a message box).
+		/// show a message box) once the box is enabled (a scan disables it until it ends).
 		/// </summary>
 		private static void AddAp(TestProgram program, Form form, string bssid, object channel)
 		{
+			Assert.True(program.WaitFor(() => Find<Button>(form, "button_add").Enabled));
 			program.Post(() =>
 			{
 				Find<TextBox>(form, "textBox_bssid").Text = bssid;
