@@ -69,7 +69,7 @@ namespace SelvoNix.Tests
 		/// </summary>
 		private static void AddAp(TestProgram program, Form form, string bssid, object channel)
 		{
-			Assert.True(program.WaitFor(() => Find<Button>(form, "button_add").Enabled));
+			Assert.True(program.WaitFor(() => Find<GroupBox>(form, "groupBox_Edit").Enabled));
 			program.Post(() =>
 			{
 				Find<TextBox>(form, "textBox_bssid").Text = bssid;
