@@ -1322,9 +1322,14 @@ namespace SelvoNix
 			hostComPorts.Clear();
 			PasreNodesList(hostComPorts, mappings.ChildNodes);
 
-			EDGPortImportForm portImportForm = new EDGPortImportForm(m_AutomaticAnswerInstallation);
-			portImportForm.SetFormData(hostComPorts);
-			portImportForm.ShowDialog();
+			// Windows are made and shown on the UI thread only (Mono draws from one thread); this
+			// thread waits for the dialog.
+			m_MainForm.Invoke(new MethodInvoker(delegate
+			{
+				EDGPortImportForm portImportForm = new EDGPortImportForm(m_AutomaticAnswerInstallation);
+				portImportForm.SetFormData(hostComPorts);
+				portImportForm.ShowDialog();
+			}));
 
 			m_ProgressForm.UpdateProgressBar(0);
 			// The bar has Count + 2 steps: 1 before the loop, 1 + n for port n, and Count + 2 at
@@ -1576,13 +1581,13 @@ namespace SelvoNix
 					}
 					catch(FormatException ex)
 					{				
-						MessageBox.Show(m_Message11.Replace("%NodeName%",node.NodeName));
+						m_MainForm.Invoke(new MethodInvoker(delegate { MessageBox.Show(m_Message11.Replace("%NodeName%",node.NodeName)); }));
 						AdvLog.LogException(ex,this.ToString());
 						continue;
 					}
 					catch(ArgumentNullException ex)
 					{				
-						MessageBox.Show(m_Message11.Replace("%NodeName%",node.NodeName));
+						m_MainForm.Invoke(new MethodInvoker(delegate { MessageBox.Show(m_Message11.Replace("%NodeName%",node.NodeName)); }));
 						AdvLog.LogException(ex,this.ToString());
 						continue;
 					}
@@ -1715,14 +1720,18 @@ namespace SelvoNix
 		
 			ArrayList portList = new ArrayList();
 			portList.Clear();
-			EDGPortExportForm portExportForm = new EDGPortExportForm(m_AutomaticAnswerInstallation);
-			portExportForm.SetFormData(portList);
-			portExportForm.ShowDialog();
+			// The dialog and the message boxes are shown on the UI thread, as in ThreadImportMapping.
+			m_MainForm.Invoke(new MethodInvoker(delegate
+			{
+				EDGPortExportForm portExportForm = new EDGPortExportForm(m_AutomaticAnswerInstallation);
+				portExportForm.SetFormData(portList);
+				portExportForm.ShowDialog();
+			}));
 
 			// An empty selection writes no file.
 			if(portList.Count <= 0)
 			{
-				MessageBox.Show(m_Message33);
+				m_MainForm.Invoke(new MethodInvoker(delegate { MessageBox.Show(m_Message33); }));
 				return;	
 			}
 
@@ -1768,11 +1777,11 @@ namespace SelvoNix
 
 			if(mappings.SaveToXMLFile(m_MappingFileName))
 			{
-				MessageBox.Show(m_Message16);
+				m_MainForm.Invoke(new MethodInvoker(delegate { MessageBox.Show(m_Message16); }));
 			}
 			else
 			{
-				MessageBox.Show(m_Message17);
+				m_MainForm.Invoke(new MethodInvoker(delegate { MessageBox.Show(m_Message17); }));
 			}
   	
 		}
