@@ -28,7 +28,7 @@ namespace SelvoNix
 		List<IPAddress>	hostIPs;
 		List<ushort>	msgVers;
 		List<SeekerInfo> seekInfos;
-		object seekLock;
+		object seekLock = new object();
 		bool firstDeviceFound;
 		System.Threading.Timer stateTimer;
 
@@ -109,9 +109,13 @@ namespace SelvoNix
 		{
 			if( seekInfos != null)
 			{
-				foreach (SeekerInfo info in seekInfos)
+				// The per-adapter threads may still be adding records, under the same lock.
+				lock(seekLock)
 				{
-					SocketDispatcher.Instance.DelSocket(info.Sock);				
+					foreach (SeekerInfo info in seekInfos)
+					{
+						SocketDispatcher.Instance.DelSocket(info.Sock);				
+					}
 				}
 			}
 		}
@@ -130,7 +134,6 @@ namespace SelvoNix
 		void SeekerThread()
 		{
 			seekInfos = new List<SeekerInfo>();
-			seekLock = new object();
 			firstDeviceFound = false;
 			// One-shot timeout, one second per message version plus one; with three versions it
 			// fires after 4000 ms and disposes every socket, ending any query still waiting.
