@@ -1581,13 +1581,13 @@ namespace SelvoNix
 					}
 					catch(FormatException ex)
 					{				
-						m_MainForm.Invoke(new MethodInvoker(delegate { MessageBox.Show(m_Message11.Replace("%NodeName%",node.NodeName)); }));
+						ShowMessageOnUiThread(m_Message11.Replace("%NodeName%",node.NodeName));
 						AdvLog.LogException(ex,this.ToString());
 						continue;
 					}
 					catch(ArgumentNullException ex)
 					{				
-						m_MainForm.Invoke(new MethodInvoker(delegate { MessageBox.Show(m_Message11.Replace("%NodeName%",node.NodeName)); }));
+						ShowMessageOnUiThread(m_Message11.Replace("%NodeName%",node.NodeName));
 						AdvLog.LogException(ex,this.ToString());
 						continue;
 					}
@@ -1711,6 +1711,15 @@ namespace SelvoNix
 			}
 		}
 
+		/// <summary>
+		/// MessageBox.Show for the mapping workers: the box is shown on the UI thread, and the
+		/// worker waits until it is closed.
+		/// </summary>
+		private void ShowMessageOnUiThread(string text)
+		{
+			m_MainForm.Invoke(new MethodInvoker(delegate { MessageBox.Show(text); }));
+		}
+
 		private void ThreadExportMapping()
 		{
 			AdvXmlDataNode mappings = new AdvXmlDataNode();
@@ -1731,7 +1740,7 @@ namespace SelvoNix
 			// An empty selection writes no file.
 			if(portList.Count <= 0)
 			{
-				m_MainForm.Invoke(new MethodInvoker(delegate { MessageBox.Show(m_Message33); }));
+				ShowMessageOnUiThread(m_Message33);
 				return;	
 			}
 
@@ -1777,11 +1786,11 @@ namespace SelvoNix
 
 			if(mappings.SaveToXMLFile(m_MappingFileName))
 			{
-				m_MainForm.Invoke(new MethodInvoker(delegate { MessageBox.Show(m_Message16); }));
+				ShowMessageOnUiThread(m_Message16);
 			}
 			else
 			{
-				m_MainForm.Invoke(new MethodInvoker(delegate { MessageBox.Show(m_Message17); }));
+				ShowMessageOnUiThread(m_Message17);
 			}
   	
 		}
