@@ -119,6 +119,9 @@ namespace EDGCommon
 				return;
 			lock (m_Lock)
 			{
+				// already registered to this owner: nothing changes (a pending receive stays pending)
+				if (m_Running && m_SocketToDevice[socket] == owner)
+					return;
 				if (!m_SocketList.Contains(socket))
 					m_SocketList.Add(socket);
 				m_SocketToDevice[socket] = owner;

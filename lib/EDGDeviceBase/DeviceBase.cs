@@ -694,6 +694,8 @@ namespace EDGDeviceBase
 			packet.GenRandomMessageID();
 			packet.ExtraData = payload;
 
+			// a search clears the dispatcher's sockets (DeviceDetector.ReInitDeviceDetector): register again
+			SocketDispatcher.Instance.AddSocket(socket, this);
 			AdvCommandInfo info = new AdvCommandInfo(commandCode, packet.MessageId);
 			lock (m_PendingCommands)
 			{

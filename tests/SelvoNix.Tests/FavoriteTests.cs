@@ -240,6 +240,33 @@ namespace SelvoNix.Tests
 		}
 
 		[Fact]
+		public void DevicesHeldBeforeASearchAgainStillHearTheirReplies()
+		{
+			using (StandInNetwork net = new StandInNetwork(2))
+			using (TestProgram p = new TestProgram())
+			{
+				Assert.True(p.WaitFor(() => FoundHas(p, Device1)));
+				WaitForDevice(p, Device2);
+				CreateGroup(p, "Lab");
+				DeviceBase other = p.Invoke(() => p.Form.DeviceManager.GetDeviceByNode(p.FindNode(Device1)));
+				AddByMenu(p, Device2, "Lab");
+				WaitForSearchListing(p, other);
+				Thread.Sleep(1500);
+				DeviceBase listed = p.Invoke(() => p.Form.DeviceManager.GetDeviceByNode(p.FindNode(Device1)));
+				DeviceTracker.Instance.TrackPeriod = 1;
+				DeviceTracker.Instance.MaxFailCount = 2;
+
+				p.Invoke(() => p.Form.MainMenu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Management")
+					.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Search Again").PerformClick());
+				p.ClickMenu(() => p.FindNode("Lab").Nodes[0], "Refresh data");
+				Assert.True(p.WaitFor(() => p.Form.StatusText.Contains("Data refreshed")));
+				// several tracker checks
+				Thread.Sleep(6000);
+				Assert.Contains(listed, p.Invoke(() => p.Form.DeviceManager.FoundDevices.Cast<DeviceBase>().ToArray()));
+			}
+		}
+
+		[Fact]
 		public void ResetFavoriteRaisesDeviceReconnectedWhenItAnswersAgain()
 		{
 			using (StandInNetwork net = new StandInNetwork(1))
