@@ -406,6 +406,10 @@ namespace SelvoNix
                     e.Cancel = true;
                 }
             }
+            if (!e.Cancel && deviceManager != null)
+            {
+                deviceManager.DeviceDetached -= HandleDeviceManagerDeviceDetached;
+            }
         }
 
         private void CheckChildNode(TreeNode node)

@@ -301,6 +301,10 @@ namespace SelvoNix
 
             // Layout is suspended so removing many controls causes a single relayout.
             flowLayoutPanel_MonitorList.SuspendLayout();
+            foreach (Control ctrl in flowLayoutPanel_MonitorList.Controls.Cast<Control>().ToList())
+            {
+                ctrl.Dispose();
+            }
             flowLayoutPanel_MonitorList.Controls.Clear();
             flowLayoutPanel_MonitorList.ResumeLayout();
 
@@ -442,6 +446,11 @@ namespace SelvoNix
             // updated for that BSSID.
             flowLayoutPanel_MonitorList.Controls.Remove(target_ctrl);
             flowLayoutPanel_MonitorList.ResumeLayout();
+            if (target_ctrl != null)
+            {
+                // Disposed once its own remove click has returned.
+                BeginInvoke(new Action(target_ctrl.Dispose));
+            }
 
             Series series = null;
             // The search keeps going after a match, so the last series with that name is the one
@@ -1895,6 +1904,10 @@ namespace SelvoNix
         {
             // This also covers closing from the title bar, which does not pass through FormClose.
             m_presenter.Release();
+            if (deviceManager != null)
+            {
+                deviceManager.DeviceDetached -= HandleDeviceManagerDeviceDetached;
+            }
         }
 
         void dataGridView_keep_list_CellEndEdit(object sender, DataGridViewCellEventArgs e)

@@ -89,57 +89,62 @@ namespace SelvoNix
 
 		private void OnRssiQueryTimerElapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
-			// The RSSI poll does nothing until the one-second timer has ticked more than six
-			// times, so the first query runs about seven seconds after the timers start; both
-			// start paths reset m_query_delay to 0 for this reason.
-			if (m_query_delay <= 6)
+			// A slow poll may still run when the timer fires again; polls take turns, so each
+			// index is read once and in order.
+			lock (m_timer_rssi_query)
 			{
-				return;
-			}
-			// Indices run from 1 up to RSSI_MAX_INDEX - 1; at 599 or above the session ends. At
-			// the 3000 ms default interval with a step of 2, that is about 300 polls, roughly
-			// fifteen minutes, matching DEFAULT_SCAN_PERIOD of 900 seconds.
-			if (m_current_rssi_idx > RSSI_MAX_INDEX - 1)
-			{
-				StopMonitor();
-				return;
-			}
-			try
-			{
-				IDictionary<string, byte> unknown_channels = new Dictionary<string, byte>();
-				var item_list = m_signal_monitor.GetWLanSignal(m_current_rssi_idx, (ushort)(m_current_rssi_idx + 1));
-				foreach (SignalMonitor.ApRSSIInfo item in item_list)
+				// The RSSI poll does nothing until the one-second timer has ticked more than six
+				// times, so the first query runs about seven seconds after the timers start; both
+				// start paths reset m_query_delay to 0 for this reason.
+				if (m_query_delay <= 6)
 				{
-					string bssid_str = item.BSSID.ToString();
-					if (m_monitor_map.ContainsKey(bssid_str))
+					return;
+				}
+				// Indices run from 1 up to RSSI_MAX_INDEX - 1; at 599 or above the session ends. At
+				// the 3000 ms default interval with a step of 2, that is about 300 polls, roughly
+				// fifteen minutes, matching DEFAULT_SCAN_PERIOD of 900 seconds.
+				if (m_current_rssi_idx > RSSI_MAX_INDEX - 1)
+				{
+					StopMonitor();
+					return;
+				}
+				try
+				{
+					IDictionary<string, byte> unknown_channels = new Dictionary<string, byte>();
+					var item_list = m_signal_monitor.GetWLanSignal(m_current_rssi_idx, (ushort)(m_current_rssi_idx + 1));
+					foreach (SignalMonitor.ApRSSIInfo item in item_list)
 					{
-						m_monitor_map[bssid_str].RSSIs = item.RSSIs;
-						// A monitored AP added with channel "0" has no known channel; the channel
-						// the device reports for it is passed back to the view here.
-						if (m_monitor_map[bssid_str].Channel.Equals("0"))
+						string bssid_str = item.BSSID.ToString();
+						if (m_monitor_map.ContainsKey(bssid_str))
 						{
-							unknown_channels[bssid_str] = item.Channel;
+							m_monitor_map[bssid_str].RSSIs = item.RSSIs;
+							// A monitored AP added with channel "0" has no known channel; the channel
+							// the device reports for it is passed back to the view here.
+							if (m_monitor_map[bssid_str].Channel.Equals("0"))
+							{
+								unknown_channels[bssid_str] = item.Channel;
+							}
 						}
 					}
+					foreach (KeyValuePair<string, byte> kv in unknown_channels)
+					{
+						m_form_handle.UpdateUnknowChannel(kv.Key, kv.Value);
+					}
+					int idx = 0;
+					// The chart series index follows the enumeration order of m_monitor_map, so it
+					// must match the order used by DrawChart and by the color assignment.
+					foreach (var pair in m_monitor_map)
+					{
+						m_form_handle.AddChartPoint(idx++, m_start_time.ToString("yyyyMMdd'-'HH:mm:ss"), m_current_rssi_idx, pair.Value);
+					}
+					// Each poll requests the pair (idx, idx + 1) and then skips both, so the index
+					// stays odd: 1, 3, 5 and so on.
+					m_current_rssi_idx += 2;
 				}
-				foreach (KeyValuePair<string, byte> kv in unknown_channels)
+				catch (Exception ex)
 				{
-					m_form_handle.UpdateUnknowChannel(kv.Key, kv.Value);
+					m_form_handle.ShowMessage(ex.Message, true);
 				}
-				int idx = 0;
-				// The chart series index follows the enumeration order of m_monitor_map, so it
-				// must match the order used by DrawChart and by the color assignment.
-				foreach (var pair in m_monitor_map)
-				{
-					m_form_handle.AddChartPoint(idx++, m_start_time.ToString("yyyyMMdd'-'HH:mm:ss"), m_current_rssi_idx, pair.Value);
-				}
-				// Each poll requests the pair (idx, idx + 1) and then skips both, so the index
-				// stays odd: 1, 3, 5 and so on.
-				m_current_rssi_idx += 2;
-			}
-			catch (Exception ex)
-			{
-				m_form_handle.ShowMessage(ex.Message, true);
 			}
 		}
 
@@ -219,7 +224,22 @@ namespace SelvoNix
 						m_scan_thread.Abort();
 					}
 				}
-				m_scan_thread = new Thread(() => m_signal_monitor.ScanWLanApSignal((SignalMonitor.WLanBand)band));
+				m_scan_thread = new Thread(() =>
+				{
+					// A scan that fails reports no file, so the screen leaves SCANNING here.
+					try
+					{
+						if (m_signal_monitor.ScanWLanApSignal((SignalMonitor.WLanBand)band))
+						{
+							return;
+						}
+					}
+					catch (Exception ex)
+					{
+						m_form_handle.ShowMessage(ex.Message, true);
+					}
+					m_form_handle.SetUIStatus(0 < m_monitor_map.Count ? SignalMonitorViewDataModel.SignalMonitorStatus.READY : SignalMonitorViewDataModel.SignalMonitorStatus.WAITING);
+				});
 				m_scan_thread.Name = "ScanWLanApSignalThread";
 				m_scan_thread.Start();
 				m_form_handle.ShowMessage(m_Message2, false);
@@ -447,9 +467,11 @@ namespace SelvoNix
 			try
 			{
 				ClearMonitorList();
-				StreamReader sr = new StreamReader(file_path);
-				SignalMonitorViewDataModel.ExportData export_data = Newtonsoft.Json.JsonConvert.DeserializeObject<SignalMonitorViewDataModel.ExportData>(sr.ReadToEnd());
-				sr.Close();
+				SignalMonitorViewDataModel.ExportData export_data;
+				using (StreamReader sr = new StreamReader(file_path))
+				{
+					export_data = Newtonsoft.Json.JsonConvert.DeserializeObject<SignalMonitorViewDataModel.ExportData>(sr.ReadToEnd());
+				}
 				var idx = 0;
 				foreach (var item in export_data.MonitorList)
 				{
@@ -526,12 +548,11 @@ namespace SelvoNix
 				ClearMonitorList();
 				StreamReader sr = new StreamReader(file_path);
 				string start_time = sr.ReadLine();
-				// Reads the .mtp layout written by SaveMonitorToTempFile, two lines at a time. The
-				// second line of each pair is discarded, and the fields are BSSID|channel|R,G,B.
+				// Reads the .mtp layout written by SaveMonitorToTempFile, one line per AP, and the
+				// fields are BSSID|channel|R,G,B.
 				while (!sr.EndOfStream)
 				{
 					string line = sr.ReadLine();
-					string unused = sr.ReadLine();
 					var strlist = line.Split('|');
 					var list = strlist[2].Split(',');
 					var monitor_item = new SignalMonitorViewDataModel.MonitorItem { BSSID = strlist[0], Channel = strlist[1], DisplayColor = Color.FromArgb(int.Parse(list[0]), int.Parse(list[1]), int.Parse(list[2])), IsDisplay = true };

@@ -201,26 +201,30 @@ namespace SelvoNix {
                 Password = Encoding.ASCII.GetBytes(AdvString.Base64String(ftp_password)),
             };
 
-            // Send command
-            AdvCommandInfo adv_cmd_info = m_ap.AsyncScanWLanSignalApMSG(ftp_info);
+            // Only a file uploaded for this scan is reported.
+            m_upload_file = string.Empty;
+
+            try {
+                // Send command
+                AdvCommandInfo adv_cmd_info = m_ap.AsyncScanWLanSignalApMSG(ftp_info);
             
-            if (adv_cmd_info == null) {
-                // A null command means nothing was sent. Waiting on it would block or fail, so the
-                // method aborts instead.
-                throw new Exception();
+                if (adv_cmd_info == null) {
+                    // A null command means nothing was sent. Waiting on it would block or fail, so the
+                    // method aborts instead.
+                    throw new Exception();
+                }
+
+                m_ap.WaitForReply(adv_cmd_info, (UInt16)EDGCommon.AdvWirelessProtocol.SCANWLANSIGNALAP);
+
+                if (!string.IsNullOrEmpty(m_upload_file))
+                {
+                    EvtScanWLanApFinished?.Invoke(m_upload_file);
+                }
             }
-
-            m_ap.WaitForReply(adv_cmd_info, (UInt16)EDGCommon.AdvWirelessProtocol.SCANWLANSIGNALAP);
-
-            // m_upload_file is never cleared, so a later scan can re-report the previous file if
-            // no new upload happens.
-            if (!string.IsNullOrEmpty(m_upload_file))
-            {
-                EvtScanWLanApFinished?.Invoke(m_upload_file);
+            finally {
+                // Stop FTP Server, also when the scan failed
+                m_trival_ftp.Stop();
             }
-
-            // Stop FTP Server
-            m_trival_ftp.Stop();
 
             // The return value comes from the device reply, not from whether a file was uploaded.
             return m_ap.ScanSignalReply;

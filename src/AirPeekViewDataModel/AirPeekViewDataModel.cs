@@ -40,6 +40,8 @@ namespace SelvoNix.AirPeekViewDataModel
 
             //Get fieldinfo for this type.
             System.Reflection.FieldInfo fi = type.GetField(value.ToString());
+            if (fi == null)
+                return null;
 
             //Get the stringvalue attributes.  
             StringValueAttribute[] attrs = fi.GetCustomAttributes(typeof(StringValueAttribute), false) as StringValueAttribute[];

@@ -78,6 +78,11 @@ namespace SelvoNix.Tests
 			});
 		}
 
+		private static ApSignalStrengthMonitorPresenter Presenter(ApSignalStrengthMonitorForm form)
+		{
+			return (ApSignalStrengthMonitorPresenter)typeof(ApSignalStrengthMonitorForm).GetField("m_presenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+		}
+
 		private static int MonitorListCount(TestProgram program, Form form)
 		{
 			return program.Invoke(() => Find<FlowLayoutPanel>(form, "flowLayoutPanel_MonitorList").Controls.Count);
@@ -217,8 +222,7 @@ namespace SelvoNix.Tests
 				program.Invoke(() => Find<Button>(form, "button_start_stop").PerformClick());
 
 				// what Ctrl+click on a point and typing in the keep list do, then the Export button's call
-				ApSignalStrengthMonitorPresenter presenter = (ApSignalStrengthMonitorPresenter)typeof(ApSignalStrengthMonitorForm)
-					.GetField("m_presenter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+				ApSignalStrengthMonitorPresenter presenter = Presenter(form);
 				Series line = null;
 				double[] points = program.Invoke(() =>
 				{
@@ -262,6 +266,73 @@ namespace SelvoNix.Tests
 				Assert.Equal("More than 3 channels be selected", program.AnswerMessageBox(DialogResult.OK));
 				Assert.False(network[0].IsMonitoring);
 				Assert.Equal(10, MonitorListCount(program, form));
+
+				// the list saved to the temp file loads back whole
+				ApSignalStrengthMonitorPresenter presenter = Presenter(form);
+				string file = Path.GetFullPath(DateTime.MinValue.ToString("HHmmss") + ".mtp");
+				Assert.True(program.Invoke(() => presenter.SaveMonitorToTempFile()));
+				Assert.True(program.Invoke(() => presenter.LoadMonitorTempFile(file)));
+				File.Delete(file);
+				Assert.Equal(10, MonitorListCount(program, form));
+			}
+		}
+
+		[Fact]
+		public void SignalMonitorScanThatFailsShowsNoOldResultAndFreesItsFtpServer()
+		{
+			using (StandInNetwork network = new StandInNetwork(2))
+			using (TestProgram program = Start(network))
+			{
+				ApSignalStrengthMonitorForm form = OpenMonitor(program, Found(program, network[0]));
+				Assert.True(program.WaitFor(() => MessageLogged(program, form, "Device is ready.")));
+				Scan(program, form, network[1]);
+				ListBox messages = Find<ListBox>(form, "listBox_message");
+				Func<int> finished = () => program.Invoke(() => messages.Items.Cast<object>().Count(i => i.ToString().Contains("Scan Finished.")));
+				Assert.Equal(1, finished());
+
+				// the device cannot store this scan's file (a folder holds its name): it replies that the scan failed
+				string file = Path.Combine(Directory.GetCurrentDirectory(), "RSSI", network[0].MAC.ToString().Replace(":", ""), SignalMonitor.WLanScanFile);
+				File.Delete(file);
+				Directory.CreateDirectory(file);
+				Button scan = Find<Button>(form, "button_scan");
+				try
+				{
+					program.Invoke(() => scan.PerformClick());
+					Assert.True(program.WaitFor(() => scan.Enabled));
+				}
+				finally
+				{
+					Directory.Delete(file);
+				}
+				Assert.Equal(1, finished());
+				Assert.Equal(0, program.Invoke(() => Find<DataGridView>(form, "dataGridView_ap_list").Rows.Count));
+
+				// the device does not answer: the scan ends with the error and its FTP server stops
+				network[0].Stop();
+				program.Invoke(() => scan.PerformClick());
+				Assert.True(program.WaitFor(() => scan.Enabled));
+				Assert.True(MessageLogged(program, form, "no reply"));
+				object monitor = typeof(ApSignalStrengthMonitorPresenter).GetField("m_signal_monitor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Presenter(form));
+				TrivialFTP.FtpServer server = (TrivialFTP.FtpServer)typeof(SignalMonitor).GetField("m_trival_ftp", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(monitor);
+				Assert.False(server.IsRunning());
+			}
+		}
+
+		[Fact]
+		public void ClosedToolWindowsIgnoreADeviceLostLater()
+		{
+			using (StandInNetwork network = new StandInNetwork(2))
+			using (TestProgram program = Start(network))
+			{
+				DeviceBase device = Found(program, network[0]);
+				Form[] forms = { OpenMonitor(program, device), OpenAirPeek(program, device) };
+				foreach (Form form in forms)
+					program.Invoke(() => Find<Button>(form, "button_exit").PerformClick());
+				Assert.True(program.WaitFor(() => forms.All(f => f.IsDisposed)));
+
+				network[1].Stop();
+				Assert.True(program.WaitFor(() => program.Form.DeviceManager.FoundDevices.Count == 1, 120000));
+				Assert.True(program.WaitForNode("Wireless AP Client (1)"));
 			}
 		}
 
