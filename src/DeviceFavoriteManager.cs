@@ -1234,9 +1234,9 @@ namespace SelvoNix
 			// time.
 			m_TargetNode = targetNode;
 			m_MovingDevice = device;
-			Thread moveingDevice = new Thread(new ThreadStart(this.ThreadMovingDevice));
-			moveingDevice.Name = "ThreadMovingDevice";
-			moveingDevice.Start();
+			// The main window calls this on the UI thread. The add touches the tree, may show a
+			// dialog and uses the drop target, so it runs there too, queued after the drop returns.
+			m_MainForm.BeginInvoke(new ThreadStart(this.ThreadMovingDevice));
 		}
 
 		/// <summary>
@@ -1289,8 +1289,8 @@ namespace SelvoNix
 		}
 
 		/// <summary>
-		/// Runs on its own thread. It turns a drop on a node inside a group into that group's node,
-		/// then asks the device to add itself to favourites.
+		/// Runs on the UI thread, queued by a drop. It turns a drop on a node inside a group into
+		/// that group's node, then asks the device to add itself to favourites.
 		/// </summary>
 		private void ThreadMovingDevice()
 		{

@@ -169,6 +169,34 @@ namespace SelvoNix.Tests
 		}
 
 		[Fact]
+		public void DragFoundDeviceOntoAFavoriteAddsItToThatGroupOnTheUiThread()
+		{
+			using (StandInNetwork net = new StandInNetwork(2))
+			using (TestProgram p = new TestProgram())
+			{
+				Assert.True(p.WaitFor(() => FoundHas(p, Device1)));
+				WaitForDevice(p, Device2);
+				CreateGroup(p, "Lab");
+				DeviceBase other = p.Invoke(() => p.Form.DeviceManager.GetDeviceByNode(p.FindNode(Device1)));
+				AddByMenu(p, Device2, "Lab");
+				CreateGroup(p, "Office");
+				WaitForSearchListing(p, other);
+				// past the 3 s limit, so the search after the next add is not refused
+				Thread.Sleep(1500);
+				bool? onUiThread = null;
+				p.Invoke(delegate
+				{
+					TreeNode device = p.FindNode(Device1);
+					p.Form.DeviceManager.GetDeviceByNode(device).AddToFavorite += delegate { onUiThread = !p.Form.InvokeRequired; };
+					p.Form.DeviceManager.DragNDropNode(device, p.FindNode("Lab").Nodes[0]);
+				});
+				Assert.True(p.WaitFor(() => HasChild(p, "Lab", Device1)));
+				Assert.True(onUiThread);
+				Assert.Empty(Children(p, "Office"));
+			}
+		}
+
+		[Fact]
 		public void MoveBetweenGroupsAndRemoveLetsDiscoveryFindItAgain()
 		{
 			using (StandInNetwork net = new StandInNetwork(1))
