@@ -970,6 +970,8 @@ namespace SelvoNix
 									(int)AdvNetUtil.IPAddressToAddress(ipInputForm.StartIP));
 				m_EndAddress = (uint)IPAddress.NetworkToHostOrder(
 									(int)AdvNetUtil.IPAddressToAddress(ipInputForm.EndIP));
+				// A new search is not stopped by the stop of an earlier one.
+				m_StopRangeSearch = false;
 				Thread tNetRange = new Thread(new ThreadStart(ThreadRangeSearch)){Name = "RangeSearchThread"};
 				tNetRange.Start();
 			}

@@ -112,6 +112,40 @@ namespace SelvoNix.Tests
 		}
 
 		[Fact]
+		public void RangeSearchAfterAStoppedOneProbesItsAddresses()
+		{
+			using (StandInNetwork network = new StandInNetwork(2))
+			{
+				network[1].InBroadcastDomain = false;
+				using (TestProgram p = new TestProgram())
+				{
+					Assert.True(p.WaitForNode("Wireless AP Client (1)"));
+					p.ClickMenu("Favorites", "Create Group");
+					Assert.True(p.AnswerDialog<StringInputForm>(f => f.InputString = "Lab", DialogResult.OK));
+					foreach (string[] range in new[] { new[] { "127.0.0.50", "127.0.0.60" }, new[] { "127.0.0.12", "127.0.0.12" } })
+					{
+						ClickManagement(p, "Search IP Range");
+						IPRangeInputForm dialog = p.WaitForForm<IPRangeInputForm>();
+						p.Invoke(delegate
+						{
+							dialog.Controls["tbStartIP"].Text = range[0];
+							dialog.Controls["tbEndIP"].Text = range[1];
+							((Button)dialog.Controls["btOK"]).PerformClick();
+						});
+						Assert.True(p.WaitFor(() => p.Form.StatusText.Contains("Checking IP " + range[0])));
+						if (range[0] == "127.0.0.50")
+						{
+							p.Invoke(() => p.Form.DeviceManager.StopRangeSearch());
+							// the search sees the stop before its next address
+							Assert.False(p.WaitFor(() => p.Form.StatusText.Contains("Checking IP 127.0.0.51"), 6000));
+						}
+					}
+					Assert.True(p.WaitFor(() => p.FindNode("Lab").Nodes.Cast<TreeNode>().Any(n => n.Text == "SNX-WA100 - AP-12")));
+				}
+			}
+		}
+
+		[Fact]
 		public void ReplyWithWrongMagicOrUnsupportedTypeIsIgnored()
 		{
 			using (StandInNetwork network = new StandInNetwork(3))
