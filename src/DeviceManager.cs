@@ -1264,9 +1264,9 @@ namespace SelvoNix
 		//Import
 		private void HandleMenuImportDevice(object sender, EventArgs e)
 		{
-			// The target is under the current directory, not the startup path. The copied plugin
-			// is only loaded at the next start, hence the restart message.
-			string filePath = Directory.GetCurrentDirectory() + @"\DeviceNew";
+			// The target is the plugin folder beside the program, the one searched at start. The
+			// copied plugin is only loaded at the next start, hence the restart message.
+			string filePath = Application.StartupPath + @"\DeviceNew";
 			OpenFileDialog openFile = new OpenFileDialog();
             openFile.Filter = "All files (*.*)|*.*";
 			openFile.Filter += "|Device File (*.dll)|*.dll";

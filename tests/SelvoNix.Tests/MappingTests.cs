@@ -221,6 +221,8 @@ namespace SelvoNix.Tests
 		public void ImportDeviceCopiesThePluginIntoDeviceNewAndAsksForARestart()
 		{
 			string currentDirectory = Directory.GetCurrentDirectory();
+			// DeviceNew beside the program is the folder searched for plugins at the start.
+			string imported = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceNew", "SNXImported.dll");
 			using (TestProgram program = Start())
 			{
 				string folder = Path.GetDirectoryName(program.SettingsFile);
@@ -233,11 +235,12 @@ namespace SelvoNix.Tests
 					ClickMainMenu(program, "Import Device");
 					program.AnswerFileDialog(plugin);
 					Assert.Equal("Please restart the Utility to make effect.", program.AnswerMessageBox(DialogResult.OK));
-					Assert.True(File.Exists(Path.Combine(folder, "DeviceNew", "SNXImported.dll")));
+					Assert.True(File.Exists(imported));
 				}
 				finally
 				{
 					Directory.SetCurrentDirectory(currentDirectory);
+					File.Delete(imported);
 				}
 			}
 		}
