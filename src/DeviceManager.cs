@@ -1279,12 +1279,13 @@ namespace SelvoNix
 			try
 			{
 				// CopyTo does not overwrite. An existing file with the same name throws
-				// IOException, a SystemException, so the method returns without any message.
+				// IOException, a SystemException, whose message is shown.
 				sourceFileInfo.CopyTo(filePath + @"\" + sourceFileInfo.Name);
 				MessageBox.Show(m_Message31);
 			}
-			catch(SystemException)
+			catch(SystemException ex)
 			{
+				MessageBox.Show(ex.Message);
 				return;
 			}	
 		}
