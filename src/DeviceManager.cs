@@ -2207,7 +2207,8 @@ namespace SelvoNix
 		protected virtual void HandleDeviceInitialComplete(object sender,ResultEventArgs e)
 		{
 			DeviceBase device = sender as DeviceBase;
-			lock(m_FindingDevices)
+			// The same lock as HandleDeviceFound, which adds the entries.
+			lock(this)
 			{
 				foreach(ConfigDataBase tempConfigData in (ArrayList)m_FindingDevices.Clone())
 				{
