@@ -2663,6 +2663,9 @@ namespace SelvoNix
 				{
 					// Every restored setting comes from the type sample for the port's model.
 					deviceTypeSample = this.GetTypeByID((ushort)hcp.Model);
+					// A model with no loaded plugin has no defaults to restore; its port is left as it is.
+					if(deviceTypeSample == null)
+						continue;
 
 					hcp.TcpRecvTimeout = deviceTypeSample.TcpRecvTimeout;			
 					hcp.ConnDelay = deviceTypeSample.ConnDelay;			

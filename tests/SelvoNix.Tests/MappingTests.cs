@@ -246,6 +246,33 @@ namespace SelvoNix.Tests
 		}
 
 		[Fact]
+		public void RestoreDefaultsLeavesAPortOfAModelWithNoPluginAndRestoresTheOthers()
+		{
+			using (TestProgram program = Start())
+			{
+				LocalSerialPortManager lspm = LocalSerialPortManager.GetInstance();
+				foreach (uint index in new uint[] { 3, 4 })
+				{
+					// COM3 of a model no plugin supports, COM4 of the stand-in's model
+					HostComPortInfo info = new HostComPortInfo("COM" + index, index);
+					info.Addr1 = "127.0.0.11";
+					info.Model = index == 3 ? 0x1234u : 0x7A10u;
+					info.BaudRate = 115200;
+					Assert.True(lspm.MapComPort(info, out bool reboot));
+				}
+
+				// the driver's request to restore all virtual ports to their defaults
+				EDGCommon.StringEventHandler restore = (EDGCommon.StringEventHandler)typeof(LocalSerialPortManager)
+					.GetField("RestoreVCOM", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(lspm);
+				program.Post(() => restore(lspm, new EDGCommon.StringEventArgs("Restore defaults")));
+				EDGCommon.ProgressCountingForm progress = WaitForForm<EDGCommon.ProgressCountingForm>(program);
+				Assert.True(program.WaitFor(() => progress.CanClose));
+				Assert.Equal("115200", Table()[3]["BaudRate"]);
+				Assert.Equal("9600", Table()[4]["BaudRate"]);
+			}
+		}
+
+		[Fact]
 		public void SimpleSerialTestShowsWhyAPortDoesNotOpen()
 		{
 			using (TestProgram program = Start())
