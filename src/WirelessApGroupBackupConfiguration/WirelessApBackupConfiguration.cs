@@ -148,10 +148,17 @@ namespace SelvoNix.WirelessApGroupBackupConfiguration
             }
 
             m_save_folder = save_path;
+            // Entries that a device of an earlier run never uploaded are dropped, or the list would
+            // never empty again.
+            lock (m_ftp_write_lock)
+            {
+                m_device_backup_list.Clear();
+            }
 
             try
             {
-                Dictionary<string, AdvCommandInfo> cmd_table = new Dictionary<string, AdvCommandInfo>();
+                // Keyed by device, as two APs may share a name.
+                Dictionary<DeviceBase, AdvCommandInfo> cmd_table = new Dictionary<DeviceBase, AdvCommandInfo>();
 
                 //Allocate servers to every AP classified by local IP.
                 foreach (WirelessAPClientBase ap in ap_list)
@@ -200,16 +207,19 @@ namespace SelvoNix.WirelessApGroupBackupConfiguration
                     if (cmd_info == null)
                     {
                         EvtSetStatusByName?.Invoke(ap.DeviceName, DeviceStatus.FAILED);
+                        continue;
                     }
 
-                    // A null command is still stored, so the wait loop below also waits on a
-                    // device whose send already failed.
-                    cmd_table.Add(ap.DeviceName, cmd_info);
+                    cmd_table.Add(ap, cmd_info);
 
                     // The key is type name, underscore and the MAC with colons stripped and its
                     // first six hex digits dropped, e.g. AA:BB:CC:11:22:33 gives Model_112233,
-                    // matching the uploaded file name.
-                    m_device_backup_list.Add(ap.DeviceTypeName + "_" + ap.GetMACAddress(0).ToString().Replace(":", "").Remove(0, 6));
+                    // matching the uploaded file name. The upload callbacks remove from the list
+                    // under the lock.
+                    lock (m_ftp_write_lock)
+                    {
+                        m_device_backup_list.Add(ap.DeviceTypeName + "_" + ap.GetMACAddress(0).ToString().Replace(":", "").Remove(0, 6));
+                    }
 
                     EvtSetStatusByName?.Invoke(ap.DeviceName, DeviceStatus.BACKUPING);
                 }
@@ -218,9 +228,9 @@ namespace SelvoNix.WirelessApGroupBackupConfiguration
                 // back up at the same time.
                 foreach (WirelessAPClientBase ap in ap_list)
                 {
-                    if (cmd_table.ContainsKey(ap.DeviceName))
+                    if (cmd_table.ContainsKey(ap))
                     {
-                        ap.WaitForReply(cmd_table[ap.DeviceName], 0x1011);
+                        ap.WaitForReply(cmd_table[ap], 0x1011);
                         if (ap.BackupReply == true)
                         {
                             EvtSetStatusByName?.Invoke(ap.DeviceName, DeviceStatus.FINISHED);

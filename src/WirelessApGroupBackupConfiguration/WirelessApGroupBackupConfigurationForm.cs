@@ -616,9 +616,13 @@ namespace SelvoNix.WirelessApGroupBackupConfiguration
                     () =>
                     {
                         m_backup_cfg.StartBackupConfiguration(save_path, selected_ap_list);
+                        // However the run ended, the grid and the Backup button are unlocked again.
+                        m_form_handle.SetProcessStatus(ProcessStatus.STOPPED);
                     });
                 m_thread.Name = "GroupBackupConfigurationThread";
                 m_thread.Start();
+                // The grid and the Backup button stay locked while the backup runs.
+                m_form_handle.SetProcessStatus(ProcessStatus.RUNNING);
             }
             catch(Exception ex)
             {
@@ -629,13 +633,14 @@ namespace SelvoNix.WirelessApGroupBackupConfiguration
         }
 
         /// <summary>
-        /// Waits at most 10 seconds for a running backup, then releases the backup object and
-        /// unhooks its events either way.
+        /// Stops a running backup, as its status calls wait for the UI thread this runs on, then
+        /// releases the backup object and unhooks its events.
         /// </summary>
         public bool Release()
         {
             if (m_thread != null && m_thread.IsAlive)
             {
+                m_thread.Abort();
                 m_thread.Join(10000);
             }
             m_backup_cfg.Release();

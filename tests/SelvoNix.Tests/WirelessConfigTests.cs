@@ -234,6 +234,46 @@ namespace SelvoNix.Tests
 		}
 
 		[Fact]
+		public void GroupBackupLocksTheFormWhileRunningFinishesAgainAfterAnApWasOffAndStopsWhenCancelled()
+		{
+			using (StandInNetwork network = new StandInNetwork(2))
+			using (TestProgram program = StartProgram(2))
+			{
+				WirelessApGroupBackupConfigurationForm form = Open<WirelessApGroupBackupConfigurationForm>(program,
+					f => f.SetFormData(program.Form.DeviceManager, program.Form.DeviceFavoriteManager));
+				Button backup = (Button)Member(form, "button_Backup");
+				string folder = Path.Combine(Path.GetDirectoryName(program.SettingsFile), "backup");
+				Directory.CreateDirectory(folder);
+				// the first run: one AP is switched off and never uploads
+				network[1].Stop();
+				program.Invoke(delegate
+				{
+					Tick(form, network[0], 2);
+					Tick(form, network[1], 2);
+					Member(form, "GroupBackupConfiguration", folder);
+					Assert.False(backup.Enabled || Grid(form).Enabled);
+				});
+				Assert.True(program.WaitFor(() => backup.Enabled));
+
+				network[1].Start();
+				program.Invoke(() => Member(form, "GroupBackupConfiguration", folder));
+				Assert.Equal("Backup finished.", program.AnswerMessageBox(DialogResult.OK));
+				Assert.Equal(2, Directory.GetFiles(folder).Length);
+				Assert.True(program.WaitFor(() => backup.Enabled));
+
+				// cancelled while it runs (its status calls wait for the UI thread)
+				DateTime start = DateTime.Now;
+				program.Invoke(delegate
+				{
+					Member(form, "GroupBackupConfiguration", folder);
+					((Button)Member(form, "button_cancel")).PerformClick();
+				});
+				Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(5), "Cancel took " + (DateTime.Now - start));
+				Assert.True(program.Invoke(() => form.IsDisposed));
+			}
+		}
+
+		[Fact]
 		public void ConfigurationSynchronisationCopiesTheSourceSettingsToEachTargetByMode()
 		{
 			using (StandInNetwork network = new StandInNetwork(3))
