@@ -305,7 +305,7 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
                     row.Cells[(int)ColumnInfo.Name].Value = device.DeviceName;
                     row.Cells[(int)ColumnInfo.Version].Value = String.Format("{0}.{1:d2}",device.MajorVersion, device.MinorVersion);
                     row.Cells[(int)ColumnInfo.Address].Value = 0 < device.GetIPAddress(0).Length ? ((device.GetIPAddress(0).Length > 16) ? device.GetIPAddress(0).Substring(0, 16) : device.GetIPAddress(0)) : string.Empty;
-                    row.Cells[(int)ColumnInfo.MacAddress].Value = ((MACAddress)device.GetMACAddress(0)).ToString();
+                    row.Cells[(int)ColumnInfo.MacAddress].Value = ((MACAddress)device.GetMACAddress(0)).ToString().Replace('-', ':');
                     return;
                 }
             }
@@ -329,8 +329,9 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
             DataGridView grid = sender as DataGridView;
             foreach (DataGridViewRow row in grid.Rows)
             {
-                // EditedFormattedValue reflects the click that is still uncommitted.
-                if (Convert.ToBoolean(row.Cells[(int)ColumnInfo.Select].EditedFormattedValue) == true)
+                // EditedFormattedValue reflects the click that is still uncommitted. Only the
+                // clicked row, when it is now ticked, becomes ready.
+                if (row.Index == e.RowIndex && Convert.ToBoolean(row.Cells[(int)ColumnInfo.Select].EditedFormattedValue) == true)
                 {
                     SetDeviceStatus(e.RowIndex, DeviceStatus.READY);
                     break; 
@@ -359,8 +360,8 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
         void DHCPChanged(object sender, DataGridViewCellEventArgs e)
         {
             DataGridView grid = sender as DataGridView;
-            //DHCP is editable only when LAN settings are specified
-            if ((int)Mode.ExceptLan != (int)grid.Rows[e.RowIndex].Cells[(int)ColumnInfo.Mode].Tag)
+            //DHCP is editable only when LAN settings are specified (a click on the header has row -1)
+            if (e.RowIndex == -1 || (int)Mode.ExceptLan != (int)grid.Rows[e.RowIndex].Cells[(int)ColumnInfo.Mode].Tag)
             {
                 return;
             }
@@ -465,7 +466,7 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
         {
             if (this.InvokeRequired)
             {
-                Action action = () => SetDeviceStatus(dev_name, status, null);
+                Action action = () => SetDeviceStatus(dev_name, status, msg);
                 this.Invoke(action);
                 return;
             }
@@ -514,7 +515,7 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
         {
             if (this.InvokeRequired)
             {
-                Action action = () => SetDeviceStatus(row_idx, status, null);
+                Action action = () => SetDeviceStatus(row_idx, status, msg);
                 this.Invoke(action);
                 return;
             }
@@ -645,8 +646,10 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
             }
             catch (Exception ex)
             {
+                // Nothing is restored when a selected row cannot be converted.
                 ShowMessage( ex.Message ,"Error");
                 SetProcessStatus(ProcessStatus.STOPPED);
+                return;
             }
 
             // The presenter is called only when at least one row was selected and converted.
@@ -654,11 +657,15 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
             {
                 m_presenter.GroupRestoreConfiguration(restore_info_list);
             }
+            else
+            {
+                SetProcessStatus(ProcessStatus.STOPPED);
+            }
         }
 
         private void button_restore_Click(object sender, EventArgs e)
         {
-            OpenFileDialog fd = new OpenFileDialog();
+            using (OpenFileDialog fd = new OpenFileDialog())
             {
                 fd.DefaultExt = "cfg";
                 fd.Filter = "CFG file (*.cfg)|*.cfg";
@@ -666,7 +673,7 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
                 if (DialogResult.OK == fd.ShowDialog())
                 {
                     // The grid and restore button are locked before the restore starts. If
-                    // building the list fails, the stopped state is restored in the catch.
+                    // building the list fails or no row is selected, the stopped state is restored.
                     SetProcessStatus(ProcessStatus.RUNNING);
                     GroupRestoreConfiguration(fd.FileName);
                 }

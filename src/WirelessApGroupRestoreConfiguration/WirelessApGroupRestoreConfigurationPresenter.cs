@@ -284,11 +284,20 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
         {
             if (m_thread != null && m_thread.IsAlive)
             {
-                // Waits at most ten seconds for the restore thread, then releases anyway.
+                // The restore thread is stopped, not awaited: its status calls wait for the UI
+                // thread this runs on.
+                m_thread.Abort();
                 m_thread.Join(10000); //wait 10 seconds
             }
 
             m_restore_cfg.Release();
+
+            if (m_device_manager != null)
+            {
+                m_device_manager.DeviceDetached -= HandleDeviceManagerDeviceDetached;
+                m_device_manager.DeviceAttached -= HandleDeviceManagerDeviceAttached;
+                m_device_favorite_manager.DeviceReconnected -= HandleDeviceManagerDeviceAttached;
+            }
 
             // Removing a new delegate instance works because delegate equality compares target and
             // method.

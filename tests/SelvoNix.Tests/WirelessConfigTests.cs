@@ -274,6 +274,58 @@ namespace SelvoNix.Tests
 		}
 
 		[Fact]
+		public void GroupRestoreMarksOnlyTheTickedRowReadyAndRestoresNothingFromABadOrEmptySelection()
+		{
+			using (StandInNetwork network = new StandInNetwork(3))
+			{
+				network[1].Ports[0].Mask = IPAddress.Parse("255.255.255.0");
+				Assert.True(network[1].SetIP(IPAddress.Parse("127.0.1.12")));
+				using (TestProgram program = StartProgram(3))
+				{
+					string cfg = Path.Combine(Path.GetDirectoryName(program.SettingsFile), network[0].BackupFileName);
+					File.WriteAllText(cfg, network[0].ExportSettings());
+					WirelessApGroupRestoreConfigurationForm form = Open<WirelessApGroupRestoreConfigurationForm>(program,
+						f => f.SetFormData(program.Form.DeviceManager, program.Form.DeviceFavoriteManager));
+					program.Invoke(delegate
+					{
+						// a file picked with no row ticked (as the restore button does)
+						form.SetProcessStatus(ProcessStatus.RUNNING);
+						Member(form, "GroupRestoreConfiguration", cfg);
+						Assert.True(((Button)Member(form, "button_restore")).Enabled && Grid(form).Enabled);
+						Tick(form, network[0], (int)ColumnInfo.Name);
+					});
+					program.Post(() => Tick(form, network[1], (int)ColumnInfo.Name));
+					Assert.Equal("Device IP is not in the same subnet.", program.AnswerMessageBox(DialogResult.OK));
+					program.Invoke(delegate
+					{
+						// the AP on another subnet unticked, then a click on the select column's header
+						DataGridView grid = Grid(form);
+						DataGridViewRow other = grid.Rows[Row(grid, network[1], (int)ColumnInfo.Name)];
+						other.Cells[0].Value = false;
+						Member(form, "dataGridView1_CellContentClick", grid, new DataGridViewCellEventArgs(0, other.Index));
+						Assert.Equal("IP Error", other.Cells[(int)ColumnInfo.NewStatus].Value);
+						Member(form, "dataGridView1_CellContentClick", grid, new DataGridViewCellEventArgs(0, -1));
+
+						// the later of two ticked rows gets a mistyped new address
+						Tick(form, network[2], (int)ColumnInfo.Name);
+						DataGridViewRow later = grid.Rows[Math.Max(Row(grid, network[0], (int)ColumnInfo.Name), Row(grid, network[2], (int)ColumnInfo.Name))];
+						later.Cells[(int)ColumnInfo.Mode].Value = "ALL(Specify LAN Settings)";
+						DataGridViewComboBoxEditingControl box = new DataGridViewComboBoxEditingControl();
+						box.Items.AddRange(((DataGridViewComboBoxColumn)grid.Columns[(int)ColumnInfo.Mode]).Items.Cast<object>().ToArray());
+						box.EditingControlRowIndex = later.Index;
+						box.SelectedIndex = (int)Mode.ExceptLan;
+						Member(form, "ModeChanged", box, EventArgs.Empty);
+						later.Cells[(int)ColumnInfo.NewAddress].Value = "127.0.0.300";
+						form.SetProcessStatus(ProcessStatus.RUNNING);
+					});
+					program.Post(() => Member(form, "GroupRestoreConfiguration", cfg));
+					Assert.NotNull(program.AnswerMessageBox(DialogResult.OK));
+					Assert.False(program.WaitFor(() => network[0].IsSilent || network[2].IsSilent, 10000), "An AP was restored.");
+				}
+			}
+		}
+
+		[Fact]
 		public void ConfigurationSynchronisationCopiesTheSourceSettingsToEachTargetByMode()
 		{
 			using (StandInNetwork network = new StandInNetwork(3))
