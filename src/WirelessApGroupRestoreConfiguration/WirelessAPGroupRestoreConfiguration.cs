@@ -131,8 +131,10 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
 			}
 			try
 			{
-				Dictionary<string, AdvCommandInfo> adv_command_map = new Dictionary<string, AdvCommandInfo>();
-				HashSet<string> copied_files = new HashSet<string>();
+				// Keyed by device, as two APs may share a name.
+				Dictionary<DeviceBase, AdvCommandInfo> adv_command_map = new Dictionary<DeviceBase, AdvCommandInfo>();
+				// Each file's path and the name it is served under from the FTP home folder.
+				Dictionary<string, string> copied_files = new Dictionary<string, string>();
 				foreach (RestoreInfo restore_item in restore_list)
 				{
 					WirelessAPClientBase device = restore_item.Ap as WirelessAPClientBase;
@@ -173,11 +175,19 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
 						Password = Encoding.ASCII.GetBytes(AdvString.Base64String(password))
 					};
 
-					// Overwrites any same-named file already in the FTP home folder, so two items
-					// whose files share a name but differ in folder serve only the last copy. A file
-					// is copied once, not again while an AP sent before may be downloading it.
-					if (copied_files.Add(restore_item.CfgName))
-						File.Copy(restore_item.CfgName, m_ftp_home_path + "\\" + Path.GetFileName(restore_item.CfgName), true);
+					// A file is copied once, not again while an AP sent before may be downloading it.
+					// A file whose name another item's file (from another folder) already took is
+					// served under that name with underscores in front, so neither overwrites the
+					// other.
+					string cfg_file;
+					if (!copied_files.TryGetValue(restore_item.CfgName, out cfg_file))
+					{
+						cfg_file = Path.GetFileName(restore_item.CfgName);
+						while (copied_files.ContainsValue(cfg_file))
+							cfg_file = "_" + cfg_file;
+						copied_files.Add(restore_item.CfgName, cfg_file);
+						File.Copy(restore_item.CfgName, m_ftp_home_path + "\\" + cfg_file, true);
+					}
 
 					RestoreData rfd = new RestoreData()
 					{
@@ -186,25 +196,24 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
 						IP = restore_item.Ip,
 						SubnetMask = restore_item.SubnetMask,
 						Gateway = restore_item.Gateway,
-						CfgFile = Path.GetFileName(restore_item.CfgName),
+						CfgFile = cfg_file,
 					};
 					AdvCommandInfo aci = device.AsyncRestoreConfiguration(ftpinfo, rfd);
 					if (null == aci)
 					{
 						EvtSetStatusByName?.Invoke(device.DeviceName, DeviceStatus.FAILED);
 					}
-					// A null command is still stored; duplicate device names throw here and abort
-					// the whole restore.
-					adv_command_map.Add(device.DeviceName, aci);
+					// A null command is still stored; its wait below gives FAILED again.
+					adv_command_map.Add(device, aci);
 				}
 				// All commands are sent first and replies awaited afterwards, so devices restore
 				// in parallel.
 				foreach (var restore_item in restore_list)
 				{
 					WirelessAPClientBase device = restore_item.Ap as WirelessAPClientBase;
-					if (adv_command_map.ContainsKey(device.DeviceName))
+					if (adv_command_map.ContainsKey(device))
 					{
-						AdvCommandInfo aci = adv_command_map[device.DeviceName];
+						AdvCommandInfo aci = adv_command_map[device];
 						bool res = device.WaitForReply(aci, (ushort)EDGCommon.AdvWirelessProtocol.SET_RESTORE_CONFIGURATION);
 						if (device.ResotreReply)
 						{
