@@ -310,29 +310,33 @@ namespace SelvoNix
                 if (cbMode.Checked) // mac address mode
                 {
                     m_Mac1 = MACAddress.Parse(mtbMac1.Text);
-                    // An empty second MAC leaves m_Mac2 at its previous value, which starts as a
-                    // new MACAddress.
+                    // An empty second MAC maps no second address, whatever an earlier map set.
                     if (mtbMac2.Text.Length > 0)
                     {
                         m_Mac2 = MACAddress.Parse(mtbMac2.Text);
+                    }
+                    else
+                    {
+                        m_Mac2 = new MACAddress();
                     }
                 }
                 else // IP address mode
                 {
                     m_Addr1 = mtbIP1.Text.ToString();
-                    // An empty second address leaves m_Addr2 unchanged, empty unless an earlier
-                    // map in this dialog set it.
+                    // An empty second address maps no second address, whatever an earlier map set.
                     if (mtbIP2.Text.Length > 0)
                     {
                         m_Addr2 = mtbIP2.Text.ToString();
                     }
+                    else
+                    {
+                        m_Addr2 = String.Empty;
+                    }
                 }
-                // The prefixes are cut by fixed length: device port items are built as m_Port +
-                // number, so Substring(5) assumes m_Port is exactly five characters ("Port "); a
-                // translated m_Port of another length makes Int32.Parse throw, which the catch
-                // below reports. System port items are "COM " + index, so Substring(4) yields the
-                // index, e.g. "COM 7" gives 7.
-                m_DevicePort = Int32.Parse(((string) cbDevicePort.SelectedItem).Substring(5));
+                // The prefixes are cut by length: device port items are built as m_Port + number,
+                // whatever m_Port's translation. System port items are "COM " + index, so
+                // Substring(4) yields the index, e.g. "COM 7" gives 7.
+                m_DevicePort = Int32.Parse(((string) cbDevicePort.SelectedItem).Substring(m_Port.Length));
                 // Parsing here, on the UI thread, means the worker thread only reads fields
                 // already set and never touches the combo boxes' items.
                 m_SystemPort = Int32.Parse(((string) cbSystemPort.SelectedItem).Substring(4));
@@ -640,12 +644,18 @@ namespace SelvoNix
                 addMessage = m_Message4.Replace("%SystemPort%", m_SystemPort.ToString());
                 addMessage = addMessage.Replace("%DeviceName%",
                                                 m_DeviceManager.GetTypeNameByID(m_DeviceType));
-                addMessage = addMessage.Replace("%IPAddress1%", m_Addr1.ToString());
-                if (m_Addr2.Length > 0)
+                // In MAC address (RVCOM) mode the mapped addresses are the MACs.
+                addMessage = addMessage.Replace("%IPAddress1%", cbMode.Checked ? m_Mac1.ToString() : m_Addr1.ToString());
+                if (cbMode.Checked ? !m_Mac2.IsEmpty : m_Addr2.Length > 0)
                 {
-                    addMessage += m_Message5.Replace("%IPAddress2%", m_Addr2);
+                    addMessage += m_Message5.Replace("%IPAddress2%", cbMode.Checked ? m_Mac2.ToString() : m_Addr2);
                 }
                 addMessage += m_Message6.Replace("%DevicePort%", m_DevicePort.ToString());
+            }
+            else
+            {
+                // The failure stays shown, with the restart reminder below when one is due.
+                addMessage = m_Message2;
             }
 
             if (m_RebootRequired)

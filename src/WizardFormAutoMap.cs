@@ -162,9 +162,8 @@ namespace SelvoNix
 				string ip1 = item.SubItems[0].Text;
 				string ip2 = string.Empty;
 
-				// Skips five characters, the length of the default "Port " prefix; a localized
-				// prefix of a different length breaks this parse.
-				int devicePort = int.Parse(item.SubItems[2].Text.Substring(5));
+				// Skips the row prefix m_Port, whatever its translation.
+				int devicePort = int.Parse(item.SubItems[2].Text.Substring(m_Port.Length));
 				// Skips "COM ", so "COM 7" gives 7; a row left with an empty System Port makes
 				// Parse throw.
 				int systemPort = int.Parse(item.SubItems[3].Text.Substring(4));

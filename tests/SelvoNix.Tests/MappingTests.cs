@@ -138,6 +138,62 @@ namespace SelvoNix.Tests
 				Click(form, "btMap");
 				Assert.True(WaitForText(program, form, "tbMessage", "System COM1 has been mapped"));
 				Assert.Equal("127.0.0.12", Table()[1]["Addr1"]);
+
+				// a map with two addresses, then one with the second left empty, which maps no second address
+				form.Invoke(new Action(() => Find<Control>(form, "mtbIP2").Text = "127.0.0.13"));
+				Click(form, "btMap");
+				Assert.True(WaitForText(program, form, "tbMessage", "System COM2 has been mapped"));
+				Assert.Equal("127.0.0.13", Table()[2]["Addr2"]);
+				form.Invoke(new Action(() => Find<Control>(form, "mtbIP2").Text = string.Empty));
+				Click(form, "btMap");
+				Assert.True(WaitForText(program, form, "tbMessage", "System COM3 has been mapped"));
+				Assert.Equal(string.Empty, Table()[3]["Addr2"]);
+
+				// the driver cannot write its port table: the failure stays shown once the map has ended
+				VirtualComDriver.TableFolder = Path.Combine(VirtualComDriver.TableFolder, "missing");
+				form.Invoke(new Action(() => Find<Control>(form, "mtbIP1").Text = "127.0.0.14"));
+				Click(form, "btMap");
+				Assert.True(program.WaitFor(() => Find<Button>(form, "btMap").Enabled));
+				System.Threading.Thread.Sleep(1000);
+				Assert.Equal("Mapping is failed", program.Invoke(() => Find<Control>(form, "tbMessage").Text));
+			}
+		}
+
+		[Fact]
+		public void MappingReadsTheDevicePortBehindATranslatedPortLabel()
+		{
+			// a language file translates the device port label of the auto mapping list and the direct manual form
+			string language = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Language.xml");
+			File.WriteAllText(language, "<Root><WizardFormAutoMap><m_Port>Anschluss-</m_Port></WizardFormAutoMap>" +
+				"<EDGPortMapDirectManualForm><m_Port>Anschluss-</m_Port></EDGPortMapDirectManualForm></Root>");
+			try
+			{
+				using (StandInNetwork network = new StandInNetwork(1))
+				using (TestProgram program = Start())
+				{
+					program.ClickMenu(WaitForDevice(program), "Auto mapping");
+					EDGPortMapAutoForm auto = WaitForForm<EDGPortMapAutoForm>(program);
+					Click(auto, "btSelectAll");
+					Click(auto, "btMap");
+					Assert.True(WaitForText(program, auto, "tbMessage", "System COM2 has been mapped"));
+					Assert.Equal("2", Table()[2]["Port"]);
+					auto.Invoke(new Action(auto.Close));
+
+					ClickMainMenu(program, "Direct Manual Mapping");
+					EDGPortMapDirectManualForm direct = WaitForForm<EDGPortMapDirectManualForm>(program);
+					direct.Invoke(new Action(() =>
+					{
+						Find<Control>(direct, "mtbIP1").Text = "127.0.0.12";
+						Find<ComboBox>(direct, "cbDevicePort").SelectedItem = "Anschluss-2";
+					}));
+					Click(direct, "btMap");
+					Assert.True(WaitForText(program, direct, "tbMessage", "System COM3 has been mapped"));
+					Assert.Equal("2", Table()[3]["Port"]);
+				}
+			}
+			finally
+			{
+				File.Delete(language);
 			}
 		}
 
