@@ -351,8 +351,8 @@ namespace SelvoNix {
 
             private int SetAutoChannelSelectCommand(string ap_name, IList<byte> best3_channel) {
                 try {
-                    // Returns the channel the AP actually took. Failures return -1, which is still
-                    // passed on to the round event and ModifyFactorTable.
+                    // Returns the channel the AP actually took, or -1 when it took none; such an AP
+                    // is left out of the round event and ModifyFactorTable.
                     return m_ap_map[ap_name].Ap.SetWLanChannel(best3_channel, m_band);
                 }
                 catch (Exception ex) {
@@ -505,12 +505,12 @@ namespace SelvoNix {
                         }
 
                         // 4. Calculate Factor Table
-                        if (EvtRoundComplete != null) {
+                        if (selected_channel >= 0 && EvtRoundComplete != null) {
                             EvtRoundComplete(ap_selected, selected_channel);
                         }
 
                
-                        if (!ModifyFactorTable(ap_selected, selected_channel)) {
+                        if (selected_channel >= 0 && !ModifyFactorTable(ap_selected, selected_channel)) {
                             throw new Exception(m_Message6);
                         }
                                          

@@ -144,6 +144,27 @@ namespace SelvoNix.Tests
 		}
 
 		[Fact]
+		public void AutoChannelGoesOnWithTheOtherApsWhenOneFailsToTakeItsChannel()
+		{
+			using (StandInNetwork network = new StandInNetwork(3))
+			using (TestProgram program = StartProgram(3))
+			{
+				MultiWirelessAPAutoChannelForm form = StartAutoChannel(program);
+				// switched off once all have scanned (their radios wait for their channels)
+				Assert.True(program.WaitFor(() => network.Devices.All(d => !d.IsRadioUp(0))));
+				network[1].Stop();
+
+				Assert.True(program.WaitFor(() => Messages(form).Any(m => m.EndsWith("Completed.\n"))), string.Join("|", program.Invoke(() => Messages(form))));
+				program.Invoke(delegate
+				{
+					Assert.DoesNotContain(Messages(form), m => m.EndsWith(" : -1"));
+					Assert.Null(Grid(form).Rows[Row(Grid(form), network[1], 2)].Cells[5].Value);
+				});
+				Assert.True(network[0].IsRadioUp(0) && network[2].IsRadioUp(0));
+			}
+		}
+
+		[Fact]
 		public void GroupBackupStoresOneFilePerApAndRefusesAnApOnAnotherSubnet()
 		{
 			using (StandInNetwork network = new StandInNetwork(2))
