@@ -384,6 +384,8 @@ namespace SelvoNix
         {
             Thread thread = new Thread(ThreadConfigSync);
             thread.Name = "ConfigSyncThread";
+            // The form stays open until the sync thread has finished with its controls.
+            RunConfigSync = true;
             thread.Start();
         }
 
@@ -428,6 +430,7 @@ namespace SelvoNix
             ControlUpdateButton(true);
             ControlSelect(true);
             ControlMenu(true);
+            RunConfigSync = false;
         }
 
         private void ControlUpdateButton(bool enable)
@@ -523,6 +526,7 @@ namespace SelvoNix
                 // across the device-type filter.
                 row.Cells[(int)ConfigSyncInfo.SELECT].Value = row.Visible;
             }
+            SelectedChanged(dataGridView1, null);
         }
 
         private void ConfigSyncForm_FormClosing(Object sender, FormClosingEventArgs e)

@@ -374,5 +374,34 @@ namespace SelvoNix.Tests
 				Assert.Equal("AP-13", network[2].Name);
 			}
 		}
+
+		[Fact]
+		public void ConfigurationSynchronisationSelectAllEnablesUpdateAndTheFormStaysOpenUntilTheSyncEnds()
+		{
+			using (StandInNetwork network = new StandInNetwork(3))
+			using (TestProgram program = StartProgram(3))
+			{
+				network[0].Bands[0].SSID = "synchronised";
+				DeviceBase source = program.Invoke(() => program.Form.DeviceManager.FoundDevices.Cast<DeviceBase>().First(d => d.DeviceName == network[0].Name));
+				ConfigurationSynchronizationForm form = Open<ConfigurationSynchronizationForm>(program,
+					f => f.SetFormData(source, program.Form.DeviceManager, program.Form.DeviceFavoriteManager));
+				program.Invoke(delegate
+				{
+					Grid(form).CurrentCell = null;
+					((ToolStripMenuItem)Member(form, "mtSelectAll")).PerformClick();
+					Button update = (Button)Member(form, "btnUpdate");
+					Assert.True(update.Enabled);
+					update.PerformClick();
+					// closed while the targets are synchronised
+					form.Close();
+					Assert.False(form.IsDisposed);
+				});
+
+				Assert.True(program.WaitFor(() => Grid(form).Rows.Cast<DataGridViewRow>().All(r => "Finish".Equals(r.Cells[7].Value))));
+				Assert.Equal("synchronised", network[1].Bands[0].SSID);
+				Assert.Equal("synchronised", network[2].Bands[0].SSID);
+				Assert.True(program.WaitFor(delegate { form.Close(); return form.IsDisposed; }));
+			}
+		}
 	}
 }
