@@ -504,10 +504,10 @@ namespace SelvoNix
                 if (Convert.ToBoolean(row.Cells[(int)ConfigSyncInfo.SELECT].EditedFormattedValue) == true)
                 {
                     // Mode byte is 0 only for the ComboMode1 ("ALL") choice and 1 for every other
-                    // choice. A repeated device key would make Hashtable.Add throw.
-                    deviceUpdateList.Add(deviceSearchList[(int)row.Index], new TargeDevInfo(row.Index,
+                    // choice. A device ticked in two rows is synchronised once, by its later row.
+                    deviceUpdateList[deviceSearchList[(int)row.Index]] = new TargeDevInfo(row.Index,
                         !row.Cells[(int)ConfigSyncInfo.MODE].EditedFormattedValue.ToString().Equals(m_ComboMode1) ?
-                        (byte)1 : (byte)0));
+                        (byte)1 : (byte)0);
                 }
             }
             HandleConfigSync();
