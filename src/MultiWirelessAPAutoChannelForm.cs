@@ -85,6 +85,7 @@ namespace SelvoNix
             m_MsgStop = m_LanguageDataNode["Stop"].GetString(m_MsgStop);
             m_Message1 = m_LanguageDataNode["Message1"].GetString(m_Message1);
             m_Message2 = m_LanguageDataNode["Message2"].GetString(m_Message2);
+            m_Message3 = m_LanguageDataNode["Message3"].GetString(m_Message3);
 
             // Init colum header TextBox
             DataGridViewCheckBoxColumn chkSel = new DataGridViewCheckBoxColumn();
@@ -404,7 +405,7 @@ namespace SelvoNix
         private void button_cancel_Click(object sender, EventArgs e)
         {
             // Outside a run, this button closes the form. During a run, it stops the run instead.
-            if ((AutoChannelStatus.OFFLINE == m_status) || (AutoChannelStatus.READY == m_status))
+            if ((AutoChannelStatus.OFFLINE == m_status) || (AutoChannelStatus.READY == m_status) || (AutoChannelStatus.WAITING == m_status))
             {
                 this.Close();
             }

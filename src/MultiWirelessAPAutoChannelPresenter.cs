@@ -8,8 +8,8 @@ using System;
 namespace SelvoNix
 {
     /// <summary>
-    /// READY allows Start. RUNNING turns Cancel into Stop. OFFLINE and READY let Cancel close the
-    /// form.
+    /// READY allows Start. RUNNING turns Cancel into Stop. OFFLINE, READY and WAITING let Cancel
+    /// close the form.
     /// </summary>
     public enum AutoChannelStatus
     {
