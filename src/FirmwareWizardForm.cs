@@ -535,9 +535,9 @@ namespace SelvoNix
                         }
                         else
                         {
-                            // result still holds its starting value of UB_FLASH_UNKNOWN_FAIL or
-                            // the previous device's result, so a file rejected for this device
-                            // shows the outcome held in result, not a fresh one.
+                            // The file is no image for this device's model (or cannot be read):
+                            // a failure of its own, not the result left by the previous device.
+                            result = FirmwareUpdateResult.UB_FLASH_HEADER_FAIL;
                             UpdateStatusChanged(dataGridView1.Rows[(int)deviceUpdateList[device]].Cells[(int)BatchUpdateInfo.STATUS], result);
                         }
                     }

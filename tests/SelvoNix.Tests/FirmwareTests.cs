@@ -109,6 +109,42 @@ namespace SelvoNix.Tests
 			}
 		}
 
+		/// <summary>
+		/// Opens the firmware wizard from the main menu, ticks both rows (a click on each check box),
+		/// sets "Stop on Errors" and presses Update; returns the devices in batch order and their rows.
+		/// </summary>
+		private static FirmwareWizardForm StartWizardBatch(TestProgram p, bool stopOnErrors, out DeviceBase[] order, out int[] rows)
+		{
+			MenuItem item = p.Invoke(() => p.Form.MainMenu.MenuItems.Cast<MenuItem>()
+				.SelectMany(m => m.MenuItems.Cast<MenuItem>()).First(m => m.Text == "Firmware Wizard"));
+			p.Post(() => item.PerformClick());
+			FirmwareWizardForm wizard = p.WaitForForm<FirmwareWizardForm>();
+			Assert.NotNull(wizard);
+
+			DataGridView grid = (DataGridView)wizard.Controls.Find("dataGridView1", true)[0];
+			Assert.True(p.WaitFor(() => grid.Rows.Count == 2), "rows");
+			p.Invoke(() =>
+			{
+				for (int row = 0; row < 2; row++)
+				{
+					System.Drawing.Rectangle r = grid.GetCellDisplayRectangle(0, row, false);
+					MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, r.X + r.Width / 2, r.Y + r.Height / 2, 0);
+					foreach (string handler in new string[] { "OnMouseDown", "OnMouseUp", "OnMouseClick" })
+						typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { click });
+				}
+				((ToolStripMenuItem)wizard.ContextMenuStrip.Items["mtErrors"]).Checked = stopOnErrors;
+			});
+			Button update = (Button)wizard.Controls.Find("btnUpdate", true)[0];
+			Assert.True(p.Invoke(() => update.Enabled), "ticked");
+			p.Post(() => update.PerformClick());
+
+			Hashtable updateList = (Hashtable)typeof(FirmwareWizardForm).GetField("deviceUpdateList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(wizard);
+			Assert.True(p.WaitFor(() => updateList.Count == 2), "update list");
+			order = p.Invoke(() => updateList.Keys.Cast<DeviceBase>().ToArray());
+			rows = order.Select(d => (int)updateList[d]).ToArray();
+			return wizard;
+		}
+
 		[Fact]
 		public void WizardWithStopOnErrorsStopsTheBatchAfterTheFirstFailure()
 		{
@@ -116,35 +152,13 @@ namespace SelvoNix.Tests
 			using (TestProgram p = new TestProgram())
 			{
 				WaitForDevices(p, 2);
-				MenuItem item = p.Invoke(() => p.Form.MainMenu.MenuItems.Cast<MenuItem>()
-					.SelectMany(m => m.MenuItems.Cast<MenuItem>()).First(m => m.Text == "Firmware Wizard"));
-				p.Post(() => item.PerformClick());
-				FirmwareWizardForm wizard = p.WaitForForm<FirmwareWizardForm>();
-				Assert.NotNull(wizard);
-
+				DeviceBase[] order;
+				int[] rows;
+				FirmwareWizardForm wizard = StartWizardBatch(p, true, out order, out rows);
 				DataGridView grid = (DataGridView)wizard.Controls.Find("dataGridView1", true)[0];
-				Assert.True(p.WaitFor(() => grid.Rows.Count == 2), "rows");
-				p.Invoke(() =>
-				{
-					// the user ticks both rows (a click on each check box)
-					for (int row = 0; row < 2; row++)
-					{
-						System.Drawing.Rectangle r = grid.GetCellDisplayRectangle(0, row, false);
-						MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, r.X + r.Width / 2, r.Y + r.Height / 2, 0);
-						foreach (string handler in new string[] { "OnMouseDown", "OnMouseUp", "OnMouseClick" })
-							typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { click });
-					}
-					((ToolStripMenuItem)wizard.ContextMenuStrip.Items["mtErrors"]).Checked = true;
-				});
 				Button update = (Button)wizard.Controls.Find("btnUpdate", true)[0];
-				Assert.True(p.Invoke(() => update.Enabled), "ticked");
-				p.Post(() => update.PerformClick());
 
 				// the device the batch takes first refuses the image (it is another model now)
-				Hashtable updateList = (Hashtable)typeof(FirmwareWizardForm).GetField("deviceUpdateList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(wizard);
-				Assert.True(p.WaitFor(() => updateList.Count == 2), "update list");
-				DeviceBase[] order = p.Invoke(() => updateList.Keys.Cast<DeviceBase>().ToArray());
-				int[] rows = order.Select(d => (int)updateList[d]).ToArray();
 				SimulatedDevice failing = network.Devices.First(d => d.IP.ToString() == order[0].GetIPAddress(0));
 				SimulatedDevice other = network.Devices.First(d => d != failing);
 				failing.DeviceType = 0x7A11;
@@ -155,6 +169,33 @@ namespace SelvoNix.Tests
 				Assert.Equal(2, failing.FirmwareMinor);
 				Assert.True(p.WaitFor(() => update.Enabled));
 				Assert.True(p.Invoke(() => wizard.Visible));
+			}
+		}
+
+		[Fact]
+		public void WizardShowsFailForADeviceThatRejectsTheImageAfterAnotherWasFlashed()
+		{
+			using (StandInNetwork network = new StandInNetwork(2))
+			using (TestProgram p = new TestProgram())
+			{
+				WaitForDevices(p, 2);
+				DeviceBase[] order;
+				int[] rows;
+				FirmwareWizardForm wizard = StartWizardBatch(p, false, out order, out rows);
+				DataGridView grid = (DataGridView)wizard.Controls.Find("dataGridView1", true)[0];
+				Button update = (Button)wizard.Controls.Find("btnUpdate", true)[0];
+				SimulatedDevice first = network.Devices.First(d => d.IP.ToString() == order[0].GetIPAddress(0));
+				SimulatedDevice second = network.Devices.First(d => d != first);
+				string image = WriteImage("batch.bin", "SNFW", "SNX-WA100", 3, 1);
+				p.AnswerFileDialog(image);
+
+				// once the first device has taken the image, the user replaces the file with one for another model
+				Assert.True(p.WaitFor(() => first.FirmwareMajor == 3), "first flashed");
+				WriteImage("batch.bin", "SNFW", "SNX-OTHER", 3, 1);
+
+				Assert.True(p.WaitFor(() => "Finish".Equals(grid.Rows[rows[0]].Cells[8].Value) && update.Enabled, 120000), "batch done");
+				Assert.Equal("Fail", p.Invoke(() => grid.Rows[rows[1]].Cells[8].Value));
+				Assert.Equal(1, second.FirmwareMajor);
 			}
 		}
 	}
