@@ -594,10 +594,9 @@ namespace SelvoNix
                 // they are included here too.
                 if ((bool)row.Cells[(int)BatchUpdateInfo.SELECT].EditedFormattedValue)
                 {
-                    // Maps each ticked device to its row index, so a device that sits in both the
-                    // found list and the favourites list appears as two rows, and ticking both
-                    // makes Hashtable.Add throw on the duplicate key.
-                    deviceUpdateList.Add(deviceSearchList[row.Index], row.Index);
+                    // Maps each ticked device to its row index; a device on two ticked rows is
+                    // updated once and reported on the later row.
+                    deviceUpdateList[deviceSearchList[row.Index]] = row.Index;
                 }
             }
 
