@@ -442,7 +442,7 @@ namespace SelvoNix
             if (device != null)
             {
                 // Runs on the device's thread; UpdateStatusChanged marshals to the UI. The device
-                // must be a key of deviceUpdateList, or the unboxing of a null entry throws.
+                // is a key of deviceUpdateList while the batch listens to it.
                 UpdateStatusChanged(dataGridView1.Rows[(int)deviceUpdateList[device]].Cells[(int)BatchUpdateInfo.STATUS], (FirmwareUpdateResult)result);
             }
 
@@ -508,9 +508,8 @@ namespace SelvoNix
                         // menu state is read per device, but the menu is disabled during the run,
                         // so it stays fixed for the whole batch.
                         device.UpdateFirmwareMode = this.mtErrors.Checked ? 2 : 1;
-                        // Removing the handler before adding it keeps exactly one subscription
-                        // when the same device object is flashed in several runs, so
-                        // FirmwareDoneEvent fires once per device.
+                        // Removing the handler before adding it keeps exactly one subscription,
+                        // so FirmwareDoneEvent fires once per device; it is removed again below.
                         device.OnBatchDone -= new DeviceBase.BatchUpdateFirmwareHandler(FirmwareDoneEvent);
                         device.OnBatchDone += new DeviceBase.BatchUpdateFirmwareHandler(FirmwareDoneEvent);
 
@@ -525,7 +524,7 @@ namespace SelvoNix
                             {
                                 // Waits for FirmwareDoneEvent for up to ten minutes (600000 ms);
                                 // on timeout the loop goes on to the next device and the row keeps
-                                // showing "Updating".
+                                // showing "Updating", and the device's late result is not heard.
                                 m_WaitBatchFwDoneEvent.WaitOne(600000);
                             }
                             else
@@ -540,6 +539,9 @@ namespace SelvoNix
                             result = FirmwareUpdateResult.UB_FLASH_HEADER_FAIL;
                             UpdateStatusChanged(dataGridView1.Rows[(int)deviceUpdateList[device]].Cells[(int)BatchUpdateInfo.STATUS], result);
                         }
+                        // A done event after the wait would end the next device's wait early, or
+                        // hit a list that a refresh has cleared, and keep the closed form alive.
+                        device.OnBatchDone -= new DeviceBase.BatchUpdateFirmwareHandler(FirmwareDoneEvent);
                     }
                 }
             }
