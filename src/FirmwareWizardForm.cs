@@ -479,9 +479,10 @@ namespace SelvoNix
 
             // clear cancel flag
             this.CancelFwUpdate = false;
-            // The batch only runs when the chosen path contains ".bin" anywhere in it; otherwise
-            // the loop is skipped and the controls are re-enabled with every row status untouched.
-            if (filename != null && filename.Contains(".bin"))
+            // The batch only runs when the chosen path contains ".bin" (in any case) anywhere in
+            // it; otherwise the loop is skipped and the controls are re-enabled with every row
+            // status untouched.
+            if (filename != null && filename.ToLowerInvariant().Contains(".bin"))
             {
                 // Devices are flashed one at a time in Hashtable key order, which need not match
                 // row order; each key maps to its grid row index so status can still be written to
