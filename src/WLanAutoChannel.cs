@@ -535,7 +535,15 @@ namespace SelvoNix {
                     if (EvtShowMesage!=null){
                         EvtShowMesage(ex.Message);
                     }
-                       
+                    // A run stopped by an error, e.g. an AP that does not answer its scan, brings
+                    // back the radios still waiting for their channel, as a cancel does.
+                    if (!IsCancel) {
+                        try {
+                            this.SetAPWifiUp();
+                        }
+                        catch (Exception) {
+                        }
+                    }
                 }
             }
         }

@@ -265,6 +265,11 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
                 m_thread = new Thread(() =>
                 {
                     m_restore_cfg.StartRestoreConfiguration(restore_list);
+                    // With no AP restarting, no reattach ends the restore: the form is unlocked here.
+                    if (m_device_restart_list.Count == 0)
+                    {
+                        m_form_handle.SetProcessStatus(ProcessStatus.STOPPED);
+                    }
                 });
 
                 m_thread.Name = "GroupRestoreConfigurationThread";

@@ -165,6 +165,22 @@ namespace SelvoNix.Tests
 		}
 
 		[Fact]
+		public void AutoChannelStoppedByAnApThatDoesNotAnswerItsScanBringsTheOtherRadiosBackUp()
+		{
+			using (StandInNetwork network = new StandInNetwork(3))
+			using (TestProgram program = StartProgram(3))
+			{
+				MultiWirelessAPAutoChannelForm form = StartAutoChannel(program);
+				// switched off after the channel factors, before the scan
+				Assert.True(program.WaitFor(() => Messages(form).Any(m => m.Contains("Best 3 channels : "))));
+				network[1].Stop();
+
+				Assert.True(program.WaitFor(() => Messages(form).Any(m => m.Contains("no reply"))));
+				Assert.True(program.WaitFor(() => network[0].IsRadioUp(0) && network[2].IsRadioUp(0)));
+			}
+		}
+
+		[Fact]
 		public void GroupBackupStoresOneFilePerApAndRefusesAnApOnAnotherSubnet()
 		{
 			using (StandInNetwork network = new StandInNetwork(2))
@@ -342,6 +358,19 @@ namespace SelvoNix.Tests
 					program.Post(() => Member(form, "GroupRestoreConfiguration", cfg));
 					Assert.NotNull(program.AnswerMessageBox(DialogResult.OK));
 					Assert.False(program.WaitFor(() => network[0].IsSilent || network[2].IsSilent, 10000), "An AP was restored.");
+
+					// the earlier row's AP alone, and it does not answer: once its restore failed, the form is unlocked
+					SimulatedDevice quiet = program.Invoke(() => Row(Grid(form), network[0], (int)ColumnInfo.Name) < Row(Grid(form), network[2], (int)ColumnInfo.Name)) ? network[0] : network[2];
+					quiet.Stop();
+					program.Invoke(delegate
+					{
+						DataGridView grid = Grid(form);
+						grid.CurrentCell = null;
+						grid.Rows[Row(grid, quiet == network[0] ? network[2] : network[0], (int)ColumnInfo.Name)].Cells[0].Value = false;
+						form.SetProcessStatus(ProcessStatus.RUNNING);
+						Member(form, "GroupRestoreConfiguration", cfg);
+					});
+					Assert.True(program.WaitFor(() => ((Button)Member(form, "button_restore")).Enabled));
 				}
 			}
 		}
