@@ -51,6 +51,9 @@ namespace SelvoNix.Tests
 			// the earlier program left waiting (a detection round waits up to two periods for its sends)
 			// add to this program's; the pool starts enough threads at once that it is not starved.
 			ThreadPool.SetMinThreads(64, 64);
+			// Mono's file dialog may open on the Desktop place it remembers (~/.mono/mwf_config); on a
+			// machine without that folder it shows an error box over the dialog that no test answers.
+			Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
 			// One UI thread runs the programs one after the other, as the process's only UI
 			// thread runs the real one: Mono posts a quit that misses its window to the queue of
 			// the thread that first used the window system.
