@@ -32,6 +32,16 @@ namespace SelvoNix.Tests
 			p.Post(delegate { item.PerformClick(); });
 		}
 
+		/// <summary>
+		/// Waits for the one AP in the broadcast domain, then creates the favourite group Lab.
+		/// </summary>
+		private static void CreateLabOnceOneApIsFound(TestProgram p)
+		{
+			Assert.True(p.WaitForNode("Wireless AP Client (1)"));
+			p.ClickMenu("Favorites", "Create Group");
+			Assert.True(p.AnswerDialog<StringInputForm>(f => f.InputString = "Lab", DialogResult.OK));
+		}
+
 		[Fact]
 		public void DevicesAreFoundUnderTheirTypeNode()
 		{
@@ -85,9 +95,7 @@ namespace SelvoNix.Tests
 				network[1].InBroadcastDomain = false;
 				using (TestProgram p = new TestProgram())
 				{
-					Assert.True(p.WaitForNode("Wireless AP Client (1)"));
-					p.ClickMenu("Favorites", "Create Group");
-					Assert.True(p.AnswerDialog<StringInputForm>(f => f.InputString = "Lab", DialogResult.OK));
+					CreateLabOnceOneApIsFound(p);
 					Assert.True(p.WaitForNode("Lab"));
 					Thread.Sleep(3500);
 
@@ -119,9 +127,7 @@ namespace SelvoNix.Tests
 				network[1].InBroadcastDomain = false;
 				using (TestProgram p = new TestProgram())
 				{
-					Assert.True(p.WaitForNode("Wireless AP Client (1)"));
-					p.ClickMenu("Favorites", "Create Group");
-					Assert.True(p.AnswerDialog<StringInputForm>(f => f.InputString = "Lab", DialogResult.OK));
+					CreateLabOnceOneApIsFound(p);
 					foreach (string[] range in new[] { new[] { "127.0.0.50", "127.0.0.60" }, new[] { "127.0.0.12", "127.0.0.12" } })
 					{
 						ClickManagement(p, "Search IP Range");
