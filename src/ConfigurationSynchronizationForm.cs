@@ -14,12 +14,12 @@ namespace SelvoNix
     /// Per-target job record built by btnUpdate_Click: id is the grid row index of the target and
     /// mode is the byte passed to RestoreConfSyncCommand.
     /// </summary>
-    public class TargeDevInfo
+    public class TargetDevInfo
     {
         public int id;
         public byte mode;
 
-        public TargeDevInfo()
+        public TargetDevInfo()
         {
         }
 
@@ -27,7 +27,7 @@ namespace SelvoNix
         /// id must stay a valid row index of dataGridView1 until the sync thread has finished,
         /// because ThreadConfigSync looks the status cell up by it.
         /// </summary>
-        public TargeDevInfo(int id, byte mode)
+        public TargetDevInfo(int id, byte mode)
         {
             this.id = id;
             this.mode = mode;
@@ -413,7 +413,7 @@ namespace SelvoNix
                 Thread.Sleep(1000);
                 foreach (DeviceBase dev in deviceUpdateList.Keys)
                 {
-                    TargeDevInfo tdi = (TargeDevInfo)deviceUpdateList[dev];
+                    TargetDevInfo tdi = (TargetDevInfo)deviceUpdateList[dev];
                     if (tdi != null)
                     {
                         DataGridViewCell cell = dataGridView1.Rows[tdi.id].Cells[(int)ConfigSyncInfo.STATUS];
@@ -505,7 +505,7 @@ namespace SelvoNix
                 {
                     // Mode byte is 0 only for the ComboMode1 ("ALL") choice and 1 for every other
                     // choice. A device ticked in two rows is synchronised once, by its later row.
-                    deviceUpdateList[deviceSearchList[(int)row.Index]] = new TargeDevInfo(row.Index,
+                    deviceUpdateList[deviceSearchList[(int)row.Index]] = new TargetDevInfo(row.Index,
                         !row.Cells[(int)ConfigSyncInfo.MODE].EditedFormattedValue.ToString().Equals(m_ComboMode1) ?
                         (byte)1 : (byte)0);
                 }
