@@ -505,7 +505,7 @@ namespace SelvoNix
                 {
                     // Mode byte is 0 only for the ComboMode1 ("ALL") choice and 1 for every other
                     // choice. A device ticked in two rows is synchronised once, by its later row.
-                    deviceUpdateList[deviceSearchList[(int)row.Index]] = new TargetDevInfo(row.Index,
+                    deviceUpdateList[deviceSearchList[row.Index]] = new TargetDevInfo(row.Index,
                         !row.Cells[(int)ConfigSyncInfo.MODE].EditedFormattedValue.ToString().Equals(m_ComboMode1) ?
                         (byte)1 : (byte)0);
                 }
