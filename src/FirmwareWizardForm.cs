@@ -647,7 +647,6 @@ namespace SelvoNix
 
         private void FirmwareWizardForm_KeyDown(object sender, KeyEventArgs e)
         {
-            Keys key = e.KeyCode;
         }
 
         private void FirmwareWizardForm_FormClosing(object sender, FormClosingEventArgs e)
