@@ -573,9 +573,9 @@ namespace SelvoNix
                 // which holds because each added row is appended to both in step.
                 if (e.ColumnIndex == (int)BatchUpdateInfo.SELECT)
                 {
-                    bool value = (bool)grid.Rows[e.RowIndex].Cells[(int)BatchUpdateInfo.SELECT].EditedFormattedValue;
+                    bool selected = (bool)grid.Rows[e.RowIndex].Cells[(int)BatchUpdateInfo.SELECT].EditedFormattedValue;
                     device = deviceSearchList[e.RowIndex] as DeviceBase;
-                    if (value)
+                    if (selected)
                     {
                         foreach (DeviceBase item in deviceSearchList)
                         {
