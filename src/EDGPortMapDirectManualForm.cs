@@ -570,13 +570,13 @@ namespace SelvoNix
             // A short delay before mapping gives the UI thread time to process the disable and
             // wait message posted just before the thread started.
             Thread.Sleep(100);
-            AdvInstallDriver installHotkeys = null;
+            AdvInstallDriver installDriver = null;
             // When enabled, AdvInstallDriver runs for the duration of MapComPort and is stopped
             // right after it, whether the mapping succeeded or not.
             if (m_AutomaticAnswerInstallation == true)
             {
-                installHotkeys = new AdvInstallDriver();
-                installHotkeys.Start();
+                installDriver = new AdvInstallDriver();
+                installDriver.Start();
             }
 
             string systemComPortName = "COM" + m_SystemPort.ToString();
@@ -613,7 +613,7 @@ namespace SelvoNix
 
             if (m_AutomaticAnswerInstallation == true)
             {
-                installHotkeys.Stop();
+                installDriver.Stop();
             }
 
             // If Error,Show Error Message
