@@ -446,9 +446,9 @@ namespace SelvoNix
                 labIP2.Enabled = mtbIP2.Enabled = false;
             }
             // Device ports are listed one-based, e.g. ComPortAmount 4 gives "Port 1" to "Port 4".
-            for (int comPortCount = 0; comPortCount < deviceType.ComPortAmount; comPortCount++)
+            for (int portIndex = 0; portIndex < deviceType.ComPortAmount; portIndex++)
             {
-                cbDevicePort.Items.Add(m_Port + (comPortCount + 1));
+                cbDevicePort.Items.Add(m_Port + (portIndex + 1));
             }
 
             if (cbDevicePort.Items.Count > 0)
