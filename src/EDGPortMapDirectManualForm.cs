@@ -609,7 +609,7 @@ namespace SelvoNix
             hostComInfo.Mode = (uint)(cbMode.Checked ? 1 : 0);
 
             bool rebootRequired = false;
-            bool ret = m_LSPM.MapComPort(hostComInfo, out rebootRequired);
+            bool mapped = m_LSPM.MapComPort(hostComInfo, out rebootRequired);
 
             if (m_AutomaticAnswerInstallation == true)
             {
@@ -617,7 +617,7 @@ namespace SelvoNix
             }
 
             // If Error,Show Error Message
-            if (!ret)
+            if (!mapped)
             {
                 SetMessage(m_Message2);
             }
@@ -639,7 +639,7 @@ namespace SelvoNix
 
             string addMessage = String.Empty;
 
-            if (ret)
+            if (mapped)
             {
                 addMessage = m_Message4.Replace("%SystemPort%", m_SystemPort.ToString());
                 addMessage = addMessage.Replace("%DeviceName%",
