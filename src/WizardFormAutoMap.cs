@@ -92,10 +92,10 @@ namespace SelvoNix
 			}
 		}
 
-		public void SetFormData(DeviceBase device, System.Collections.ArrayList ethConfing)
+		public void SetFormData(DeviceBase device, System.Collections.ArrayList ethernetConfigs)
 		{
 			this.device = device;
-			this.ethernetConfigs = ethConfing;
+			this.ethernetConfigs = ethernetConfigs;
 
 			if (this.device == null)
 			{
