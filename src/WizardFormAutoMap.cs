@@ -202,10 +202,10 @@ namespace SelvoNix
 		/// </summary>
 		private void listView1_ItemChecked(object sender, ItemCheckedEventArgs e)
 		{
-			string temp = (string)cbStartPort.SelectedItem;
+			string startPortText = (string)cbStartPort.SelectedItem;
 			// Reads from index 3, so for "COM 12" the text " 12" parses to 12 because leading
 			// whitespace is allowed.
-			uint nextIndex = uint.Parse(temp.Substring(3, temp.Length - 3));
+			uint nextIndex = uint.Parse(startPortText.Substring(3, startPortText.Length - 3));
 
 			foreach (ListViewItem item in listView1.Items)
 			{
