@@ -322,11 +322,11 @@ namespace SelvoNix
                 }
                 else // IP address mode
                 {
-                    m_Addr1 = mtbIP1.Text.ToString();
+                    m_Addr1 = mtbIP1.Text;
                     // An empty second address maps no second address, whatever an earlier map set.
                     if (mtbIP2.Text.Length > 0)
                     {
-                        m_Addr2 = mtbIP2.Text.ToString();
+                        m_Addr2 = mtbIP2.Text;
                     }
                     else
                     {
@@ -645,7 +645,7 @@ namespace SelvoNix
                 addMessage = addMessage.Replace("%DeviceName%",
                                                 m_DeviceManager.GetTypeNameByID(m_DeviceType));
                 // In MAC address (RVCOM) mode the mapped addresses are the MACs.
-                addMessage = addMessage.Replace("%IPAddress1%", cbMode.Checked ? m_Mac1.ToString() : m_Addr1.ToString());
+                addMessage = addMessage.Replace("%IPAddress1%", cbMode.Checked ? m_Mac1.ToString() : m_Addr1);
                 if (cbMode.Checked ? !m_Mac2.IsEmpty : m_Addr2.Length > 0)
                 {
                     addMessage += m_Message5.Replace("%IPAddress2%", cbMode.Checked ? m_Mac2.ToString() : m_Addr2);
