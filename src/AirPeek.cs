@@ -17,7 +17,7 @@ namespace SelvoNix
 
         private WirelessAPClientBase m_ap;
 
-        private FtpServer m_trival_ftp;
+        private FtpServer m_ftp_server;
 
         private string m_last_file_name = string.Empty;
 
@@ -69,25 +69,25 @@ namespace SelvoNix
 
         private UInt16 RandomUInt16(int min, int max)
         {
-            Random ramdon = new Random();
+            Random random = new Random();
             // The upper bound is exclusive, so ports run from 10000 to 49999.
-            return (UInt16)ramdon.Next(min, max);
+            return (UInt16)random.Next(min, max);
         }
 
         public bool StartPeekPacket(EDGConfigNew.StartWlanCapPkg.CapPacketParam cap_packet_param)
         {
             // A server left over from an earlier capture is disposed first so its port and account
             // are released.
-            if (m_trival_ftp != null)
+            if (m_ftp_server != null)
             {
-                m_trival_ftp.Dispose();
-                m_trival_ftp = null;
+                m_ftp_server.Dispose();
+                m_ftp_server = null;
             }
             UInt16 port = RandomUInt16(10000, 50000); //TCP: 0-1023 is System/well-known ports; 1024-49151 is User/Registered ports; 49152-65535 is private and dynamic ports.
             IPAddress ipaddress = m_ap.LocalIP;
-            m_trival_ftp = TrivialFtpAPI.CreateFtpServer(ipaddress, port);
-            m_trival_ftp.EvtClientDisconnect += OnFTPClientDisconnect;
-            m_trival_ftp.EvtFileUploadFinished += OnFTPFileUploadFinished;
+            m_ftp_server = TrivialFtpAPI.CreateFtpServer(ipaddress, port);
+            m_ftp_server.EvtClientDisconnect += OnFTPClientDisconnect;
+            m_ftp_server.EvtFileUploadFinished += OnFTPFileUploadFinished;
             String username_plain_text = RandomString(20);
             // The 20 random characters are split into two halves: characters 0-9 become the
             // server-side password and 10-19 the user name, while the device is sent 0-9 as
@@ -98,10 +98,10 @@ namespace SelvoNix
             // A caller-supplied upload folder replaces the home path for this and every later
             // capture on this instance.
             m_ftp_home_path = string.IsNullOrEmpty(cap_packet_param.UploadFolder) ? m_ftp_home_path : cap_packet_param.UploadFolder;            
-            m_trival_ftp.CreateDisposableAccount(password_plain_text, username, m_ftp_home_path);
-            if (!m_trival_ftp.IsRunning())
+            m_ftp_server.CreateDisposableAccount(password_plain_text, username, m_ftp_home_path);
+            if (!m_ftp_server.IsRunning())
             {
-                m_trival_ftp.Start();
+                m_ftp_server.Start();
             }
             // Credentials are sent Base64-encoded as ASCII bytes; IP and Port must match the
             // server just created, which listens on the local IP, not on the one
@@ -138,7 +138,7 @@ namespace SelvoNix
             {
                 if (Path.GetFileNameWithoutExtension(filename).Split('_')[0].Equals(m_last_file_name))
                 {
-                    m_trival_ftp.Stop();
+                    m_ftp_server.Stop();
                     break;
                 }
             }
@@ -163,7 +163,7 @@ namespace SelvoNix
             // server can stop.
             if (Path.GetFileNameWithoutExtension(sender as string).Split('_')[0].Equals(m_last_file_name))
             {
-                m_trival_ftp.Stop();
+                m_ftp_server.Stop();
             }
         }
 
