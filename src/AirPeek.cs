@@ -88,17 +88,16 @@ namespace SelvoNix
             m_ftp_server = TrivialFtpAPI.CreateFtpServer(ipaddress, port);
             m_ftp_server.EvtClientDisconnect += OnFTPClientDisconnect;
             m_ftp_server.EvtFileUploadFinished += OnFTPFileUploadFinished;
-            String username_plain_text = RandomString(20);
+            String random_text = RandomString(20);
             // The 20 random characters are split into two halves: characters 0-9 become the
-            // server-side password and 10-19 the user name, while the device is sent 0-9 as
-            // UserName and 10-19 as Password, so the halves travel swapped relative to the local
-            // variable names.
-            String password_plain_text = username_plain_text.Substring(0, 10);
-            String username = username_plain_text.Substring(10, 10);
+            // user name and 10-19 the password, both on the server and in what the device is
+            // sent.
+            String username = random_text.Substring(0, 10);
+            String password = random_text.Substring(10, 10);
             // A caller-supplied upload folder replaces the home path for this and every later
             // capture on this instance.
             m_ftp_home_path = string.IsNullOrEmpty(cap_packet_param.UploadFolder) ? m_ftp_home_path : cap_packet_param.UploadFolder;            
-            m_ftp_server.CreateDisposableAccount(password_plain_text, username, m_ftp_home_path);
+            m_ftp_server.CreateDisposableAccount(username, password, m_ftp_home_path);
             if (!m_ftp_server.IsRunning())
             {
                 m_ftp_server.Start();
@@ -110,8 +109,8 @@ namespace SelvoNix
             {
                 IP = ipaddress, 
                 Port = port,
-                UserName = System.Text.Encoding.ASCII.GetBytes(AdvString.Base64String(username_plain_text.Substring(0, 10))),
-                Password = System.Text.Encoding.ASCII.GetBytes(AdvString.Base64String(username_plain_text.Substring(10, 10)))
+                UserName = System.Text.Encoding.ASCII.GetBytes(AdvString.Base64String(username)),
+                Password = System.Text.Encoding.ASCII.GetBytes(AdvString.Base64String(password))
             };
             AdvCommandInfo startcap_cmdtag = m_ap.AsyncStartWlanCapPak(cap_packet_param, ftp_information);
             if (startcap_cmdtag == null)
