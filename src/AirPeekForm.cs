@@ -288,7 +288,7 @@ namespace SelvoNix
                     {
                         // Each frame type that is ticked sets bit 15 of its own field. When the
                         // parent node is unchecked, all three fields keep their default.
-                        data.Magagerment |= (UInt16)1 << 15;
+                        data.Management |= (UInt16)1 << 15;
                     }
                     else if (node.Name.Equals("Node_control") && node.Checked)
                     {

@@ -54,7 +54,7 @@ namespace SelvoNix
             param.StartTime = DateTime.Now;
             param.Band = (byte)config.WifiBand;
             param.Channel = (ushort)config.ChannelNum;
-            param.Management = (StartWlanCapPkg.MANAGEMENT)config.Magagerment;
+            param.Management = (StartWlanCapPkg.MANAGEMENT)config.Management;
             param.Control = (StartWlanCapPkg.CONTROL)config.Control;
             param.Data = (StartWlanCapPkg.DATA)config.Data;
             param.WirelessMac = config.MAC;

@@ -64,7 +64,7 @@ namespace SelvoNix.AirPeekViewDataModel
     {
         public Band WifiBand { get; set; }
         public UInt16 ChannelNum { get; set; }
-        public UInt16 Magagerment { get; set; }
+        public UInt16 Management { get; set; }
         public UInt16 Control { get; set; }
         public UInt16 Data { get; set; }
         public MACAddress MAC { get; set; }
