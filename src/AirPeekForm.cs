@@ -288,15 +288,15 @@ namespace SelvoNix
                     {
                         // Each frame type that is ticked sets bit 15 of its own field. When the
                         // parent node is unchecked, all three fields keep their default.
-                        data.Management |= (UInt16)1 << 15;
+                        data.Management |= (UInt16)MANAGEMENT.ALL;
                     }
                     else if (node.Name.Equals("Node_control") && node.Checked)
                     {
-                        data.Control |= (UInt16)1 << 15;
+                        data.Control |= (UInt16)CONTROL.ALL;
                     }
                     else if (node.Name.Equals("Node_data") && node.Checked)
                     {
-                        data.Data |= (UInt16)1 << 15;
+                        data.Data |= (UInt16)DATA.ALL;
                     }
                 }
             }
