@@ -85,7 +85,7 @@ namespace SelvoNix
                 comboBox_channel.Items.Add(m_Message1);
                 foreach (var entry in Enum.GetValues(typeof(Channel_2G)))
                 {
-                    comboBox_channel.Items.Add(GetEnumStringValue.GetStringValue((Enum)((Channel_2G)entry)));
+                    comboBox_channel.Items.Add(GetEnumStringValue.GetStringValue((Channel_2G)entry));
                 }
             }
             if (radioButton_5g.Checked)
@@ -93,7 +93,7 @@ namespace SelvoNix
                 comboBox_channel.Items.Add(m_Message2);
                 foreach (var entry in Enum.GetValues(typeof(Channel_5G)))
                 {
-                    comboBox_channel.Items.Add(GetEnumStringValue.GetStringValue((Enum)((Channel_5G)entry)));
+                    comboBox_channel.Items.Add(GetEnumStringValue.GetStringValue((Channel_5G)entry));
                 }
             }
             comboBox_channel.SelectedIndex = 0;

@@ -53,7 +53,7 @@ namespace SelvoNix
             StartWlanCapPkg.CapPacketParam param = new StartWlanCapPkg.CapPacketParam();
             param.StartTime = DateTime.Now;
             param.Band = (byte)config.WifiBand;
-            param.Channel = (ushort)config.ChannelNum;
+            param.Channel = config.ChannelNum;
             param.Management = (StartWlanCapPkg.MANAGEMENT)config.Management;
             param.Control = (StartWlanCapPkg.CONTROL)config.Control;
             param.Data = (StartWlanCapPkg.DATA)config.Data;
