@@ -188,7 +188,7 @@ namespace SelvoNix.WirelessApGroupBackupConfiguration
 
                     // One random string of 20 characters split in half gives a 10-character user
                     // and a 10-character password.
-                    string random_string = RandomString(20); //create random user name and pawword
+                    string random_string = RandomString(20); //create random user name and password
                     string user = random_string.Substring(0, 10);
                     string pwd = random_string.Substring(10, 10);
 
@@ -230,7 +230,7 @@ namespace SelvoNix.WirelessApGroupBackupConfiguration
                 {
                     if (cmd_table.ContainsKey(ap))
                     {
-                        ap.WaitForReply(cmd_table[ap], 0x1011);
+                        ap.WaitForReply(cmd_table[ap], (ushort)AdvWirelessProtocol.BACKUP_CONFIGURATION_RES);
                         if (ap.BackupReply == true)
                         {
                             EvtSetStatusByName?.Invoke(ap.DeviceName, DeviceStatus.FINISHED);
