@@ -355,10 +355,10 @@ namespace SelvoNix.WirelessApGroupBackupConfiguration
             {
                 // EditedFormattedValue holds the checkbox state after the click, before the cell
                 // commits. Value would still hold the old state.
-                bool flag = (bool)dgv.Rows[e.RowIndex].Cells[0].EditedFormattedValue;
+                bool is_selected = (bool)dgv.Rows[e.RowIndex].Cells[0].EditedFormattedValue;
                 // Ticking a row hides devices of other types and checks that the ticked device is
                 // on the PC's subnet.
-                if (flag == true)
+                if (is_selected == true)
                 {
                     // 將不是這種 AP 的選項隱藏
                     m_presenter.FilterDataGridViewByDeviceType(e.RowIndex);
@@ -390,11 +390,11 @@ namespace SelvoNix.WirelessApGroupBackupConfiguration
         /// </summary>
         private void button_Backup_Click(object sender, EventArgs e)
         {
-            FolderBrowserDialog folder_diag = new FolderBrowserDialog();
-            if (DialogResult.OK == folder_diag.ShowDialog())
+            FolderBrowserDialog folder_dialog = new FolderBrowserDialog();
+            if (DialogResult.OK == folder_dialog.ShowDialog())
             {
                 ClearStatus();
-                GroupBackupConfiguration(folder_diag.SelectedPath);
+                GroupBackupConfiguration(folder_dialog.SelectedPath);
             }
         }
 
@@ -407,8 +407,8 @@ namespace SelvoNix.WirelessApGroupBackupConfiguration
             IList<int> selected_idx_list = new List<int>();
             foreach( DataGridViewRow row in dataGridView1.Rows )
             {
-                bool flag = (bool)row.Cells[0].EditedFormattedValue;
-                if( flag == true )
+                bool is_selected = (bool)row.Cells[0].EditedFormattedValue;
+                if( is_selected == true )
                 {
                     selected_idx_list.Add( row.Index );
                 }
