@@ -72,17 +72,17 @@ namespace SelvoNix.WirelessApGroupBackupConfiguration
             int row_index = dataGridView1.RowCount - 1;
             if (row_index < 0)
                 return;
-            dataGridView1.Rows[row_index].Cells[1].Value = device.DeviceTypeName;
-            dataGridView1.Rows[row_index].Cells[2].Value = device.DeviceName;
+            dataGridView1.Rows[row_index].Cells[(int)ColumnInfo.MODEL].Value = device.DeviceTypeName;
+            dataGridView1.Rows[row_index].Cells[(int)ColumnInfo.DEVICE].Value = device.DeviceName;
             // The minor version is padded to two digits, so major 1 and minor 5 show as "1.05".
-            dataGridView1.Rows[row_index].Cells[3].Value = string.Format("{0}.{1:d2}",
+            dataGridView1.Rows[row_index].Cells[(int)ColumnInfo.VERSION].Value = string.Format("{0}.{1:d2}",
                 device.MajorVersion,
                 device.MinorVersion);
             // The address text is cut to at most 16 characters.
-            dataGridView1.Rows[row_index].Cells[4].Value = ((device.GetIPAddress(0).Length > 16) ? device.GetIPAddress(0).Substring(0, 16) : device.GetIPAddress(0));
+            dataGridView1.Rows[row_index].Cells[(int)ColumnInfo.IPADDR].Value = ((device.GetIPAddress(0).Length > 16) ? device.GetIPAddress(0).Substring(0, 16) : device.GetIPAddress(0));
             // Dashes become colons, so "00-11-22-33-44-55" shows as "00:11:22:33:44:55". The
             // MAC-based status lookup strips the colons again.
-            dataGridView1.Rows[row_index].Cells[5].Value = device.GetMACAddress(0).ToString().Replace('-', ':');
+            dataGridView1.Rows[row_index].Cells[(int)ColumnInfo.MACADDR].Value = device.GetMACAddress(0).ToString().Replace('-', ':');
         }
 
         /// <summary>
@@ -115,33 +115,33 @@ namespace SelvoNix.WirelessApGroupBackupConfiguration
             {
                 // The name cell is expected to be filled; every row gets its cells set when it is
                 // added.
-                if (row.Cells[2].Value.ToString().Equals(dev_name))
+                if (row.Cells[(int)ColumnInfo.DEVICE].Value.ToString().Equals(dev_name))
                 {
                     switch (dev_status)
                     {
                         case DeviceStatus.FAILED:
-                            row.Cells[6].Value = m_MsgFail;
-                            row.Cells[6].Style.BackColor = Color.Red;
+                            row.Cells[(int)ColumnInfo.STATUS].Value = m_MsgFail;
+                            row.Cells[(int)ColumnInfo.STATUS].Style.BackColor = Color.Red;
                             break;
                         case DeviceStatus.READY:
-                            row.Cells[6].Value = m_MsgReady;
-                            row.Cells[6].Style.BackColor = Color.White;
+                            row.Cells[(int)ColumnInfo.STATUS].Value = m_MsgReady;
+                            row.Cells[(int)ColumnInfo.STATUS].Style.BackColor = Color.White;
                             break;
                         case DeviceStatus.FINISHED:
-                            row.Cells[6].Value = m_MsgFinish;
-                            row.Cells[6].Style.BackColor = Color.Lime;
+                            row.Cells[(int)ColumnInfo.STATUS].Value = m_MsgFinish;
+                            row.Cells[(int)ColumnInfo.STATUS].Style.BackColor = Color.Lime;
                             break;
                         case DeviceStatus.BACKUPING:
-                            row.Cells[6].Value = m_MsgBackuping;
-                            row.Cells[6].Style.BackColor = Color.LightBlue;
+                            row.Cells[(int)ColumnInfo.STATUS].Value = m_MsgBackuping;
+                            row.Cells[(int)ColumnInfo.STATUS].Style.BackColor = Color.LightBlue;
                             break;
                         case DeviceStatus.OTHERS:
-                            row.Cells[6].Value = msg;
-                            row.Cells[6].Style.BackColor = Color.LightPink;
+                            row.Cells[(int)ColumnInfo.STATUS].Value = msg;
+                            row.Cells[(int)ColumnInfo.STATUS].Style.BackColor = Color.LightPink;
                             break;
                         default:
-                            row.Cells[6].Value = string.Empty;
-                            row.Cells[6].Style.BackColor = Color.White;
+                            row.Cells[(int)ColumnInfo.STATUS].Value = string.Empty;
+                            row.Cells[(int)ColumnInfo.STATUS].Style.BackColor = Color.White;
                             break;
                     }
                     break;
@@ -164,34 +164,34 @@ namespace SelvoNix.WirelessApGroupBackupConfiguration
             foreach (DataGridViewRow row in dataGridView1.Rows)
             {
                 // Colons are removed so a bare hex fragment can match the stored "aa:bb:..." text.
-                if (row.Cells[1].Value.ToString().Equals(model_name) &&
-                    row.Cells[5].Value.ToString().Replace(":", "").Contains(mac))
+                if (row.Cells[(int)ColumnInfo.MODEL].Value.ToString().Equals(model_name) &&
+                    row.Cells[(int)ColumnInfo.MACADDR].Value.ToString().Replace(":", "").Contains(mac))
                 {
                     switch (dev_status)
                     {
                         case DeviceStatus.FAILED:
-                            row.Cells[6].Value = m_MsgFail;
-                            row.Cells[6].Style.BackColor = Color.Red;
+                            row.Cells[(int)ColumnInfo.STATUS].Value = m_MsgFail;
+                            row.Cells[(int)ColumnInfo.STATUS].Style.BackColor = Color.Red;
                             break;
                         case DeviceStatus.READY:
-                            row.Cells[6].Value = m_MsgReady;
-                            row.Cells[6].Style.BackColor = Color.White;
+                            row.Cells[(int)ColumnInfo.STATUS].Value = m_MsgReady;
+                            row.Cells[(int)ColumnInfo.STATUS].Style.BackColor = Color.White;
                             break;
                         case DeviceStatus.FINISHED:
-                            row.Cells[6].Value = m_MsgFinish;
-                            row.Cells[6].Style.BackColor = Color.Lime;
+                            row.Cells[(int)ColumnInfo.STATUS].Value = m_MsgFinish;
+                            row.Cells[(int)ColumnInfo.STATUS].Style.BackColor = Color.Lime;
                             break;
                         case DeviceStatus.BACKUPING:
-                            row.Cells[6].Value = m_MsgBackuping;
-                            row.Cells[6].Style.BackColor = Color.LightBlue;
+                            row.Cells[(int)ColumnInfo.STATUS].Value = m_MsgBackuping;
+                            row.Cells[(int)ColumnInfo.STATUS].Style.BackColor = Color.LightBlue;
                             break;
                         case DeviceStatus.OTHERS:
-                            row.Cells[6].Value = msg;
-                            row.Cells[6].Style.BackColor = Color.LightPink;
+                            row.Cells[(int)ColumnInfo.STATUS].Value = msg;
+                            row.Cells[(int)ColumnInfo.STATUS].Style.BackColor = Color.LightPink;
                             break;
                         default:
-                            row.Cells[6].Value = string.Empty;
-                            row.Cells[6].Style.BackColor = Color.White;
+                            row.Cells[(int)ColumnInfo.STATUS].Value = string.Empty;
+                            row.Cells[(int)ColumnInfo.STATUS].Style.BackColor = Color.White;
                             break;
                     }
                     break;
@@ -340,7 +340,7 @@ namespace SelvoNix.WirelessApGroupBackupConfiguration
         {
             switch (e.ColumnIndex)
             {
-                case 0: // Selected Column
+                case (int)ColumnInfo.SELECT:
                     {
                         SelectedChanged(sender, e);
                         break;
@@ -351,11 +351,11 @@ namespace SelvoNix.WirelessApGroupBackupConfiguration
         private void SelectedChanged(object sender, DataGridViewCellEventArgs e)
         {
             DataGridView dgv = sender as DataGridView;
-            if (e.RowIndex != -1 && e.ColumnIndex == 0)
+            if (e.RowIndex != -1 && e.ColumnIndex == (int)ColumnInfo.SELECT)
             {
                 // EditedFormattedValue holds the checkbox state after the click, before the cell
                 // commits. Value would still hold the old state.
-                bool is_selected = (bool)dgv.Rows[e.RowIndex].Cells[0].EditedFormattedValue;
+                bool is_selected = (bool)dgv.Rows[e.RowIndex].Cells[(int)ColumnInfo.SELECT].EditedFormattedValue;
                 // Ticking a row hides devices of other types and checks that the ticked device is
                 // on the PC's subnet.
                 if (is_selected == true)
@@ -379,8 +379,8 @@ namespace SelvoNix.WirelessApGroupBackupConfiguration
             
             foreach (DataGridViewRow row in dataGridView1.Rows)
             {
-                row.Cells[6].Value = string.Empty;
-                row.Cells[6].Style.BackColor = Color.White;
+                row.Cells[(int)ColumnInfo.STATUS].Value = string.Empty;
+                row.Cells[(int)ColumnInfo.STATUS].Style.BackColor = Color.White;
             }
         }
 
@@ -407,7 +407,7 @@ namespace SelvoNix.WirelessApGroupBackupConfiguration
             IList<int> selected_idx_list = new List<int>();
             foreach( DataGridViewRow row in dataGridView1.Rows )
             {
-                bool is_selected = (bool)row.Cells[0].EditedFormattedValue;
+                bool is_selected = (bool)row.Cells[(int)ColumnInfo.SELECT].EditedFormattedValue;
                 if( is_selected == true )
                 {
                     selected_idx_list.Add( row.Index );
