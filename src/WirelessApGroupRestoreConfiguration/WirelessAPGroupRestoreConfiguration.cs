@@ -21,7 +21,7 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
 		#region Delegate
 
 		public delegate void DelegateShowMessage(string msg, string title);
-		public DelegateShowMessage EvtShowMesage = null;
+		public DelegateShowMessage EvtShowMessage = null;
 
 		public delegate void DelegateSetStatusByName(string dev_name, DeviceStatus status);
 		public DelegateSetStatusByName EvtSetStatusByName = null;

@@ -53,7 +53,7 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
 
             m_form_handle = handle;
             m_restore_cfg = new WirelessApRestoreConfiguration();
-            m_restore_cfg.EvtShowMesage += new WirelessApRestoreConfiguration.DelegateShowMessage(OnShowMessage);
+            m_restore_cfg.EvtShowMessage += new WirelessApRestoreConfiguration.DelegateShowMessage(OnShowMessage);
             m_restore_cfg.EvtSetStatusByName += new WirelessApRestoreConfiguration.DelegateSetStatusByName(OnSetStatusByName);
             m_restore_cfg.EvtDeviceRestart += new WirelessApRestoreConfiguration.DelegateDeviceRestart(OnDeviceRestart);
         }
@@ -306,7 +306,7 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
 
             // Removing a new delegate instance works because delegate equality compares target and
             // method.
-            m_restore_cfg.EvtShowMesage -= new WirelessApRestoreConfiguration.DelegateShowMessage(OnShowMessage);
+            m_restore_cfg.EvtShowMessage -= new WirelessApRestoreConfiguration.DelegateShowMessage(OnShowMessage);
             m_restore_cfg.EvtSetStatusByName -= new WirelessApRestoreConfiguration.DelegateSetStatusByName(OnSetStatusByName);
             m_restore_cfg.EvtDeviceRestart -= new WirelessApRestoreConfiguration.DelegateDeviceRestart(OnDeviceRestart);
 
