@@ -189,7 +189,7 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
 						File.Copy(restore_item.CfgName, m_ftp_home_path + "\\" + cfg_file, true);
 					}
 
-					RestoreData rfd = new RestoreData()
+					RestoreData restore_data = new RestoreData()
 					{
 						BackupMode = restore_item.Mode,
 						Protocol = Convert.ToByte(restore_item.DhcpEnable),
@@ -198,7 +198,7 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
 						Gateway = restore_item.Gateway,
 						CfgFile = cfg_file,
 					};
-					AdvCommandInfo aci = device.AsyncRestoreConfiguration(ftpinfo, rfd);
+					AdvCommandInfo aci = device.AsyncRestoreConfiguration(ftpinfo, restore_data);
 					if (null == aci)
 					{
 						EvtSetStatusByName?.Invoke(device.DeviceName, DeviceStatus.FAILED);
@@ -214,7 +214,7 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
 					if (adv_command_map.ContainsKey(device))
 					{
 						AdvCommandInfo aci = adv_command_map[device];
-						bool res = device.WaitForReply(aci, (ushort)EDGCommon.AdvWirelessProtocol.SET_RESTORE_CONFIGURATION);
+						device.WaitForReply(aci, (ushort)EDGCommon.AdvWirelessProtocol.SET_RESTORE_CONFIGURATION);
 						if (device.ResotreReply)
 						{
 							EvtDeviceRestart?.Invoke(device.DeviceName);
