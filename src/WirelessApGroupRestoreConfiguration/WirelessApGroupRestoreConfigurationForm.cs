@@ -281,7 +281,7 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
             dataGridView1.Rows[row_index].Cells[(int)ColumnInfo.Address].Value = 0 < device.GetIPAddress(0).Length ? ((device.GetIPAddress(0).Length > 16) ? device.GetIPAddress(0).Substring(0, 16) : device.GetIPAddress(0)) : string.Empty;
             // The MAC is shown with colons instead of hyphens, for example 00-11-22-33-44-55
             // becomes 00:11:22:33:44:55.
-            dataGridView1.Rows[row_index].Cells[(int)ColumnInfo.MacAddress].Value = ((MACAddress)device.GetMACAddress(0)).ToString().Replace('-', ':');
+            dataGridView1.Rows[row_index].Cells[(int)ColumnInfo.MacAddress].Value = device.GetMACAddress(0).ToString().Replace('-', ':');
        }
 
         public void RefreshDataGridViewItem(DeviceBase device)
@@ -305,7 +305,7 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
                     row.Cells[(int)ColumnInfo.Name].Value = device.DeviceName;
                     row.Cells[(int)ColumnInfo.Version].Value = String.Format("{0}.{1:d2}",device.MajorVersion, device.MinorVersion);
                     row.Cells[(int)ColumnInfo.Address].Value = 0 < device.GetIPAddress(0).Length ? ((device.GetIPAddress(0).Length > 16) ? device.GetIPAddress(0).Substring(0, 16) : device.GetIPAddress(0)) : string.Empty;
-                    row.Cells[(int)ColumnInfo.MacAddress].Value = ((MACAddress)device.GetMACAddress(0)).ToString().Replace('-', ':');
+                    row.Cells[(int)ColumnInfo.MacAddress].Value = device.GetMACAddress(0).ToString().Replace('-', ':');
                     return;
                 }
             }
@@ -368,13 +368,13 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
 
             // EditedFormattedValue is read instead of Value because CellContentClick fires before
             // the checkbox edit is committed. At that moment Value still holds the old state.
-            bool b = Convert.ToBoolean(grid.Rows[e.RowIndex].Cells[(int)ColumnInfo.NewDhcp].EditedFormattedValue);
+            bool dhcp_enabled = Convert.ToBoolean(grid.Rows[e.RowIndex].Cells[(int)ColumnInfo.NewDhcp].EditedFormattedValue);
             // Checking DHCP locks the static address, mask and gateway cells. Unchecking it
             // unlocks them.
-            grid.Rows[e.RowIndex].Cells[(int)ColumnInfo.NewAddress].ReadOnly = b;
-            grid.Rows[e.RowIndex].Cells[(int)ColumnInfo.NewSubnetMask].ReadOnly = b;
-            grid.Rows[e.RowIndex].Cells[(int)ColumnInfo.NewGateway].ReadOnly = b;
-            if (b == true)
+            grid.Rows[e.RowIndex].Cells[(int)ColumnInfo.NewAddress].ReadOnly = dhcp_enabled;
+            grid.Rows[e.RowIndex].Cells[(int)ColumnInfo.NewSubnetMask].ReadOnly = dhcp_enabled;
+            grid.Rows[e.RowIndex].Cells[(int)ColumnInfo.NewGateway].ReadOnly = dhcp_enabled;
+            if (dhcp_enabled == true)
             {
                 grid.Rows[e.RowIndex].Cells[(int)ColumnInfo.NewAddress].Style.BackColor = System.Drawing.Color.LightGray;
                 grid.Rows[e.RowIndex].Cells[(int)ColumnInfo.NewSubnetMask].Style.BackColor = System.Drawing.Color.LightGray;
