@@ -135,11 +135,11 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
             }
 
             int index = 0;
-            foreach (DeviceBase obj in m_device_search_list)
+            foreach (DeviceBase listed_device in m_device_search_list)
             {
                 // The match is made by the first MAC address, not by name, to find the row index;
                 // only the first matching row is updated.
-                if (device.GetMACAddress(0).CompareTo(obj.GetMACAddress(0)))
+                if (device.GetMACAddress(0).CompareTo(listed_device.GetMACAddress(0)))
                 {
                     m_form_handle.SetDeviceStatus(index, DeviceStatus.RESTARTING); 
                     break;
@@ -164,9 +164,9 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
             }
 
             int index = 0;
-            foreach (DeviceBase obj in m_device_search_list)
+            foreach (DeviceBase listed_device in m_device_search_list)
             {
-                if (device.GetMACAddress(0).CompareTo(obj.GetMACAddress(0)))
+                if (device.GetMACAddress(0).CompareTo(listed_device.GetMACAddress(0)))
                 {
                     m_form_handle.SetDeviceStatus(index, DeviceStatus.FINISHED);
                     m_form_handle.RefreshDataGridViewItem(device);
@@ -188,7 +188,7 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
         public void FilterDataGridViewByDeviceType(int selected_index)
         {
             int index = 0;
-            foreach (DeviceBase obj in m_device_search_list)
+            foreach (DeviceBase device in m_device_search_list)
             {
                 // An index of -1 shows every row.
                 if (selected_index == -1)
@@ -200,7 +200,7 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
                     // Device types are compared with the low four bits masked off, so types from
                     // 0x1230 to 0x123F count as one family and all rows of that family stay
                     // visible.
-                    bool visible = ((obj.DeviceType & 0xfff0) == (((DeviceBase)(m_device_search_list[selected_index])).DeviceType & 0xfff0));
+                    bool visible = ((device.DeviceType & 0xfff0) == (((DeviceBase)(m_device_search_list[selected_index])).DeviceType & 0xfff0));
                     m_form_handle.SetItemVisible(index++, visible);
                 }
 
