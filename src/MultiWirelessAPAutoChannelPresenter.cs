@@ -148,7 +148,7 @@ namespace SelvoNix
 
                 m_auto_channel.EvtCompleted += OnCompleted;
                 m_auto_channel.EvtUpdateProgress += OnProgressUpdate;
-                m_auto_channel.EvtShowMesage += OnShowMessage;
+                m_auto_channel.EvtShowMessage += OnShowMessage;
                 m_auto_channel.EvtRoundComplete += OnRoundComplete;
 
                 // Make sure that our thread is closed.

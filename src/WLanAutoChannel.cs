@@ -66,14 +66,14 @@ namespace SelvoNix {
             //  Delegate Event
             //-----------------------------------------------------------------
             public DelegateCompleted EvtCompleted;
-            public DelegateShowMessage EvtShowMesage;
+            public DelegateShowMessage EvtShowMessage;
             public DelegateUpdateProgress EvtUpdateProgress;
             public DelegateRoundComplete EvtRoundComplete;
             //-----------------------------------------------------------------
             //  Private Member Functions
             //-----------------------------------------------------------------
 
-            private void InitinalProgress(int amount) {
+            private void InitialProgress(int amount) {
                 m_progress_current = 0;
                 // Rounded percentage per step. For example, 2 APs give 6 steps and a step of
                 // (int)(16.67 + 0.5) = 17, so the bar can end past 100. With 0 APs the amount is
@@ -119,8 +119,8 @@ namespace SelvoNix {
                     int C = 0;
 
                     // 1. Read each Signal Streangth from Scan Table
-                    foreach (var signal_streangth in scan_table.Values) {
-                        C += CalculateApComplexity(signal_streangth);
+                    foreach (var signal_strength in scan_table.Values) {
+                        C += CalculateApComplexity(signal_strength);
                     }
 
                     return C;
@@ -178,9 +178,9 @@ namespace SelvoNix {
                 return best3_channel;
             }
 
-            private int CalApSettingPriority(ApInfo ap_info, IList<byte> best3_channe) {
+            private int CalApSettingPriority(ApInfo ap_info, IList<byte> best3_channel) {
                 int priority = 0;
-                foreach (var channel in best3_channe) {
+                foreach (var channel in best3_channel) {
                     // Counts the best channels where this AP's own factor is 22 or less. The
                     // result, 0 to 3, is used as a Priority value, so Priority must define 0..3.
                     if (ap_info.Ap.FactorTable[channel] <= 22) {
@@ -246,7 +246,7 @@ namespace SelvoNix {
                         break;
                     }
                 }
-                EvtShowMesage(m_Message8 + channel_str);
+                EvtShowMessage(m_Message8 + channel_str);
 
                 // Calculate by band
                 if (m_band == EnumWirelessBand.BAND_2G) {
@@ -356,7 +356,7 @@ namespace SelvoNix {
                     return m_ap_map[ap_name].Ap.SetWLanChannel(best3_channel, m_band);
                 }
                 catch (Exception ex) {
-                    EvtShowMesage(ex.Message);
+                    EvtShowMessage(ex.Message);
                     return -1;
                 }
             }
@@ -457,10 +457,10 @@ namespace SelvoNix {
                 m_band = (EnumWirelessBand)(ushort)band;
                 try {
                     // 1. Find a best 3 Channel
-                    EvtShowMesage(m_Message1 + (band == 0 ? "2.4GHz" : "5GHz"));
+                    EvtShowMessage(m_Message1 + (band == 0 ? "2.4GHz" : "5GHz"));
                     // Three progress steps per AP: the factor fetch, the scan fetch and the
                     // channel set.
-                    InitinalProgress(m_ap_map.Count * 3);
+                    InitialProgress(m_ap_map.Count * 3);
                     IList<byte> best3_channel = FindBest3Channel();
 
                     // Throw Exception, if Best 3 channel result is invalid
@@ -469,8 +469,8 @@ namespace SelvoNix {
                     }
 
                     // show best 3 channel
-                    if (EvtShowMesage != null) {
-                        EvtShowMesage(m_Message4+best3_channel[0].ToString() + ", " + best3_channel[1].ToString() + ", " + best3_channel[2].ToString());
+                    if (EvtShowMessage != null) {
+                        EvtShowMessage(m_Message4+best3_channel[0].ToString() + ", " + best3_channel[1].ToString() + ", " + best3_channel[2].ToString());
                     }
 
                     if (IsCancel) {
@@ -518,7 +518,7 @@ namespace SelvoNix {
                         // remove from filter one by one
                         m_ap_map.Remove(ap_selected);
                     }
-                    EvtShowMesage(m_Message2);
+                    EvtShowMessage(m_Message2);
                     Thread.Sleep(5000);
                     EvtCompleted();
 
@@ -526,14 +526,14 @@ namespace SelvoNix {
                 catch (System.Threading.ThreadAbortException) {
                 }
                 catch (System.Threading.ThreadStateException ex) {
-                    if (EvtShowMesage != null) {
-                        EvtShowMesage(ex.Message);
+                    if (EvtShowMessage != null) {
+                        EvtShowMessage(ex.Message);
                     }
 
                 }
                 catch (Exception ex) {
-                    if (EvtShowMesage!=null){
-                        EvtShowMesage(ex.Message);
+                    if (EvtShowMessage!=null){
+                        EvtShowMessage(ex.Message);
                     }
                     // A run stopped by an error, e.g. an AP that does not answer its scan, brings
                     // back the radios still waiting for their channel, as a cancel does.
