@@ -94,16 +94,16 @@ namespace SelvoNix {
 
                 // Maps RSSI in dBm to an interference weight. Below -79 counts 0, -79..-70 counts
                 // 11, -69..-60 counts 12, -59..-50 counts 14, and -49 or stronger counts 18.
-                if (signal < -79) {
+                if (signal < (int)Threshold.COMPLEX_THRESHOLD_79) {
                     factor = 0;
                 }
-                else if (signal < -69) {
+                else if (signal < (int)Threshold.COMPLEX_THRESHOLD_69) {
                     factor = 11;
                 }
-                else if (signal < -59) {
+                else if (signal < (int)Threshold.COMPLEX_THRESHOLD_59) {
                     factor = 12;
                 }
-                else if (signal < -49) {
+                else if (signal < (int)Threshold.COMPLEX_THRESHOLD_49) {
                     factor = 14;
                 }
                 else {
@@ -183,7 +183,7 @@ namespace SelvoNix {
                 foreach (var channel in best3_channel) {
                     // Counts the best channels where this AP's own factor is 22 or less. The
                     // result, 0 to 3, is used as a Priority value, so Priority must define 0..3.
-                    if (ap_info.Ap.FactorTable[channel] <= 22) {
+                    if (ap_info.Ap.FactorTable[channel] <= (int)Threshold.FACTOR_THRESHOLD) {
                         priority++;
                     }
                 }
