@@ -116,14 +116,14 @@ namespace SelvoNix {
                 try {
                     // The total weight of all neighbours left in one AP's scan table. For example,
                     // -75 and -55 give 11 + 14 = 25.
-                    int C = 0;
+                    int complexity = 0;
 
                     // 1. Read each Signal Streangth from Scan Table
                     foreach (var signal_strength in scan_table.Values) {
-                        C += CalculateApComplexity(signal_strength);
+                        complexity += CalculateApComplexity(signal_strength);
                     }
 
-                    return C;
+                    return complexity;
                 }
                 catch (Exception ex) {
                     throw new Exception(ex.Message);
@@ -280,7 +280,7 @@ namespace SelvoNix {
                 if (!m_is_scan_table_done) {
 
                     // Collect others AP's Channel
-                    IList<MACAddress> other_ap_channel = new List<MACAddress>();
+                    IList<MACAddress> managed_bssids = new List<MACAddress>();
                     var get_scan_table_map = new Dictionary<string, AdvCommandInfo>();
                     foreach (var ap in m_ap_map.Values) {
                         var adv_cmd_info = ap.Ap.AsyncGetWLanScan(m_band);
@@ -290,7 +290,7 @@ namespace SelvoNix {
                         get_scan_table_map.Add(ap.Ap.DeviceName, adv_cmd_info);
                         // The managed APs' own BSSIDs on this band. Only these are kept in the
                         // scan tables.
-                        other_ap_channel.Add(MACAddress.Parse(ap.Ap.GetBSSID(m_band)));
+                        managed_bssids.Add(MACAddress.Parse(ap.Ap.GetBSSID(m_band)));
                     }
 
                     // Clean other AP's channel
@@ -302,11 +302,11 @@ namespace SelvoNix {
 
                         foreach (var scan_ap_bin in ap.Ap.ScanTable.Keys.ToArray()) {
                             bool status = true;
-                            foreach (var other_ap in other_ap_channel) {
+                            foreach (var managed_bssid in managed_bssids) {
                                 // status stays true only if the entry matches no managed AP, and
                                 // such entries are removed. Keys are copied with ToArray so
                                 // removal during the loop is allowed.
-                                status &= !other_ap.CompareTo(scan_ap_bin);
+                                status &= !managed_bssid.CompareTo(scan_ap_bin);
                             }
                             if (status) {
                                 ap.Ap.ScanTable.Remove(scan_ap_bin);
@@ -374,11 +374,11 @@ namespace SelvoNix {
                     // Find AP in all AP Group
                     foreach (var ap_info in m_ap_map.Values) {
                         // Find AP Scan Table in ready to modify AP
-                        foreach (var ap in ap_info.Ap.ScanTable.Keys.ToArray()) {
+                        foreach (var scan_mac in ap_info.Ap.ScanTable.Keys.ToArray()) {
                             // Find match AP & Modify Factor Table
-                            if (ap_mac.CompareTo(ap)) {
+                            if (ap_mac.CompareTo(scan_mac)) {
                                 // Calculate AP modify factor, Update Factor Result
-                                var factor = CalculateApComplexity(ap_info.Ap.ScanTable[ap]);
+                                var factor = CalculateApComplexity(ap_info.Ap.ScanTable[scan_mac]);
                                 // Update each AP Factor
                                 ap_info.Ap.FactorTable[(uint)selected_channel] += (ushort)factor;
                                 // Delete current configured AP in all Scan Table
@@ -482,10 +482,10 @@ namespace SelvoNix {
                     Thread.Sleep(m_band == EnumWirelessBand.BAND_2G ? 5000 : 8000);
 
                     // 2. Number of channel amout is equal to Bin total amount
-                    int AP_amount = m_ap_map.Count;
+                    int ap_count = m_ap_map.Count;
                     // The count is captured before the loop because m_ap_map shrinks by one each
                     // round.
-                    for (int i = 0; i < AP_amount; i++) {
+                    for (int i = 0; i < ap_count; i++) {
                         // 3. Setting AP ‘ap_selected’ with the each ‘selected_channel’ in the list
                         string ap_selected = FindNextAPtoSetChannel(best3_channel);
                         // Cancel is checked before and after the set command. After any AP has
