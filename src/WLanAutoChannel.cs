@@ -138,7 +138,7 @@ namespace SelvoNix {
             /// </summary>
             private IList<byte> Cal35Best3Channel(IList<ushort> factor_table) {
                 // 1. Init 3 channel & factor
-                IList<byte> best3_channel = new List<byte>(3) { (byte)0, (byte)0, (byte)0 };
+                IList<byte> best3_channel = new List<byte>(3) { 0, 0, 0 };
                 int best3_factor = int.MaxValue;
 
                 // 2. Calculate best three channel for 3/5 channel
@@ -454,7 +454,7 @@ namespace SelvoNix {
             }
 
             public void AutoChannelSelect(int band) {
-                m_band = (EnumWirelessBand)(ushort)band;
+                m_band = (EnumWirelessBand)band;
                 try {
                     // 1. Find a best 3 Channel
                     EvtShowMessage(m_Message1 + (band == 0 ? "2.4GHz" : "5GHz"));
