@@ -240,14 +240,14 @@ namespace SelvoNix
                 int idx = dataGridView1.RowCount - 1;
                 if (idx < 0) return;
 
-                dataGridView1.Rows[idx].Cells[1].Value = device.DeviceTypeName;
-                dataGridView1.Rows[idx].Cells[2].Value = device.DeviceName;
+                dataGridView1.Rows[idx].Cells[(int)ColumnInfo.MODEL].Value = device.DeviceTypeName;
+                dataGridView1.Rows[idx].Cells[(int)ColumnInfo.DEVICE].Value = device.DeviceName;
                 string ip_addr = device.GetIPAddress(0);
                 // The address shown is at most 16 characters. A 20-character string keeps only its
                 // first 16.
-                dataGridView1.Rows[idx].Cells[3].Value = ip_addr.Length > 16 ? ip_addr.Substring(0, 16) : ip_addr;
+                dataGridView1.Rows[idx].Cells[(int)ColumnInfo.IPADDR].Value = ip_addr.Length > 16 ? ip_addr.Substring(0, 16) : ip_addr;
                 // Index 0 means only the first address of each device is shown.
-                dataGridView1.Rows[idx].Cells[4].Value = device.GetMACAddress(0).ToString();
+                dataGridView1.Rows[idx].Cells[(int)ColumnInfo.MACADDR].Value = device.GetMACAddress(0).ToString();
             }
         }
 
@@ -282,7 +282,7 @@ namespace SelvoNix
             }
             else
             {
-                dataGridView1.Rows[row_idx].Cells[5].Value = channel_num.ToString();
+                dataGridView1.Rows[row_idx].Cells[(int)ColumnInfo.CHANNEL].Value = channel_num.ToString();
             }
         }
 
