@@ -95,12 +95,12 @@ namespace SelvoNix
             chkSel.SortMode = DataGridViewColumnSortMode.NotSortable;
             dataGridView1.Columns.Add(chkSel);
 
-            DataGridViewTextBoxColumn cmmb = new DataGridViewTextBoxColumn();
-            cmmb.Name = "colModel";
-            cmmb.HeaderText = m_ColumnHeaderModel;
-            cmmb.SortMode = DataGridViewColumnSortMode.NotSortable;
-            cmmb.ReadOnly = true;
-            dataGridView1.Columns.Add(cmmb);
+            DataGridViewTextBoxColumn cmodel = new DataGridViewTextBoxColumn();
+            cmodel.Name = "colModel";
+            cmodel.HeaderText = m_ColumnHeaderModel;
+            cmodel.SortMode = DataGridViewColumnSortMode.NotSortable;
+            cmodel.ReadOnly = true;
+            dataGridView1.Columns.Add(cmodel);
 
             DataGridViewTextBoxColumn cname = new DataGridViewTextBoxColumn();
 
