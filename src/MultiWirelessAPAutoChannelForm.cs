@@ -168,8 +168,7 @@ namespace SelvoNix
             else
             {
                 // Each log line starts with the local time.
-                DateTime nowDT = System.DateTime.Now;
-                msg = nowDT.ToString() + "  " + msg;
+                msg = DateTime.Now.ToString() + "  " + msg;
                 listBox_message.Items.Add(msg);
                 // Keeps the newest line in view.
                 listBox_message.TopIndex = this.listBox_message.Items.Count - 1;
