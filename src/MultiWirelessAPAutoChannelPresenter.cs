@@ -198,7 +198,6 @@ namespace SelvoNix
                         m_thread.Abort();
                     }
                 }
-;
                 // Only used if RemoteDeployProcess can not use different form.
                 if (EvtProcessCancelled != null) EvtProcessCancelled();
             }));
