@@ -74,7 +74,7 @@ namespace SelvoNix {
         /// Recreated on every scan, and the previous instance is disposed first so its port and
         /// account are released.
         /// </summary>
-        private FtpServer m_trival_ftp;
+        private FtpServer m_ftp_server;
 
         /// <summary>
         ///  用來保存，開始監測時，傳入的AP list
@@ -164,10 +164,10 @@ namespace SelvoNix {
         /// upload callback set m_upload_file before that reply arrived.
         /// </summary>
         public bool ScanWLanApSignal(WLanBand band) {
-            if(m_trival_ftp != null)
+            if(m_ftp_server != null)
             {
-                m_trival_ftp.Dispose();
-                m_trival_ftp = null;
+                m_ftp_server.Dispose();
+                m_ftp_server = null;
             }
 
             // FTP random account
@@ -176,19 +176,19 @@ namespace SelvoNix {
             IPAddress ip;
             port = RandomUInt16(10000, 50000);
             ip = m_ap.LocalIP; //AutoSelectFTPServerIP() 用此方法可以自動找到AP與NB遠端連線時，替NB自動選擇FTP Server IP
-            m_trival_ftp = TrivialFtpAPI.CreateFtpServer(ip, (int)port);
-            m_trival_ftp.EvtFileUploadFinished += OnFTPFileUploadFinished;
+            m_ftp_server = TrivialFtpAPI.CreateFtpServer(ip, port);
+            m_ftp_server.EvtFileUploadFinished += OnFTPFileUploadFinished;
             // One 20-character string is split in half, giving a 10-character user name and a
             // 10-character password for a single-use account.
-            string userandPwd = RandomString(20);
-            ftp_user_name = userandPwd.Substring(0, 10);
-            ftp_password = userandPwd.Substring(10, 10);
+            string user_and_password = RandomString(20);
+            ftp_user_name = user_and_password.Substring(0, 10);
+            ftp_password = user_and_password.Substring(10, 10);
             // The account must exist before Start and before the device is told the credentials.
-            m_trival_ftp.CreateDisposableAccount(ftp_user_name, ftp_password, m_ftp_home_path);
+            m_ftp_server.CreateDisposableAccount(ftp_user_name, ftp_password, m_ftp_home_path);
 
             // Start FTP Server
-            if (!m_trival_ftp.IsRunning()) {
-                m_trival_ftp.Start();
+            if (!m_ftp_server.IsRunning()) {
+                m_ftp_server.Start();
             }
 
             // The credentials are sent Base64-encoded as ASCII bytes, so the device has to decode
@@ -223,7 +223,7 @@ namespace SelvoNix {
             }
             finally {
                 // Stop FTP Server, also when the scan failed
-                m_trival_ftp.Stop();
+                m_ftp_server.Stop();
             }
 
             // The return value comes from the device reply, not from whether a file was uploaded.
@@ -240,9 +240,9 @@ namespace SelvoNix {
 
         public void OnFTPClientDisconnect(object sender, EventArgs e)
         {
-            if (m_trival_ftp.IsRunning())
+            if (m_ftp_server.IsRunning())
             {
-                m_trival_ftp.Stop();
+                m_ftp_server.Stop();
             }
         }
 

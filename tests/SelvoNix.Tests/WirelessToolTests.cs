@@ -313,7 +313,7 @@ namespace SelvoNix.Tests
 				Assert.True(program.WaitFor(() => scan.Enabled));
 				Assert.True(MessageLogged(program, form, "no reply"));
 				object monitor = typeof(ApSignalStrengthMonitorPresenter).GetField("m_signal_monitor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Presenter(form));
-				TrivialFTP.FtpServer server = (TrivialFTP.FtpServer)typeof(SignalMonitor).GetField("m_trival_ftp", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(monitor);
+				TrivialFTP.FtpServer server = (TrivialFTP.FtpServer)typeof(SignalMonitor).GetField("m_ftp_server", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(monitor);
 				Assert.False(server.IsRunning());
 			}
 		}
