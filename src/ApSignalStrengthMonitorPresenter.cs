@@ -199,7 +199,7 @@ namespace SelvoNix
 			m_device_manager = dm;
 			m_device_favorite_manager = dfm;
 			m_signal_monitor = new SignalMonitor(active_device);
-			m_signal_monitor.EvtShowMesage += new SignalMonitor.DelegateShowMessage(OnShowMessage);
+			m_signal_monitor.EvtShowMessage += new SignalMonitor.DelegateShowMessage(OnShowMessage);
 			m_signal_monitor.EvtScanWLanApFinished += new SignalMonitor.DelegateScanWLanApFinished(OnScanWLanApFinished);
 			m_signal_monitor.EvtStopWLanApFinished += new SignalMonitor.DelegateStopWLanApFinished(OnStopWLanApFinished);
 		}

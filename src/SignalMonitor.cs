@@ -62,7 +62,7 @@ namespace SelvoNix {
         /// <summary>
         /// Receives the uploaded file path reported by the FTP server, not a folder.
         /// </summary>
-        public delegate void DelegateScanWLanApFinished(string file_folder);
+        public delegate void DelegateScanWLanApFinished(string file_path);
         public delegate void DelegateStopWLanApFinished();
 
         //---------------------------------------------------------------------
@@ -89,7 +89,7 @@ namespace SelvoNix {
         //---------------------------------------------------------------------
         // Asynchronous Callback Method
         //---------------------------------------------------------------------
-        public DelegateShowMessage EvtShowMesage;
+        public DelegateShowMessage EvtShowMessage;
         public DelegateScanWLanApFinished EvtScanWLanApFinished;
         public DelegateStopWLanApFinished EvtStopWLanApFinished;
 
