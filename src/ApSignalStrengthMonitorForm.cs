@@ -284,15 +284,15 @@ namespace SelvoNix
         }
 
         /// <summary>
-        /// Clear moniot list.
+        /// Clear monitor list.
         /// </summary>
-        public void ClearMoniorList()
+        public void ClearMonitorList()
         {
             if (flowLayoutPanel_MonitorList.InvokeRequired)
             {
                 Action method = () =>
                 {
-                    ClearMoniorList();
+                    ClearMonitorList();
                 };
                 flowLayoutPanel_MonitorList.Invoke(method);
 
@@ -862,13 +862,13 @@ namespace SelvoNix
             chart.ChartAreas[0].AxisY2.StripLines.Add(line);
         }
 
-        public void UpdateUnknowChannel(String bssid, byte channel)
+        public void UpdateUnknownChannel(String bssid, byte channel)
         {
             if (flowLayoutPanel_MonitorList.InvokeRequired)
             {
                 Action method = () =>
                 {
-                    UpdateUnknowChannel(bssid, channel);
+                    UpdateUnknownChannel(bssid, channel);
                 };
                 flowLayoutPanel_MonitorList.Invoke(method);
 

@@ -128,7 +128,7 @@ namespace SelvoNix
 					}
 					foreach (KeyValuePair<string, byte> kv in unknown_channels)
 					{
-						m_form_handle.UpdateUnknowChannel(kv.Key, kv.Value);
+						m_form_handle.UpdateUnknownChannel(kv.Key, kv.Value);
 					}
 					int idx = 0;
 					// The chart series index follows the enumeration order of m_monitor_map, so it
@@ -453,7 +453,7 @@ namespace SelvoNix
 		{
 			m_monitor_map.Clear();
 			m_form_handle.ClearChart();
-			m_form_handle.ClearMoniorList();
+			m_form_handle.ClearMonitorList();
 		}
 
 		// EvtShowMessage

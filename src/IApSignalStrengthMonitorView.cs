@@ -10,7 +10,7 @@ namespace SelvoNix
 	{
 		void SetUIStatus(SignalMonitorViewDataModel.SignalMonitorStatus status);
 		void ClearApListDataGridView();
-		void ClearMoniorList();
+		void ClearMonitorList();
 		void AddItemToAPListGridView(SignalMonitorViewDataModel.APListRowItem item, bool is_bold = false);
 		void AddMonitorListItem(SignalMonitorViewDataModel.MonitorItem item);
 		void RemoveMonitorListItem(string bssid);
@@ -33,7 +33,7 @@ namespace SelvoNix
 		/// <summary>
 		/// This is called for an AP whose channel was not known when it was first listed.
 		/// </summary>
-		void UpdateUnknowChannel(string bssid, byte channel);
+		void UpdateUnknownChannel(string bssid, byte channel);
 		void HighlightMonitorAP(string bssid, bool is_highlight);
 		void SetBand(SignalMonitorViewDataModel.Band band);
 	}
