@@ -1745,7 +1745,7 @@ namespace SelvoNix
                     // only selects its row in the keep list.
                     if (Control.ModifierKeys == Keys.Control)
                     {
-                        if (m_presenter.IsRSSIPointKeeped(detail.BSSID, (float)data_point.XValue))
+                        if (m_presenter.IsRSSIPointKept(detail.BSSID, (float)data_point.XValue))
                         {
                             m_presenter.RemoveRssiPointFromKeep(detail.BSSID, (float)data_point.XValue);
                             data_point.MarkerStyle = MarkerStyle.None;
@@ -1773,13 +1773,13 @@ namespace SelvoNix
                             // it. The keep-list row is added through the view, and the keep-list
                             // tab is brought forward.
                             data_point.MarkerStyle = MarkerStyle.Circle;
-                            m_presenter.AddRssiPointToKepp(detail.BSSID, detail.SSID, data_point);
+                            m_presenter.AddRssiPointToKeep(detail.BSSID, detail.SSID, data_point);
                             tabControl_bottom_left.SelectedIndex = 1;
                         }
                     }
                     else
                     {
-                        if (m_presenter.IsRSSIPointKeeped(detail.BSSID, (float)data_point.XValue))
+                        if (m_presenter.IsRSSIPointKept(detail.BSSID, (float)data_point.XValue))
                         {
                             foreach (DataGridViewRow row in dataGridView_keep_list.Rows)
                             {

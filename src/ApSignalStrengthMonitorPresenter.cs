@@ -699,11 +699,11 @@ namespace SelvoNix
 			}
 		}
 
-		public bool AddRssiPointToKepp(string bssid, string ssid, DataPoint data_point)
+		public bool AddRssiPointToKeep(string bssid, string ssid, DataPoint data_point)
 		{
 			// A point already kept counts as success. KeepList is keyed by the point's X value in
 			// seconds, so one AP can keep only one point per X value.
-			if (IsRSSIPointKeeped(bssid, (float)data_point.XValue))
+			if (IsRSSIPointKept(bssid, (float)data_point.XValue))
 			{
 				return true;
 			}
@@ -722,7 +722,7 @@ namespace SelvoNix
 
 		public bool RemoveRssiPointFromKeep(string bssid, float second)
 		{
-			if (IsRSSIPointKeeped(bssid, second))
+			if (IsRSSIPointKept(bssid, second))
 			{
 				m_monitor_map[bssid].KeepList.Remove(second);
 				return true;
@@ -730,7 +730,7 @@ namespace SelvoNix
 			return false;
 		}
 
-		public bool IsRSSIPointKeeped(string bssid, float second)
+		public bool IsRSSIPointKept(string bssid, float second)
 		{
 			return m_monitor_map.ContainsKey(bssid) && m_monitor_map[bssid].KeepList.ContainsKey(second);
 		}

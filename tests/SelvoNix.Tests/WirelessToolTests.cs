@@ -227,7 +227,7 @@ namespace SelvoNix.Tests
 				double[] points = program.Invoke(() =>
 				{
 					line = Find<Chart>(form, "chart").Series.Single(s => s.Name == bssid);
-					Assert.True(presenter.AddRssiPointToKepp(bssid, network[1].Bands[0].SSID, line.Points[1]));
+					Assert.True(presenter.AddRssiPointToKeep(bssid, network[1].Bands[0].SSID, line.Points[1]));
 					Assert.True(presenter.EditRssiPointAnnotation(bssid, (float)line.Points[1].XValue, "door closed"));
 					Assert.True(presenter.JsonSerializeExport(folder));
 					return line.Points.Select(p => p.YValues[0]).ToArray();
