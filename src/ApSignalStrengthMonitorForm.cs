@@ -745,7 +745,7 @@ namespace SelvoNix
             dataGridView_keep_list.Rows[rowIndex].Cells[(int)RssiKeepCol.Index_KEEP_SSID].Value = ssid;
             dataGridView_keep_list.Rows[rowIndex].Cells[(int)RssiKeepCol.Index_KEEP_ANNOTATION].Value = keep.Annotation;
 
-            HightLightDataGridViewRow(dataGridView_keep_list, rowIndex);
+            HighlightDataGridViewRow(dataGridView_keep_list, rowIndex);
         }
 
         /// <summary>
@@ -968,13 +968,13 @@ namespace SelvoNix
         /// </summary>
         /// <param name="gridview">gridview contral</param>
         /// <param name="row_idx">row index</param>
-        public void HightLightDataGridViewRow(DataGridView gridview, int row_idx)
+        public void HighlightDataGridViewRow(DataGridView gridview, int row_idx)
         {
             if (gridview.InvokeRequired)
             {
                 Action method = () =>
                 {
-                    HightLightDataGridViewRow(gridview, row_idx);
+                    HighlightDataGridViewRow(gridview, row_idx);
                 };
                 gridview.Invoke(method);
 
@@ -1789,7 +1789,7 @@ namespace SelvoNix
                                     if (0 == String.Compare (row.Cells[(int)RssiKeepCol.Index_KEEP_BSSID].Value.ToString (), detail.BSSID) &&
                                         Convert.ToDouble (row.Cells[(int)RssiKeepCol.Index_KEEP_TIME].Value) == data_point.XValue)
                                     {
-                                        HightLightDataGridViewRow(dataGridView_keep_list, row.Index);
+                                        HighlightDataGridViewRow(dataGridView_keep_list, row.Index);
                                         break;
                                     }
                                 }
@@ -1926,7 +1926,7 @@ namespace SelvoNix
                                                  annotation);
         }
 
-        private void toolStripButton1_Click(object sender, EventArgs e)
+        private void toolStripButton_signal_analysis_Click(object sender, EventArgs e)
         {
             m_presenter.RoamingAnalysis();
         }
@@ -2603,7 +2603,7 @@ namespace SelvoNix
             this.toolStripButton_signal_analysis.Size = new System.Drawing.Size(36, 36);
             this.toolStripButton_signal_analysis.Text = "Signal Analysis";
             this.toolStripButton_signal_analysis.Visible = false;
-            this.toolStripButton_signal_analysis.Click += new System.EventHandler(this.toolStripButton1_Click);
+            this.toolStripButton_signal_analysis.Click += new System.EventHandler(this.toolStripButton_signal_analysis_Click);
             // 
             // toolStripSeparator3
             // 

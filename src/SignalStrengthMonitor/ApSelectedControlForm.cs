@@ -88,17 +88,17 @@ namespace SelvoNix.SignalStrengthMonitor
 			};
 		}
 
-		public void Highlight(bool is_hightlight)
+		public void Highlight(bool is_highlight)
 		{
 			// May be called from a worker thread; it re-enters itself on the UI thread before
 			// touching BackColor.
 			if (InvokeRequired)
 			{
-				Action action = () => Highlight(is_hightlight);
+				Action action = () => Highlight(is_highlight);
 				Invoke(action);
 				return;
 			}
-			if (is_hightlight == true)
+			if (is_highlight == true)
 			{
 				BackColor = Color.LightPink;
 			}
