@@ -167,13 +167,13 @@ namespace SelvoNix
 
 		public bool CheckDeviceSubnet(DeviceBase device)
 		{
-			DeviceBase android_device = (DeviceBase)(device as WirelessAPClientBase);
-			byte[] subnet_mask_bytes = android_device.GetSubnetMask().GetAddressBytes();
-			byte[] local_ip_bytes = IPAddress.Parse(android_device.GetIPAddress()).GetAddressBytes();
+			DeviceBase ap_device = device as WirelessAPClientBase;
+			byte[] subnet_mask_bytes = ap_device.GetSubnetMask().GetAddressBytes();
+			byte[] ap_ip_bytes = IPAddress.Parse(ap_device.GetIPAddress()).GetAddressBytes();
 			UInt32 subnet_mask = BitConverter.ToUInt32(subnet_mask_bytes.Reverse().ToArray(), 0);
-			UInt32 local_mask = BitConverter.ToUInt32(android_device.LocalIP.GetAddressBytes().Reverse().ToArray(), 0);
-			UInt32 local_ip = BitConverter.ToUInt32(local_ip_bytes.Reverse().ToArray(), 0);
-			return (local_ip & subnet_mask) == (local_mask & subnet_mask);
+			UInt32 local_ip = BitConverter.ToUInt32(ap_device.LocalIP.GetAddressBytes().Reverse().ToArray(), 0);
+			UInt32 ap_ip = BitConverter.ToUInt32(ap_ip_bytes.Reverse().ToArray(), 0);
+			return (ap_ip & subnet_mask) == (local_ip & subnet_mask);
 		}
 
 		private void CollectAdvWirelessAP(SignalMonitorViewDataModel.Band band)
