@@ -255,7 +255,7 @@ namespace SelvoNix
 		public bool StartMonitor()
 		{
 			List<SignalMonitor.ApRSSIInfo> ap_rssi_info_list = new List<SignalMonitor.ApRSSIInfo>();
-			List<int> count_number_of_chs = new List<int>();
+			List<int> known_channels = new List<int>();
 			foreach (KeyValuePair<string, SignalMonitorViewDataModel.MonitorItem> kv in m_monitor_map)
 			{
 				kv.Value.KeepList.Clear();
@@ -264,20 +264,20 @@ namespace SelvoNix
 				ap_rssi_info_list.Add(new SignalMonitor.ApRSSIInfo { BSSID = MACAddress.Parse(kv.Value.BSSID), Channel = byte.Parse(kv.Value.Channel), SSID = kv.Value.SSID });
 				// Only channels other than 0 are counted, so APs with unknown channels never hit
 				// the three-channel limit.
-				if (ap_rssi_info_list.Last().Channel != 0 && !count_number_of_chs.Contains((int)ap_rssi_info_list.Last().Channel))
+				if (ap_rssi_info_list.Last().Channel != 0 && !known_channels.Contains(ap_rssi_info_list.Last().Channel))
 				{
-					count_number_of_chs.Add((int)ap_rssi_info_list.Last().Channel);
+					known_channels.Add(ap_rssi_info_list.Last().Channel);
 				}
 				m_form_handle.HighlightMonitorAP(kv.Key, false);
 			}
-			if (3 < count_number_of_chs.Count)
+			if (3 < known_channels.Count)
 			{
 				m_form_handle.ShowMessageBox(m_Message3);
 				return false;
 			}
 			// The channel list holds only values above zero, so a sum of 0 means every selected AP
 			// has channel 0 or the map is empty.
-			if (0 >= count_number_of_chs.Sum())
+			if (0 >= known_channels.Sum())
 			{
 				m_form_handle.ShowMessageBox(m_Message12);
 				return false;
@@ -308,10 +308,9 @@ namespace SelvoNix
 			m_timer_rssi_query.Stop();
 			m_remain_time = DEFAULT_SCAN_PERIOD;
 			m_signal_monitor.StopMonitor();
-			var list = CheckNoSignalAPList();
-			foreach (string k in list)
+			foreach (string bssid in CheckNoSignalAPList())
 			{
-				m_form_handle.HighlightMonitorAP(k, true);
+				m_form_handle.HighlightMonitorAP(bssid, true);
 			}
 			m_form_handle.SetUIStatus(SignalMonitorViewDataModel.SignalMonitorStatus.STOP);
 		}
@@ -329,20 +328,20 @@ namespace SelvoNix
 			while (!sr.EndOfStream)
 			{
 				string line = sr.ReadLine();
-				string[] strArray = line.Split('|');
+				string[] fields = line.Split('|');
 				// Each scan line holds four '|' fields: BSSID|channel|signal|SSID. Lines with any
 				// other field count, or with a BSSID that does not parse, are ignored.
-				if (strArray.Length == 4 && MACAddress.TryParse(strArray[0], out MACAddress bssid))
+				if (fields.Length == 4 && MACAddress.TryParse(fields[0], out MACAddress bssid))
 				{
 					// Rows whose SSID starts with the escaped text \x00, in single or double
 					// escaped form, are skipped.
-					if (!strArray[3].StartsWith("\\x00", StringComparison.OrdinalIgnoreCase) && !strArray[3].StartsWith("\\\\x00", StringComparison.OrdinalIgnoreCase))
+					if (!fields[3].StartsWith("\\x00", StringComparison.OrdinalIgnoreCase) && !fields[3].StartsWith("\\\\x00", StringComparison.OrdinalIgnoreCase))
 					{
 						SignalMonitorViewDataModel.APListRowItem new_ap = new SignalMonitorViewDataModel.APListRowItem();
-						new_ap.BSSID = strArray[0].ToUpper();
-						new_ap.Channel = strArray[1];
-						new_ap.SignalLv = strArray[2];
-						new_ap.SSID = strArray[3];
+						new_ap.BSSID = fields[0].ToUpper();
+						new_ap.Channel = fields[1];
+						new_ap.SignalLv = fields[2];
+						new_ap.SSID = fields[3];
 						m_form_handle.AddItemToAPListGridView(new_ap, false);
 					}
 				}
@@ -553,10 +552,10 @@ namespace SelvoNix
 				while (!sr.EndOfStream)
 				{
 					string line = sr.ReadLine();
-					var strlist = line.Split('|');
-					var list = strlist[2].Split(',');
-					var monitor_item = new SignalMonitorViewDataModel.MonitorItem { BSSID = strlist[0], Channel = strlist[1], DisplayColor = Color.FromArgb(int.Parse(list[0]), int.Parse(list[1]), int.Parse(list[2])), IsDisplay = true };
-					m_monitor_map.Add(strlist[0], monitor_item);
+					var fields = line.Split('|');
+					var rgb = fields[2].Split(',');
+					var monitor_item = new SignalMonitorViewDataModel.MonitorItem { BSSID = fields[0], Channel = fields[1], DisplayColor = Color.FromArgb(int.Parse(rgb[0]), int.Parse(rgb[1]), int.Parse(rgb[2])), IsDisplay = true };
+					m_monitor_map.Add(fields[0], monitor_item);
 				}
 				sr.Close();
 				foreach (KeyValuePair<string, SignalMonitorViewDataModel.MonitorItem> kv in m_monitor_map)
@@ -610,8 +609,8 @@ namespace SelvoNix
 					{
 						// The band is taken from the first AP with a known channel: 2.4 GHz if
 						// that number is defined in Channel_2G, otherwise 5 GHz.
-						var bd = Enum.IsDefined(typeof(SignalMonitorViewDataModel.Channel_2G), (SignalMonitorViewDataModel.Channel_2G)ap_rssi_info.Channel) ? SignalMonitorViewDataModel.Band.Band_2G : SignalMonitorViewDataModel.Band.Band_5G;
-						m_form_handle.SetBand(bd);
+						var band = Enum.IsDefined(typeof(SignalMonitorViewDataModel.Channel_2G), (SignalMonitorViewDataModel.Channel_2G)ap_rssi_info.Channel) ? SignalMonitorViewDataModel.Band.Band_2G : SignalMonitorViewDataModel.Band.Band_5G;
+						m_form_handle.SetBand(band);
 						break;
 					}
 				}
@@ -747,9 +746,9 @@ namespace SelvoNix
 
 		public void RoamingAnalysis()
 		{
-			IList<SignalMonitorViewDataModel.ValuePair<int>> datapoint_list = null;
-			sbyte upper_bound = SignalProcess.CalculateRoamingUpperBound(m_monitor_map.Values.ToList(), out datapoint_list);
-			m_form_handle.DrawRoamingAnalysis(upper_bound, -70, datapoint_list);
+			IList<SignalMonitorViewDataModel.ValuePair<int>> regions = null;
+			sbyte upper_bound = SignalProcess.CalculateRoamingUpperBound(m_monitor_map.Values.ToList(), out regions);
+			m_form_handle.DrawRoamingAnalysis(upper_bound, -70, regions);
 			string msg;
 			// -70 dBm is the fixed lower edge of the recommended range, and an upper bound below
 			// it means no range can be offered.
@@ -770,19 +769,19 @@ namespace SelvoNix
 			List<string> no_signal_ap = new List<string>();
 			foreach (KeyValuePair<string, SignalMonitorViewDataModel.MonitorItem> kv in m_monitor_map)
 			{
-				// Despite its name, max_rssi takes the first non-zero reading, not the largest
+				// first_rssi takes the first non-zero reading, not the largest
 				// one. An AP is reported as having no signal only when every reading is 0 or it
 				// has no readings at all.
-				sbyte max_rssi = 0;
+				sbyte first_rssi = 0;
 				foreach (var rs in kv.Value.RSSIs)
 				{
 					if (rs != 0)
 					{
-						max_rssi = rs;
+						first_rssi = rs;
 						break;
 					}
 				}
-				if (max_rssi == 0)
+				if (first_rssi == 0)
 				{
 					no_signal_ap.Add(kv.Key);
 				}
