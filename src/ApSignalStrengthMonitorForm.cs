@@ -211,7 +211,7 @@ namespace SelvoNix
                     dataGridView_ap_list.Enabled = false;
 
                     // Monitoring brings the Message tab forward, where status output appears.
-                    tabControl_bottom_left.SelectedIndex = 2;
+                    tabControl_bottom_left.SelectedIndex = (int)SignalMonitorViewDataModel.TabControlIndex.MESSAGE;
 
                     toolStripButton_import.Enabled = toolStripButton_export.Enabled = toolStripButton_check_monitor_status.Enabled = false;
 
@@ -232,7 +232,7 @@ namespace SelvoNix
                     dataGridView_ap_list.Enabled = true;
 
                     // Stopping brings the AP List tab (index 0) back.
-                    tabControl_bottom_left.SelectedIndex = 0;
+                    tabControl_bottom_left.SelectedIndex = (int)SignalMonitorViewDataModel.TabControlIndex.AP_LIST;
 
                     toolStripButton_import.Enabled = toolStripButton_export.Enabled = toolStripButton_check_monitor_status.Enabled = true;
 
@@ -254,7 +254,7 @@ namespace SelvoNix
                     groupBox_scan.Enabled = false;
                     dataGridView_ap_list.Enabled = false;
 
-                    tabControl_bottom_left.SelectedIndex = 0;
+                    tabControl_bottom_left.SelectedIndex = (int)SignalMonitorViewDataModel.TabControlIndex.AP_LIST;
 
                     toolStripButton_import.Enabled = toolStripButton_export.Enabled = toolStripButton_check_monitor_status.Enabled = false;
 
@@ -347,7 +347,7 @@ namespace SelvoNix
                 }
             }
 
-            tabControl_bottom_left.SelectedIndex = 0;
+            tabControl_bottom_left.SelectedIndex = (int)SignalMonitorViewDataModel.TabControlIndex.AP_LIST;
             dataGridView_ap_list.Rows.Add();
             int rowIndex = dataGridView_ap_list.RowCount - 1;
 
@@ -536,7 +536,7 @@ namespace SelvoNix
             if (is_error == true)
             {
                 // show message tab:
-                tabControl_bottom_left.SelectedIndex = 2;
+                tabControl_bottom_left.SelectedIndex = (int)SignalMonitorViewDataModel.TabControlIndex.MESSAGE;
             }
         }
         
@@ -1584,7 +1584,7 @@ namespace SelvoNix
                 {
                     ShowMessage(m_Message11);
                     // Index 1 is the RSSI Keep List tab, which is filled by the import.
-                    this.tabControl_bottom_left.SelectedIndex = 1;
+                    this.tabControl_bottom_left.SelectedIndex = (int)SignalMonitorViewDataModel.TabControlIndex.RSSI_POINT_LIST;
                 }
             }
         }
@@ -1649,7 +1649,7 @@ namespace SelvoNix
 
         void toolStripButton_check_monitor_status_Click(object sender, EventArgs e)
         {
-            this.tabControl_bottom_left.SelectedIndex = 2;
+            this.tabControl_bottom_left.SelectedIndex = (int)SignalMonitorViewDataModel.TabControlIndex.MESSAGE;
             ShowMessage(m_Message12);
            m_presenter.CheckMonitorApStatus();
         }
@@ -1774,7 +1774,7 @@ namespace SelvoNix
                             // tab is brought forward.
                             data_point.MarkerStyle = MarkerStyle.Circle;
                             m_presenter.AddRssiPointToKeep(detail.BSSID, detail.SSID, data_point);
-                            tabControl_bottom_left.SelectedIndex = 1;
+                            tabControl_bottom_left.SelectedIndex = (int)SignalMonitorViewDataModel.TabControlIndex.RSSI_POINT_LIST;
                         }
                     }
                     else
