@@ -519,8 +519,7 @@ namespace SelvoNix
                 return;
             }
 
-            DateTime dt = DateTime.Now;
-            msg = dt.ToString() + "  " + msg;
+            msg = DateTime.Now.ToString() + "  " + msg;
             
             listBox_message.Items.Add(msg);
             // The list scrolls so the newest line stays visible.
@@ -838,16 +837,16 @@ namespace SelvoNix
             this.chart.ChartAreas[0].AxisY2.CustomLabels.Clear();
 
             // low signal trigger line
-            var label1 = new CustomLabel();
+            var bound_label = new CustomLabel();
             // The label spans 5 dBm on each side of the bound so its text is centred on the line.
             // For example, -70 covers -75 to -65.
-            label1.FromPosition = up_bound - 5;
-            label1.ToPosition = up_bound + 5;
-            label1.Text = up_bound.ToString();
-            label1.ForeColor = Color.FromArgb(128, 255, 0, 0);
-            label1.GridTicks = GridTickTypes.None;
-            label1.RowIndex = 0;
-            this.chart.ChartAreas[0].AxisY2.CustomLabels.Add(label1);
+            bound_label.FromPosition = up_bound - 5;
+            bound_label.ToPosition = up_bound + 5;
+            bound_label.Text = up_bound.ToString();
+            bound_label.ForeColor = Color.FromArgb(128, 255, 0, 0);
+            bound_label.GridTicks = GridTickTypes.None;
+            bound_label.RowIndex = 0;
+            this.chart.ChartAreas[0].AxisY2.CustomLabels.Add(bound_label);
 
             var line = new StripLine();
             line.BorderDashStyle = ChartDashStyle.Dash;
@@ -1710,12 +1709,12 @@ namespace SelvoNix
                     // Only region marks added by DrawRoamingAnalysis carry a ValuePair tag. Any
                     // exception from this or other tooltip work is caught below and ignored, so a
                     // failed hover leaves the current tooltip unchanged.
-                    var time_index = (SignalMonitorViewDataModel.ValuePair<int>)mark.Tag;
+                    var region = (SignalMonitorViewDataModel.ValuePair<int>)mark.Tag;
                     if (null != mark && null != mark.Tag)
                     {
                         // The tooltip shows the region's own begin and end, not the widened span
                         // used to draw the mark.
-                        String text = "Time Begin : " + IndexToTime(time_index.Value1) + "\nTime End : " + IndexToTime(time_index.Value2);
+                        String text = "Time Begin : " + IndexToTime(region.Value1) + "\nTime End : " + IndexToTime(region.Value2);
                         m_chart_line_tip.Show(text, this.chart, pt.X + 5, pt.Y - 15);
                     }
                 }
@@ -1822,15 +1821,15 @@ namespace SelvoNix
                         this.chart.ChartAreas[0].AxisX2.StripLines.Add(line);
 
                         this.chart.ChartAreas[0].AxisY2.StripLines.Clear();
-                        var line1 = new StripLine();
-                        line1.BorderDashStyle = ChartDashStyle.Dash;
-                        line1.BorderColor = Color.FromArgb(128, 255, 0, 0);
+                        var reference_line = new StripLine();
+                        reference_line.BorderDashStyle = ChartDashStyle.Dash;
+                        reference_line.BorderColor = Color.FromArgb(128, 255, 0, 0);
                         // Shift+click always redraws the fixed -70 dBm reference line and its
                         // label, whatever bound the last analysis used.
-                        line1.IntervalOffset = -70;
-                        line1.Interval = 0;
+                        reference_line.IntervalOffset = -70;
+                        reference_line.Interval = 0;
 
-                        this.chart.ChartAreas[0].AxisY2.StripLines.Add(line1);
+                        this.chart.ChartAreas[0].AxisY2.StripLines.Add(reference_line);
 
                         this.chart.ChartAreas[0].AxisY2.CustomLabels.Clear();
                         var label = new CustomLabel();
@@ -1862,13 +1861,13 @@ namespace SelvoNix
                         this.chart.ChartAreas[0].AxisX2.StripLines.Add(line);
 
                         this.chart.ChartAreas[0].AxisY2.StripLines.Clear();
-                        var line1 = new StripLine();
-                        line1.BorderDashStyle = ChartDashStyle.Dash;
-                        line1.BorderColor = Color.FromArgb(128, 255, 0, 0);
-                        line1.IntervalOffset = -70;
-                        line1.Interval = 0;
+                        var reference_line = new StripLine();
+                        reference_line.BorderDashStyle = ChartDashStyle.Dash;
+                        reference_line.BorderColor = Color.FromArgb(128, 255, 0, 0);
+                        reference_line.IntervalOffset = -70;
+                        reference_line.Interval = 0;
 
-                        this.chart.ChartAreas[0].AxisY2.StripLines.Add(line1);
+                        this.chart.ChartAreas[0].AxisY2.StripLines.Add(reference_line);
 
                         this.chart.ChartAreas[0].AxisY2.CustomLabels.Clear();
                         var label = new CustomLabel();
