@@ -439,12 +439,12 @@ namespace SelvoNix
 			}
 		}
 
-		public void ModifyApDisplayColor(string bssid_str, Color dip_color)
+		public void ModifyApDisplayColor(string bssid_str, Color display_color)
 		{
 			bssid_str = MACAddress.Parse(bssid_str).ToString();
 			if (m_monitor_map.ContainsKey(bssid_str))
 			{
-				m_monitor_map[bssid_str].DisplayColor = dip_color;
+				m_monitor_map[bssid_str].DisplayColor = display_color;
 			}
 		}
 
