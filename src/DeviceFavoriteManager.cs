@@ -609,7 +609,7 @@ namespace SelvoNix
 			m_TreeViewManager.ClearNode(m_Node);
 			Thread.Sleep(100);
 			SaveFavoriteGroups();
-			m_DeviceManager.RequestBraodcast();
+			m_DeviceManager.RequestBroadcast();
 		}
 
 		protected virtual void HandleContextMenuCreateGroup(object sender, EventArgs e)
@@ -709,7 +709,7 @@ namespace SelvoNix
 		{
 			if (m_NodeGroups.Count == 0)
 			{
-				m_DeviceManager.RequestBraodcast();
+				m_DeviceManager.RequestBroadcast();
 				MessageBox.Show(m_Message11, m_Message12, MessageBoxButtons.OK);
 				HandleContextMenuCreateGroup(this, EventArgs.Empty);
 				return;
@@ -740,7 +740,7 @@ namespace SelvoNix
 					selectForm.SetGroupList(groupList);
 					if (selectForm.ShowDialog((IWin32Window)m_MainForm) == DialogResult.Cancel)
 					{
-						m_DeviceManager.RequestBraodcast();
+						m_DeviceManager.RequestBroadcast();
 						return;
 					}
 					groupNode = GetGroupNodeByName(selectForm.SelectedGroupName());
@@ -810,7 +810,7 @@ namespace SelvoNix
 			{
 				// The device is disposed when it was not added.
 				device.Dispose();
-				m_DeviceManager.RequestBraodcast();
+				m_DeviceManager.RequestBroadcast();
 			}
 
 			// Cleared on every path, so a stale drop target cannot route the next add.
@@ -824,7 +824,7 @@ namespace SelvoNix
 			if (ContainsDevice(device))
 			{
 				RemoveDeviceFromFavorite(device);
-				m_DeviceManager.RequestBraodcast();
+				m_DeviceManager.RequestBroadcast();
 				SaveFavoriteGroups();
 			}
 		}
@@ -993,7 +993,7 @@ namespace SelvoNix
 			}
 
 			RemoveGroup(node);
-			m_DeviceManager.RequestBraodcast();
+			m_DeviceManager.RequestBroadcast();
 			SaveFavoriteGroups();
 		}
 
@@ -1006,7 +1006,7 @@ namespace SelvoNix
 
 			ClearGroup(m_ActiveGroupNode);
 			m_ActiveGroupNode = null;
-			m_DeviceManager.RequestBraodcast();
+			m_DeviceManager.RequestBroadcast();
 			SaveFavoriteGroups();
 		}
 

@@ -2715,7 +2715,7 @@ namespace SelvoNix
 			return true;
 		}
 
-		public virtual void RequestBraodcast()
+		public virtual void RequestBroadcast()
 		{
 			m_DeviceDetector.RequestBroadcast();
 		}
@@ -2963,7 +2963,7 @@ namespace SelvoNix
 
 		//=============以下=============
 		//這段code用來產生設定設定舊的Device/ D2xx等等的port。也用來expend他們用來作圖形介面
-		public bool ContainsSettinsNode(TreeNode node)
+		public bool ContainsSettingsNode(TreeNode node)
 		{
 			if(node == m_SettingsNode)
 				return true;

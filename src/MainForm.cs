@@ -99,7 +99,7 @@ namespace SelvoNix
 			m_DeviceFavoriteManager.Initiate(this);
 			// Discovery lists devices once the favourites are loaded, so a favourite shows only in its group.
 			m_DeviceManager.FavoriteManager = m_DeviceFavoriteManager;
-			m_DeviceManager.RequestBraodcast();
+			m_DeviceManager.RequestBroadcast();
 
 			m_SettingsRootNode = new TreeNode(m_Message7);
 			m_TreeViewManager.AddNode(null, m_SettingsRootNode, null, false, false);
@@ -345,7 +345,7 @@ namespace SelvoNix
 			Control form = null;
 			if (!m_Initiated)
 				return;
-			if (m_DeviceManager.ContainsSettinsNode(node))
+			if (m_DeviceManager.ContainsSettingsNode(node))
 			{
 				SettingFormBase settingForm = m_DeviceManager.GetSettingsFormByNode(node);
 				DeviceManagerSettingForm deviceManagerSettingForm = settingForm as DeviceManagerSettingForm;
