@@ -195,7 +195,7 @@ namespace SelvoNix
 
 		private TreeNode			m_SettingsNode;
 		private DeviceManagerSettingForm	m_SettingForm;
-		private DeviceSeeker		m_AvtiveSeeker;
+		private DeviceSeeker		m_ActiveSeeker;
 
 		//IDisposable
 		private bool				m_Disposed;
@@ -491,7 +491,7 @@ namespace SelvoNix
         /// True only for strict subclasses of DeviceBase. DeviceBase itself, interfaces (null
         /// BaseType) and unrelated types return false.
         /// </summary>
-        protected virtual bool IsInheriteFromDeviceBase(Type type)
+        protected virtual bool IsInheritedFromDeviceBase(Type type)
 		{
 			if(type == null)
 				return false;
@@ -504,7 +504,7 @@ namespace SelvoNix
 			if( type.BaseType == typeof(DeviceBase) )
 				return true;
 
-			return IsInheriteFromDeviceBase(type.BaseType);
+			return IsInheritedFromDeviceBase(type.BaseType);
 		}
 
         virtual protected void InitThread()
@@ -559,7 +559,7 @@ namespace SelvoNix
 
 				foreach(Type t in types)
 				{
-					if(IsInheriteFromDeviceBase(t))
+					if(IsInheritedFromDeviceBase(t))
 					{
 						try
 						{
@@ -683,7 +683,7 @@ namespace SelvoNix
 			mi.MenuItems.Add("Search IP Range", new EventHandler(HandleSearchRange));
 			mi.MenuItems.Add("Firmware Wizard", new EventHandler(HandleFirmwareWizard));
 			mi.MenuItems.Add("Configuration Wizard", new EventHandler(HandleConfigurationWizard));
-			mi.MenuItems.Add("Direct Manual Mapping", new EventHandler(HandleManuaDirectMapping));
+			mi.MenuItems.Add("Direct Manual Mapping", new EventHandler(HandleManualDirectMapping));
 			mi.MenuItems.Add(new MenuItem("Import Virtual COM Mapping", new EventHandler(HandleMenuImportMapping)) { Name = "miImportVCOM" });
 			mi.MenuItems.Add("Export Virtual COM Mapping", new EventHandler(HandleMenuExportMapping));
 			mi.MenuItems.Add("Import Device", new EventHandler(HandleMenuImportDevice));
@@ -899,8 +899,8 @@ namespace SelvoNix
 				{
 					if(m_StopRangeSearch)
 					{
-						if(m_AvtiveSeeker != null)
-							m_AvtiveSeeker.Dispose();
+						if(m_ActiveSeeker != null)
+							m_ActiveSeeker.Dispose();
 						return;
 					}
 					try
@@ -922,7 +922,7 @@ namespace SelvoNix
 
 					// m_StopRangeSearch is checked only at the top of each iteration, so a stop
 					// request can take up to this 4 s pause to be noticed. Only the seeker in
-					// m_AvtiveSeeker, the latest one, is disposed then.
+					// m_ActiveSeeker, the latest one, is disposed then.
 					Thread.Sleep(4000);
 				}
 			}
@@ -932,8 +932,8 @@ namespace SelvoNix
 				{
 					if(m_StopRangeSearch)
 					{
-						if(m_AvtiveSeeker != null)
-							m_AvtiveSeeker.Dispose();
+						if(m_ActiveSeeker != null)
+							m_ActiveSeeker.Dispose();
 						return;
 					}
 					try
@@ -991,7 +991,7 @@ namespace SelvoNix
 			dmForm.ShowDialog(m_MainForm);
 		}
 	
-		protected virtual void HandleManuaDirectMapping(object sender,EventArgs e)
+		protected virtual void HandleManualDirectMapping(object sender,EventArgs e)
 		{
 			this.ShowDirectManualMapForm();
 		}
@@ -1021,7 +1021,7 @@ namespace SelvoNix
 		/// </summary>
 		/// <param name="type"></param>
 		/// <returns></returns>
-		virtual protected bool IsInheriteFromAdvUserControl(Type type)
+		virtual protected bool IsInheritedFromAdvUserControl(Type type)
 		{
 			if(type == null)
 				return false;
@@ -1034,10 +1034,10 @@ namespace SelvoNix
 			if( type.BaseType == typeof(AdvUserControlBase) )
 				return true;
 
-			return IsInheriteFromAdvUserControl(type.BaseType);
+			return IsInheritedFromAdvUserControl(type.BaseType);
 		}
 		
-		virtual protected bool IsInheriteFromAdvForm(Type type)
+		virtual protected bool IsInheritedFromAdvForm(Type type)
 		{
 			if(type == null)
 				return false;
@@ -1050,10 +1050,10 @@ namespace SelvoNix
 			if( type.BaseType == typeof(AdvFormBase) )
 				return true;
 
-			return IsInheriteFromAdvForm(type.BaseType);
+			return IsInheritedFromAdvForm(type.BaseType);
 		}
 		
-		virtual protected bool IsInheriteFromConfigDataBaseForm(Type type)
+		virtual protected bool IsInheritedFromConfigDataBaseForm(Type type)
 		{
 			if(type == null)
 				return false;
@@ -1066,7 +1066,7 @@ namespace SelvoNix
 			if( type.BaseType == typeof(ConfigDataBaseForm) )
 				return true;
 
-			return IsInheriteFromConfigDataBaseForm(type.BaseType);
+			return IsInheritedFromConfigDataBaseForm(type.BaseType);
 		}
 
 		/// <summary>
@@ -1119,11 +1119,11 @@ namespace SelvoNix
 
 				foreach(Type t in types)
 				{
-					if(IsInheriteFromAdvUserControl(t) || IsInheriteFromAdvForm(t))
+					if(IsInheritedFromAdvUserControl(t) || IsInheritedFromAdvForm(t))
 					{
 						try
 						{
-							if(IsInheriteFromConfigDataBaseForm(t))
+							if(IsInheritedFromConfigDataBaseForm(t))
 							{
 								//Here's a trick. Depending on reflection to initiate all forms and works.
 								//Works only with build configuration of .Net framework version 2.0.50727.42
@@ -1172,11 +1172,11 @@ namespace SelvoNix
 
 				foreach(Type t in types)
 				{
-					if(IsInheriteFromAdvUserControl(t) || IsInheriteFromAdvForm(t))
+					if(IsInheritedFromAdvUserControl(t) || IsInheritedFromAdvForm(t))
 					{
 						try
 						{
-							if(IsInheriteFromConfigDataBaseForm(t))
+							if(IsInheritedFromConfigDataBaseForm(t))
 							{
 								//Here's a trick. Depending on reflection to initiate all forms and works.
 								//Works only with build configuration of .Net framework version 2.0.50727.42
@@ -1323,7 +1323,7 @@ namespace SelvoNix
 			ArrayList hostComPorts = new ArrayList();
 
 			hostComPorts.Clear();
-			PasreNodesList(hostComPorts, mappings.ChildNodes);
+			ParseNodesList(hostComPorts, mappings.ChildNodes);
 
 			// Windows are made and shown on the UI thread only (Mono draws from one thread); this
 			// thread waits for the dialog.
@@ -1442,7 +1442,7 @@ namespace SelvoNix
 		/// When a node's model is not a loaded type, the timing and serial fields are not reset.
 		/// They keep whatever the previous COM node set, or these initial values for the first one.
 		/// </summary>
-		private void PasreNodesList(ArrayList portList,ArrayList xmlNodeList)
+		private void ParseNodesList(ArrayList portList,ArrayList xmlNodeList)
 		{
 			DeviceBase sampleDevice = null;
 			int com = 0;
@@ -2780,7 +2780,7 @@ namespace SelvoNix
 			asynSeeker.DeviceFound += new DeviceFoundEventHandler(HandleDeviceFound);
 			// Only the most recent seeker is kept. Earlier ones keep running and still report to
 			// HandleDeviceFound.
-			m_AvtiveSeeker = asynSeeker;
+			m_ActiveSeeker = asynSeeker;
 			asynSeeker.Start();
 
 			return true;
