@@ -546,9 +546,9 @@ namespace SelvoNix
 						continue;
 					}
 				}
-				catch(ReflectionTypeLoadException ex3)
+				catch(ReflectionTypeLoadException ex)
 				{
-					AdvLog.LogException(ex3,this.ToString());
+					AdvLog.LogException(ex,this.ToString());
 					continue;
 				}
 				catch(Exception ex)
@@ -1106,9 +1106,9 @@ namespace SelvoNix
 						continue;
 					}
 				}
-				catch(ReflectionTypeLoadException ex3)
+				catch(ReflectionTypeLoadException ex)
 				{
-					AdvLog.LogException(ex3,this.ToString());
+					AdvLog.LogException(ex,this.ToString());
 					continue;
 				}
 				catch(Exception ex)
@@ -1159,9 +1159,9 @@ namespace SelvoNix
 						continue;
 					}
 				}
-				catch(ReflectionTypeLoadException ex3)
+				catch(ReflectionTypeLoadException ex)
 				{
-					AdvLog.LogException(ex3,this.ToString());
+					AdvLog.LogException(ex,this.ToString());
 					continue;
 				}
 				catch(Exception ex)
@@ -1315,11 +1315,11 @@ namespace SelvoNix
 				return;
 			}
 
-			bool ignoreReboot=false;
+			bool rebootRequired=false;
 			bool needReboot=false;
 			int mappedCount = 0;
 
-			StringBuilder imageMessage = new StringBuilder();
+			StringBuilder progressMessage = new StringBuilder();
 			ArrayList hostComPorts = new ArrayList();
 
 			hostComPorts.Clear();
@@ -1348,13 +1348,13 @@ namespace SelvoNix
 					// Counted before mapping, so the shown number counts attempts, failed ones
 					// included.
 					mappedCount++;					
-					imageMessage.Remove(0,imageMessage.Length);
-					imageMessage.Append(m_MsgRestoreMessage);
-					imageMessage.Replace("%Current%",mappedCount.ToString());
-					imageMessage.Replace("%Total%",hostComPorts.Count.ToString());
+					progressMessage.Remove(0,progressMessage.Length);
+					progressMessage.Append(m_MsgRestoreMessage);
+					progressMessage.Replace("%Current%",mappedCount.ToString());
+					progressMessage.Replace("%Total%",hostComPorts.Count.ToString());
 
                     //Edit window info 
-                    m_ProgressForm.SetMessage(imageMessage.ToString());
+                    m_ProgressForm.SetMessage(progressMessage.ToString());
 					m_ProgressForm.UpdateProgressBar(1+mappedCount);
 
                     // Restore EDG PORT // 
@@ -1400,11 +1400,11 @@ namespace SelvoNix
 					}//End EDG Port
 
 					// One port that needs a reboot is enough to show the reboot notice at the end.
-					ignoreReboot |= needReboot;
+					rebootRequired |= needReboot;
 
 					System.Threading.Thread.Sleep(100);
 				}
-				if(ignoreReboot)
+				if(rebootRequired)
 				{
 					m_ProgressForm.SetMessage(m_Message14);
 				}
@@ -2152,11 +2152,11 @@ namespace SelvoNix
 					// recorded once, as WebV6IP, and no second instance is created.
 					if(remoteIPEP.AddressFamily == AddressFamily.InterNetworkV6)
 					{
-						foreach(DeviceBase device1 in this.FoundDevices)
+						foreach(DeviceBase foundDevice in this.FoundDevices)
 						{
-							if(device1.ContainNodeId(configData.NodeIdHigh,configData.NodeIdLow) && device1.WebV6IP == null)
+							if(foundDevice.ContainNodeId(configData.NodeIdHigh,configData.NodeIdLow) && foundDevice.WebV6IP == null)
 							{
-								device1.WebV6IP = remoteIPEP.Address;
+								foundDevice.WebV6IP = remoteIPEP.Address;
 							}
 						}//for
 					}
@@ -2645,9 +2645,9 @@ namespace SelvoNix
 			HostComPortEnumerator portEnumerator = m_LSPM.GetComPortEnumerator();
 			DeviceBase deviceTypeSample = null;
 
-			foreach(HostComPortInfo info1 in portEnumerator)
+			foreach(HostComPortInfo portInfo in portEnumerator)
 			{
-				if(info1.IsEDGVComPort)
+				if(portInfo.IsEDGVComPort)
 				{
 					edgVComPortCount++;
 				}
@@ -2776,12 +2776,12 @@ namespace SelvoNix
 				IPAddress.None.ToString().CompareTo(IP.ToString()) == 0)
 				return false;
 
-			DeviceSeeker asynSeeker = new DeviceSeeker(IP);
-			asynSeeker.DeviceFound += new DeviceFoundEventHandler(HandleDeviceFound);
+			DeviceSeeker seeker = new DeviceSeeker(IP);
+			seeker.DeviceFound += new DeviceFoundEventHandler(HandleDeviceFound);
 			// Only the most recent seeker is kept. Earlier ones keep running and still report to
 			// HandleDeviceFound.
-			m_ActiveSeeker = asynSeeker;
-			asynSeeker.Start();
+			m_ActiveSeeker = seeker;
+			seeker.Start();
 
 			return true;
 		}
