@@ -114,8 +114,8 @@ namespace SelvoNix
 		/// m_SupportDeviceTypeOld; any other value goes into m_SupportDeviceTypeNew. The same type
 		/// id can therefore be registered once in each table.
 		/// </summary>
-		public const int NewConfigServerPort = 5058;
-		public const int OldConfigServerPort = 5048;
+		public const int NewConfigServerPort = ConfigMessageVersion.MESSAGE_PORT_ADVANCE;
+		public const int OldConfigServerPort = ConfigMessageVersion.MESSAGE_PORT_NORMAL;
 
 		protected DeviceDetector		m_DeviceDetector;
 		protected DeviceFavoriteManager	m_DeviceFavoriteManager;
@@ -907,7 +907,7 @@ namespace SelvoNix
 					{
 						IPAddress ip = new IPAddress( (long)(uint)IPAddress.HostToNetworkOrder((int)i) );
 						int progress = i - startAddress > 0x7fffffff ? 0x7fffffff : (int)(i - startAddress + 1);
-						m_IMainForm.UpdateProgressBar(this,new UpdateProgressBarEventArgs(0x7fffffff,0,1,(int)(progress)));
+						m_IMainForm.UpdateProgressBar(this,new UpdateProgressBarEventArgs(0x7fffffff,0,1,progress));
                         m_IMainForm.UpdateStatusBarMessage(this, new StringEventArgs(m_Message6.Replace("%IPAddress%", ip.ToString())));
 						AddSpecificIP(ip);
 						//To determine whether any unknow devices can be added to favorites.
@@ -1596,7 +1596,7 @@ namespace SelvoNix
 					}
 
 					//根據model在resource中的得到device support type
-					sampleDevice = GetTypeByID((ushort)model);
+					sampleDevice = GetTypeByID(model);
 					if(sampleDevice != null)
 					{
 						if(node.IsNodeExists("TcpRecvTimeout"))
@@ -2048,7 +2048,7 @@ namespace SelvoNix
 			if( device != null && device.ConfigServerPort == configServerPort)
 				return device;
 
-			if(configData.MessageVersion > 0x100)
+			if(configData.MessageVersion > ConfigMessageVersion.MESSAGE_VERSION)
 			{
 				device = (DeviceBase)m_SupportDeviceTypeNew[configData.DeviceType];
 				if(device != null)
@@ -2134,7 +2134,7 @@ namespace SelvoNix
 					return;
 				}
 
-				if(configData.MessageVersion > 0x120)
+				if(configData.MessageVersion > ConfigMessageVersion.MESSAGE_VERSION_3)
 				{
 					AdvLog.WriteLog(MsgLevel.Error,m_Message26.Replace("%DeviceType%",configData.DeviceType.ToString("X")),this.ToString());
 					if(m_TreeViewManager.FindNodeByText(null,m_Message25) == null)
