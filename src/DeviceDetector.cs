@@ -38,7 +38,7 @@ namespace SelvoNix
 
         private static string m_Message1 = "Broadcast Device Query Message ";
         private static readonly IPAddress MulticastIP = IPAddress.Parse("ff02::1");
-        private static readonly int MulticastPort = 5058;
+        private static readonly int MulticastPort = ConfigMessageVersion.MESSAGE_PORT_ADVANCE;
         /// <summary>
         /// Replies are accepted only when their header magic equals this value.
         /// </summary>
@@ -107,7 +107,7 @@ namespace SelvoNix
 			}
 
             ConfigDataBase qryCmd = new ConfigDataBase();
-            qryCmd.MessageVersion = (ushort)ConfigMessageVersion.MESSAGE_VERSION_2;
+            qryCmd.MessageVersion = ConfigMessageVersion.MESSAGE_VERSION_2;
             qryCmd.DeviceType = (ushort)ConfigHeaderDeviceType.QUERY_DEVICE;
             qryCmd.NodeIdHigh = (uint)ConfigHeaderDeviceType.QUERY_DEVICE;
             qryCmd.NodeIdLow = (uint)ConfigHeaderDeviceType.QUERY_DEVICE;
@@ -117,7 +117,7 @@ namespace SelvoNix
             m_QueryCommands.Add(qryCmd);
             
             qryCmd = new ConfigDataBase();
-            qryCmd.MessageVersion = (ushort)ConfigMessageVersion.MESSAGE_VERSION;
+            qryCmd.MessageVersion = ConfigMessageVersion.MESSAGE_VERSION;
             qryCmd.DeviceType = (ushort)ConfigHeaderDeviceType.QUERY_DEVICE;
             qryCmd.NodeIdHigh = (uint)ConfigHeaderDeviceType.QUERY_DEVICE;
             qryCmd.NodeIdLow = (uint)ConfigHeaderDeviceType.QUERY_DEVICE;
@@ -126,7 +126,7 @@ namespace SelvoNix
             m_QueryCommands.Add(qryCmd);
             
             qryCmd = new ConfigDataBase();
-            qryCmd.MessageVersion = (ushort)ConfigMessageVersion.MESSAGE_VERSION_3;
+            qryCmd.MessageVersion = ConfigMessageVersion.MESSAGE_VERSION_3;
             qryCmd.DeviceType = (ushort)ConfigHeaderDeviceType.QUERY_DEVICE;
             qryCmd.NodeIdHigh = (uint)ConfigHeaderDeviceType.QUERY_DEVICE;
             qryCmd.NodeIdLow = (uint)ConfigHeaderDeviceType.QUERY_DEVICE;
@@ -299,13 +299,13 @@ namespace SelvoNix
 						cmd.GetQueryDataBlob( DataBuffer );
 						foreach (DictionaryEntry de in m_SocketToBindingIP)
 						{
-							Socket m_Socket = (Socket) de.Key;
-							if(m_Socket.LocalEndPoint != null)
+							Socket socket = (Socket) de.Key;
+							if(socket.LocalEndPoint != null)
 							{
-								if(m_Socket.AddressFamily == ep.AddressFamily)  
+								if(socket.AddressFamily == ep.AddressFamily)  
 								{
 									// Only the first 56 bytes of the built query are sent.
-									m_Socket.BeginSendTo(DataBuffer,0,56,SocketFlags.None,ep,new AsyncCallback(OnBroadcastComplete),m_Socket);
+									socket.BeginSendTo(DataBuffer,0,56,SocketFlags.None,ep,new AsyncCallback(OnBroadcastComplete),socket);
 									Thread.Sleep(100);
 								}
 							}
@@ -338,7 +338,7 @@ namespace SelvoNix
         public bool OnDataArrive(System.Net.Sockets.Socket s)
         {
             // Reads no more than is waiting, and never more than the 1500-byte state buffer.
-            int maxRecieveLength = Math.Min(s.Available, 1500);
+            int maxReceiveLength = Math.Min(s.Available, 1500);
             SocketData stateObj = new SocketData(s);
             IPEndPoint localEP=null;
             if (s.AddressFamily == AddressFamily.InterNetworkV6)
@@ -349,10 +349,10 @@ namespace SelvoNix
             {
                 localEP = new IPEndPoint(IPAddress.Any, MulticastPort);
             }
-            EndPoint FromClientEP = (EndPoint)localEP;
+            EndPoint FromClientEP = localEP;
             try
             {
-                s.BeginReceiveFrom(stateObj.RecvBuffer, 0, maxRecieveLength, SocketFlags.None, ref FromClientEP, new AsyncCallback(OnDataReceived), stateObj);
+                s.BeginReceiveFrom(stateObj.RecvBuffer, 0, maxReceiveLength, SocketFlags.None, ref FromClientEP, new AsyncCallback(OnDataReceived), stateObj);
                 return true;
             }
             catch (SocketException se)
@@ -381,7 +381,7 @@ namespace SelvoNix
             {
                 localEP = new IPEndPoint(IPAddress.Any, MulticastPort);
             }
-            EndPoint FromClientEP = (EndPoint)localEP;
+            EndPoint FromClientEP = localEP;
             try
             {
                 stateObj.s.EndReceiveFrom(ar, ref FromClientEP);
