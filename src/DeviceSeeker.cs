@@ -15,7 +15,7 @@ namespace SelvoNix
     {
         public Socket Sock;
         public byte[] RecvBuf = new byte[1500];
-        public ushort MsgVer = (ushort)ConfigMessageVersion.MESSAGE_VERSION;
+        public ushort MsgVer = ConfigMessageVersion.MESSAGE_VERSION;
         public IPAddress BindingIP = IPAddress.None;
         public ConfigDataBase confData = new ConfigDataBase();
         public AutoResetEvent eventFlag = new AutoResetEvent(false);
@@ -49,9 +49,9 @@ namespace SelvoNix
 			}
 
 			msgVers = new List<ushort>();
-			msgVers.Add((ushort)ConfigMessageVersion.MESSAGE_VERSION_3);
-			msgVers.Add((ushort)ConfigMessageVersion.MESSAGE_VERSION_2);
-			msgVers.Add((ushort)ConfigMessageVersion.MESSAGE_VERSION);
+			msgVers.Add(ConfigMessageVersion.MESSAGE_VERSION_3);
+			msgVers.Add(ConfigMessageVersion.MESSAGE_VERSION_2);
+			msgVers.Add(ConfigMessageVersion.MESSAGE_VERSION);
 		}
 
         public event DeviceFoundEventHandler DeviceFound;
@@ -154,7 +154,7 @@ namespace SelvoNix
 			{
 				SeekerInfo info = new SeekerInfo();
 				info.MsgVer = ver;
-				info.BindingIP = ip as IPAddress; 
+				info.BindingIP = ip; 
 				info.Sock = new Socket(ip.AddressFamily,SocketType.Stream,ProtocolType.Tcp);				
 				// Registered before connecting so the dispatcher can report data as soon as the
 				// device replies.
@@ -212,12 +212,12 @@ namespace SelvoNix
 		void OnReceiveComplete(IAsyncResult ar)
 		{
             SeekerInfo info = ar.AsyncState as SeekerInfo;
-			int l=0;
+			int received=0;
 			try
 			{
 				// A socket error here disposes everything; any other exception only ends this
 				// receive.
-				l =info.Sock.EndReceive(ar);
+				received =info.Sock.EndReceive(ar);
 			}
 			catch (SocketException se)
 			{
@@ -233,7 +233,7 @@ namespace SelvoNix
 			if(!ar.IsCompleted)
 				return;
 			// Zero bytes means the peer closed the connection, so there is no reply to parse.
-			if(l==0)
+			if(received==0)
 			{
 				AdvLog.WriteLog(MsgLevel.ERROR,"Remote host shutdown the connection.",this.ToString());
 				Dispose();
