@@ -167,7 +167,7 @@ namespace SelvoNix
 		#endregion
 
 		#region clnts
-		public DeviceFavoriteManager(DeviceManager dm, AdvDataNode dataNode,bool automaticanswerinstallation)
+		public DeviceFavoriteManager(DeviceManager dm, AdvDataNode dataNode,bool automaticAnswerInstallation)
 		{
 			// apply the language
 			AdvDataNode favoriteMgrLanguageDataNode = AdvLanguage.GetDataNode("DeviceFavoriteManager");
@@ -203,7 +203,7 @@ namespace SelvoNix
 			m_Resource2 = favoriteMgrResourceDataNode["Resource2"].GetString(m_Resource2);
 
 			m_DeviceManager = dm;
-			m_AutomaticAnswerInstallation = automaticanswerinstallation;
+			m_AutomaticAnswerInstallation = automaticAnswerInstallation;
 
 			m_LogNode = dataNode.Root;
 			// The settings node is named after the runtime type name with dots turned into
@@ -329,14 +329,14 @@ namespace SelvoNix
 		/// m_TreeViewManager is null until now. AppendTreeView adds the root node and group image
 		/// that FavoriteGroupInit relies on.
 		/// </summary>
-		public void Initiate(IMainForm m_IMainForm)
+		public void Initiate(IMainForm iMainForm)
 		{
-			m_MainForm = m_IMainForm.Form;
-			m_MainMenu = m_IMainForm.MainMenu;
-			m_ToolBar = m_IMainForm.ToolBar;
-			m_TreeViewManager = m_IMainForm.AdvTreeViewManager;
-			m_MainPanel = m_IMainForm.MainPanel;
-			m_HelpRichTextBox = m_IMainForm.HelpRichTextBox;
+			m_MainForm = iMainForm.Form;
+			m_MainMenu = iMainForm.MainMenu;
+			m_ToolBar = iMainForm.ToolBar;
+			m_TreeViewManager = iMainForm.AdvTreeViewManager;
+			m_MainPanel = iMainForm.MainPanel;
+			m_HelpRichTextBox = iMainForm.HelpRichTextBox;
 			AppendMainMenu();
 			AppendToolbar();
 			AppendTreeView();
@@ -731,14 +731,14 @@ namespace SelvoNix
 				else
 				{
 					ArrayList groupList = new ArrayList();
-					foreach (TreeNode groupt in m_NodeGroups)
+					foreach (TreeNode group in m_NodeGroups)
 					{
-						groupList.Add(groupt.Text);
+						groupList.Add(group.Text);
 					}
 					FavoriteGroupSelectForm selectForm = new FavoriteGroupSelectForm();
 					selectForm.SetGroupIP(device.BindingIP.ToString());
 					selectForm.SetGroupList(groupList);
-					if (selectForm.ShowDialog((IWin32Window)m_MainForm) == DialogResult.Cancel)
+					if (selectForm.ShowDialog(m_MainForm) == DialogResult.Cancel)
 					{
 						m_DeviceManager.RequestBroadcast();
 						return;
@@ -1055,7 +1055,7 @@ namespace SelvoNix
 					{
 						if (m_NodeGroups.Contains(hitNode))
 						{
-							m_ActiveGroupNode = (TreeNode)hitNode;
+							m_ActiveGroupNode = hitNode;
 							HandleGroupContextMenuRenameGroup(this, EventArgs.Empty);
 						}
 						return;
@@ -1236,7 +1236,7 @@ namespace SelvoNix
 			m_MovingDevice = device;
 			// The main window calls this on the UI thread. The add touches the tree, may show a
 			// dialog and uses the drop target, so it runs there too, queued after the drop returns.
-			m_MainForm.BeginInvoke(new ThreadStart(this.ThreadMovingDevice));
+			m_MainForm.BeginInvoke(new ThreadStart(this.AddDroppedDevice));
 		}
 
 		/// <summary>
@@ -1292,7 +1292,7 @@ namespace SelvoNix
 		/// Runs on the UI thread, queued by a drop. It turns a drop on a node inside a group into
 		/// that group's node, then asks the device to add itself to favourites.
 		/// </summary>
-		private void ThreadMovingDevice()
+		private void AddDroppedDevice()
 		{
 			if (!m_NodeGroups.Contains(m_TargetNode))
 			{
