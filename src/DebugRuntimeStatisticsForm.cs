@@ -302,13 +302,13 @@ namespace SelvoNix
 			// This page has no InvokeRequired check, so ImageAdded must be raised on the UI
 			// thread.
 			lvTreeViewImages.Items.Clear();
-			Hashtable nameToIndexTabale = m_TVM.NameToImageIndexTable;
+			Hashtable nameToIndexTable = m_TVM.NameToImageIndexTable;
 
-			foreach (string key in nameToIndexTabale.Keys)
+			foreach (string key in nameToIndexTable.Keys)
 			{
 				// The image index is stored as text, and SelectedIndexChanged parses it back.
 				lvTreeViewImages.Items.Add(key).
-					SubItems.Add(nameToIndexTabale[key].ToString());
+					SubItems.Add(nameToIndexTable[key].ToString());
 			}
 
 			lvTreeViewImages.Sort();
