@@ -10,7 +10,7 @@ using System.Threading;
 
 namespace SelvoNix
 {
-    public delegate void DeviceFoundEventHandler(ref byte[] resp_buf,IPEndPoint detectedip,IPAddress bindIP);
+    public delegate void DeviceFoundEventHandler(ref byte[] replyData,IPEndPoint remoteIPEP,IPAddress bindIP);
     public class SeekerInfo
     {
         public Socket Sock;
