@@ -54,7 +54,7 @@ namespace EDGDeviceBase
 		/// <summary>
 		/// Result of the last restore reply; true means the AP restarts with the restored configuration.
 		/// </summary>
-		public bool ResotreReply { get; private set; }
+		public bool RestoreReply { get; private set; }
 		#endregion
 
 		#region Auto channel
@@ -110,7 +110,7 @@ namespace EDGDeviceBase
 			PacketWriter w = new PacketWriter();
 			ftpInfo.Write(w);
 			data.Write(w);
-			ResotreReply = false;
+			RestoreReply = false;
 			return SendAdvCommand((ushort)AdvWirelessProtocol.SET_RESTORE_CONFIGURATION, w.ToArray());
 		}
 		#endregion
@@ -175,7 +175,7 @@ namespace EDGDeviceBase
 			if (replyCode == (ushort)AdvWirelessProtocol.BACKUP_CONFIGURATION_RES)
 				BackupReply = ok;
 			else if (replyCode == (ushort)AdvWirelessProtocol.SET_RESTORE_CONFIGURATION)
-				ResotreReply = ok;
+				RestoreReply = ok;
 			result &= ok;
 		}
 	}

@@ -215,7 +215,7 @@ namespace SelvoNix.WirelessApGroupRestoreConfiguration
 					{
 						AdvCommandInfo aci = adv_command_map[device];
 						device.WaitForReply(aci, (ushort)EDGCommon.AdvWirelessProtocol.SET_RESTORE_CONFIGURATION);
-						if (device.ResotreReply)
+						if (device.RestoreReply)
 						{
 							EvtDeviceRestart?.Invoke(device.DeviceName);
 							EvtSetStatusByName?.Invoke(device.DeviceName, DeviceStatus.RESTARTING);
